@@ -1,0 +1,92 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using ColabClient;
+using ProtoBuf;
+using Xunit;
+
+public class TransportTests
+{
+    [ProtoContract]
+    public class Probe
+    {
+        [ProtoMember(1)] public string Text;
+        [ProtoMember(2)] public uint Number;
+    }
+
+    // A CollabSocket connected to a loopback peer that sends every byte straight back.
+    static CollabSocket EchoSocket(out TcpListener listener)
+    {
+        listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        Task<TcpClient> accepted = listener.AcceptTcpClientAsync();
+        CollabSocket socket = new CollabSocket();
+        socket.Connect((IPEndPoint)listener.LocalEndpoint, "tester");
+        NetworkStream peer = accepted.Result.GetStream();
+        Task.Run(() => peer.CopyTo(peer));
+        return socket;
+    }
+
+    [Fact]
+    public void J1_SentPacketIsReadBackWithItsTypeAndBody_AndSkipProtoSkipsABody()
+    {
+        CollabSocket socket = EchoSocket(out TcpListener listener);
+        Assert.True(socket.IsReady);
+        Assert.Equal(CollabSocket.SocketState.Connected, socket.State);
+
+        socket.SendProto((CollabCx.PacketType)7, new Probe { Text = "skipped", Number = 1 });
+        socket.SendProto((CollabCx.PacketType)11, new Probe { Text = "hello", Number = 300 });
+
+        Assert.Equal((CollabCx.PacketType)7, socket.GetNextPacketType());
+        socket.SkipProto();
+        Assert.Equal((CollabCx.PacketType)11, socket.GetNextPacketType());
+        socket.FetchProto(out Probe got);
+        Assert.Equal("hello", got.Text);
+        Assert.Equal(300u, got.Number);
+
+        socket.Close();
+        socket.Close();
+        listener.Stop();
+    }
+
+    [Fact]
+    public void J1_ConnectFailureMarksTheSocketDisconnected()
+    {
+        TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        IPEndPoint closed = (IPEndPoint)listener.LocalEndpoint;
+        listener.Stop();
+        CollabSocket socket = new CollabSocket();
+        Assert.ThrowsAny<SocketException>(() => socket.Connect(closed, "tester"));
+        Assert.Equal(CollabSocket.SocketState.Disconnected, socket.State);
+        Assert.False(socket.IsReady);
+    }
+
+    [Fact]
+    public void J2_MumbleNumbersRoundTripInOneAndTwoBytes()
+    {
+        foreach (ulong value in new ulong[] { 127, 16383 })
+        {
+            byte[] bytes = MumbleNum.getBytes(value, false);
+            Assert.Equal(value < 128 ? 1 : 2, bytes.Length);
+            Assert.Equal(bytes.Length, MumbleNum.getValue(bytes, 0, out ulong back));
+            Assert.Equal(value, back);
+        }
+    }
+
+    [Fact]
+    public void J2_LargerNumbersGetOnlyTheirHeader()
+    {
+        byte[] five = MumbleNum.getBytes(16384, false);
+        Assert.Equal(new byte[] { 0xF0, 0, 0, 0, 0 }, five);
+        Assert.Equal(5, MumbleNum.getValue(five, 0, out ulong seq5));
+        Assert.Equal(0u, seq5);
+
+        byte[] nine = MumbleNum.getBytes(1UL << 40, false);
+        Assert.Equal(9, nine.Length);
+        Assert.Equal(0xF4, nine[0]);
+        Assert.Equal(9, MumbleNum.getValue(nine, 0, out ulong seq9));
+        Assert.Equal(0u, seq9);
+    }
+}
