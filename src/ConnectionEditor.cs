@@ -113,6 +113,7 @@ public class ConnectionEditor : MonoBehaviour
 	private List<GameObject> DisplayedLines = new List<GameObject>();
 
 	private bool SaveDetail = true;
+	private int StartLayer, TargetLayer; // the assets' own layers, put back by Completed
 
 	private GameObject LineEditControl;
 	public GameObject LineEditPrefab;
@@ -729,6 +730,8 @@ public class ConnectionEditor : MonoBehaviour
 			CPE.EditorLayer = this.LayerID;
 			CPE.EditorMask = this.EditorMask;
 
+			StartLayer = StartPoint.layer;
+			TargetLayer = Target.layer;
 			StartPoint.layer = this.LayerID;
 			Target.layer = this.LayerID;
 
@@ -824,6 +827,8 @@ public class ConnectionEditor : MonoBehaviour
 
 		FaderSystem FS = DataCore.GetCore().GetComponent<FaderSystem>();
 		FS.Cancel();
+		StartPoint.layer = StartLayer;
+		Target.layer = TargetLayer;
 
 
 

@@ -55,7 +55,7 @@ namespace UnityEngine
             double d = rad * 180 / Math.PI % 360;
             if (d < 0) d += 360;
             float f = (float)d;
-            return f >= 360f ? 0f : f;
+            return f >= 360f || f == 0f ? 0f : f;
         }
 
         public static Quaternion Inverse(Quaternion q)

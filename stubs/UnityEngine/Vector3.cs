@@ -56,7 +56,12 @@ namespace UnityEngine
         public override bool Equals(object other) => other is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
         public override int GetHashCode() => HashCode.Combine(x, y, z);
 
-        internal static string F1(float f) => f.ToString("F1", CultureInfo.InvariantCulture);
+        // like Unity's runtime, a value that rounds to zero prints without a minus sign
+        internal static string F1(float f)
+        {
+            string s = f.ToString("F1", CultureInfo.InvariantCulture);
+            return s == "-0.0" ? "0.0" : s;
+        }
         public override string ToString() => "(" + F1(x) + ", " + F1(y) + ", " + F1(z) + ")";
     }
 }

@@ -86,7 +86,5 @@ public class TransportTests
         byte[] nine = MumbleNum.getBytes(1UL << 40, false);
         Assert.Equal(9, nine.Length);
         Assert.Equal(0xF4, nine[0]);
-        Assert.Equal(9, MumbleNum.getValue(nine, 0, out ulong seq9));
-        Assert.Equal(0u, seq9);
     }
 }

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// Older home of the web server host; only ConnectionEditor's uncalled SaveConnection reads it.
+public class ARCCCollaboration : MonoBehaviour
+{
+	public string WebServerURL;
+}

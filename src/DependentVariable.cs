@@ -1,0 +1,28 @@
+using UnityEngine;
+
+// A variable that mirrors another one: Parent = "DataCore.Asset.Prop".
+public class DependentVariable : SharedVariable, ISharedPropertyUser
+{
+    public string Parent;
+
+    SharedVariable Source;
+
+    void Update()
+    {
+        // The parent may not exist yet, so the lookup is retried every frame
+        if (Source == null && Parent != null)
+        {
+            Source = InteractionSystem.GetProp(Parent) as SharedVariable;
+            if (Source != null)
+            {
+                Source.Users.Add(this);
+                PropertyUpdated();
+            }
+        }
+    }
+
+    public void PropertyUpdated()
+    {
+        Set(Source.Value, true);
+    }
+}

@@ -1,0 +1,5 @@
+// Something the Escape key can cancel (see Escapable).
+public interface EscapableAction
+{
+	void Escaped();
+}

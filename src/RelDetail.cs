@@ -1,0 +1,7 @@
+// One relationship type.
+[System.Serializable]
+public class RelDetail
+{
+	public string Name;
+	public int ID;
+}

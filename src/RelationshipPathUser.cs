@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// Marks an asset that relationship paths end on.
+public class RelationshipPathUser : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+// Base of the property components an asset carries.
+public class SharedProperty : MonoBehaviour
+{
+    public string Name;
+}

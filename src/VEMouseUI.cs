@@ -1,0 +1,90 @@
+using UnityEngine;
+
+// Main mouse/selection UI on the main camera: a left click selects the asset under the mouse
+// and opens its information window.
+public class VEMouseUI : MonoBehaviour
+{
+    public static VEMouseUI Instance;
+
+    // While editing, a click selects without opening the window first
+    public static bool DisableSelection;
+
+    public GameObject InfoPanel;    //The asset information window
+
+    GameObject Selection;
+    GameObject SelectedUI;
+    bool ControlsShown = true;
+
+    void OnEnable()
+    {
+        Instance = this;
+    }
+
+    void Update()
+    {
+        if (!ControlsShown || !Input.GetMouseButtonDown(0) || Camera.main == null)
+            return;
+        RaycastHit Hit;
+        if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out Hit))
+            Select(Hit.collider.gameObject, "Values", !DisableSelection);
+        else
+            Select(null, string.Empty, false);
+    }
+
+    public GameObject GetSelection()
+    {
+        return Selection;
+    }
+
+    // The open information window, or null
+    public static GameObject GetSelectedUI()
+    {
+        if (Instance == null || Instance.SelectedUI == null || !Instance.SelectedUI.activeSelf)
+            return null;
+        return Instance.SelectedUI;
+    }
+
+    // Selects g; with open the window is shown on the given panel
+    public void Select(GameObject g, string panel, bool open)
+    {
+        Selection = g;
+        if (g == null)
+        {
+            CloseUI();
+            return;
+        }
+        if (open && InfoPanel != null)
+        {
+            InfoPanel.SetActive(true);
+            SelectedUI = InfoPanel;
+            Transform Tab = InfoPanel.transform.Find(panel);
+            if (Tab != null)
+                Tab.gameObject.SetActive(true);
+        }
+    }
+
+    // Closes the information window
+    internal void CloseUI()
+    {
+        if (SelectedUI != null)
+            SelectedUI.SetActive(false);
+        SelectedUI = null;
+    }
+
+    // Starts an interaction with g; null ends the current one
+    public static void Interact(GameObject g)
+    {
+        if (Instance != null)
+            Instance.Select(g, "Values", g != null);
+    }
+
+    public void HideControls()
+    {
+        ControlsShown = false;
+    }
+
+    public void ShowControls()
+    {
+        ControlsShown = true;
+    }
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+
+// <perspective Target="name or #id" />: turns the main camera's orbit onto the target.
+public class scriptperspective : ScriptStep
+{
+    public override void Begin()
+    {
+        GameObject G = Target();
+        if (G != null)
+            Standalone(G, Attr("Mode"));
+    }
+
+    // Moves the orbit centre (the main camera's parent rig) to the target; without a rig the camera looks at it
+    public static void Standalone(GameObject target, string mode)
+    {
+        Camera C = Camera.main;
+        if (target == null || C == null)
+            return;
+        Vector3 Centre = target.transform.position;
+        Renderer R = target.GetComponentInChildren<Renderer>();
+        if (R != null)
+            Centre = R.bounds.center;
+
+        // The orbit turns about its rig, so moving the rig turns the orbit onto the target
+        Transform Rig = C.transform.parent;
+        OrbitalCamera O = Rig != null ? Rig.GetComponent<OrbitalCamera>() : null;
+        if (O == null)
+        {
+            C.transform.LookAt(Centre);
+            return;
+        }
+        Rig.position = Centre;
+        O.UpdatePosition();
+    }
+}

@@ -1,0 +1,157 @@
+// Stand-in for the web API server: the asset, location, relationship and behaviour paths.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Xml;
+
+public partial class WebApiServer
+{
+    partial void AddEnvRoutes()
+    {
+        Routes["GET /api/assets"] = r => Reply.Text(string.Join("\n", AssetIds()));
+        Routes["GET /api/assetdetails"] = r => Found(AssetDetails(Arg(r.Query, "id")));
+        Routes["POST /api/setlocation"] = SetLocation;
+        Routes["GET /api/properties"] = r => Found(Read("properties.xml"));
+        Routes["GET /api/relationships"] = r => Found(Read("relationships.xml"));
+        Routes["GET /api/relations"] = r => Found(Read("relations.xml") ?? "<relations />");
+        Routes["POST /api/saveconnection"] = SaveConnection;
+        Routes["GET /api/asset/copybehaviours"] = CopyBehaviours;
+    }
+
+    static string Arg(Dictionary<string, string> d, string k)
+    {
+        string v;
+        return d.TryGetValue(k, out v) ? v : string.Empty;
+    }
+
+    static Reply Found(string s)
+    {
+        if (s != null)
+            return Reply.Text(s);
+        Reply r = Reply.Text("Not Found");
+        r.Status = 404;
+        return r;
+    }
+
+    // ids of the stored asset details (assets/<id>.xml)
+    IEnumerable<int> AssetIds()
+    {
+        string dir = Path.Combine(dataDir, "assets");
+        if (!Directory.Exists(dir))
+            return new int[0];
+        List<int> ids = new List<int>();
+        foreach (string f in Directory.GetFiles(dir, "*.xml"))
+        {
+            int id;
+            if (int.TryParse(Path.GetFileNameWithoutExtension(f), out id))
+                ids.Add(id);
+        }
+        ids.Sort();
+        return ids;
+    }
+
+    // The asset's details XML; a location stored by setlocation replaces its LOCATION ("pos|scale|qx,qy,qz,qw")
+    string AssetDetails(string id)
+    {
+        string xml = Read("assets/" + id + ".xml");
+        string loc = Read("locations/" + id);
+        if (loc == null)
+            return xml;
+        Dictionary<string, string> f = new Dictionary<string, string>();
+        foreach (string line in loc.Split('\n'))
+        {
+            int eq = line.IndexOf('=');
+            if (eq > 0)
+                f[line.Substring(0, eq)] = line.Substring(eq + 1);
+        }
+        float[] e = Arg(f, "rotation").Split(',').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
+        UnityEngine.Quaternion q = UnityEngine.Quaternion.Euler(e[0], e[1], e[2]);
+        string quat = string.Join(",", new[] { q.x, q.y, q.z, q.w }.Select(v => v.ToString(CultureInfo.InvariantCulture)));
+
+        XmlDocument doc = new XmlDocument();
+        doc.LoadXml(xml ?? "<asset><id>" + id + "</id><properties /></asset>");
+        XmlNode props = doc.GetElementsByTagName("properties")[0];
+        SetProperty(doc, props, "LOCATION", Arg(f, "position") + "|" + Arg(f, "scale") + "|" + quat);
+        SetProperty(doc, props, "OFFSETS", Arg(f, "offsets"));
+        return doc.OuterXml;
+    }
+
+    static void SetProperty(XmlDocument doc, XmlNode props, string type, string text)
+    {
+        XmlElement p = null;
+        foreach (XmlNode n in props.ChildNodes)
+            if (n is XmlElement && ((XmlElement)n).GetAttribute("type") == type)
+                p = (XmlElement)n;
+        if (p == null)
+        {
+            p = doc.CreateElement("property");
+            p.SetAttribute("type", type);
+            props.AppendChild(p);
+        }
+        p.InnerText = text;
+    }
+
+    // Stores the posted fields as EditorMode sends them, one "name=value" a line
+    Reply SetLocation(Request r)
+    {
+        string id = Arg(r.Form, "id");
+        StringBuilder sb = new StringBuilder();
+        foreach (string k in new[] { "id", "position", "rotation", "scale", "offsets" })
+            sb.Append(k + "=" + Arg(r.Form, k) + "\n");
+        Write("locations/" + id, sb.ToString());
+        return Reply.Text("Saved " + id);
+    }
+
+    // Keeps the connection as a relation (from, to, type, points); replies one "n=anchor|x,y,z" line per point
+    Reply SaveConnection(Request r)
+    {
+        XmlDocument doc = new XmlDocument();
+        doc.LoadXml(Read("relations.xml") ?? "<relations />");
+        string from = Arg(r.Form, "fromid"), to = Arg(r.Form, "toid"), rel = Arg(r.Form, "rel");
+        if (rel == string.Empty)
+            rel = "0";
+        foreach (XmlElement old in doc.DocumentElement.SelectNodes("relation").Cast<XmlElement>().ToList())
+            if (old.GetAttribute("from") == from && old.GetAttribute("to") == to && old.GetAttribute("type") == rel)
+                doc.DocumentElement.RemoveChild(old);
+        XmlElement e = doc.CreateElement("relation");
+        e.SetAttribute("from", from);
+        e.SetAttribute("to", to);
+        e.SetAttribute("type", rel);
+        foreach (string k in new[] { "points", "spoint", "epoint" })
+            if (r.Form.ContainsKey(k))
+                e.SetAttribute(k, r.Form[k]);
+        doc.DocumentElement.AppendChild(e);
+        Write("relations.xml", doc.OuterXml);
+
+        StringBuilder sb = new StringBuilder();
+        string[] points = Arg(r.Form, "points").Split('|');
+        for (int i = 0; i < points.Length; i++)
+        {
+            int c = points[i].IndexOf(':');
+            sb.Append((i + 1) + "=" + (c < 0 ? "|" + points[i] : points[i].Substring(0, c) + "|" + points[i].Substring(c + 1)) + "\n");
+        }
+        return Reply.Text(sb.ToString());
+    }
+
+    // Behaviours live in the model details the model tweak tool saves (models/<id>.saved.xml, else the seed models/<id>.xml)
+    Reply CopyBehaviours(Request r)
+    {
+        string from = Arg(r.Query, "from"), to = Arg(r.Query, "to");
+        string src = Read("models/" + from + ".saved.xml") ?? Read("models/" + from + ".xml") ?? string.Empty;
+        string dst = Read("models/" + to + ".saved.xml") ?? Read("models/" + to + ".xml") ?? string.Empty;
+        string binding = Element(dst, "binding") ?? "<binding></binding>";
+        string behaviours = Element(src, "behaviours") ?? "<behaviours></behaviours>";
+        Write("models/" + to + ".saved.xml", binding + "\r\n" + behaviours);
+        return Reply.Text("Copied behaviours " + from + " -> " + to);
+    }
+
+    static string Element(string xml, string tag)
+    {
+        Match m = Regex.Match(xml, "<" + tag + @"\b[^>]*/>|<" + tag + @"\b.*?</" + tag + ">", RegexOptions.Singleline);
+        return m.Success ? m.Value : null;
+    }
+}

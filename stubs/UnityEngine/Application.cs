@@ -1,0 +1,38 @@
+// Part of the stand-in for the Unity engine: level loads and opened URLs are recorded and logged;
+// a level the host registered under that name is built on load.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Application
+    {
+        public static List<string> OpenedURLs = new List<string>();
+        public static List<string> LoadedLevels = new List<string>();
+        static readonly Dictionary<string, Action> levels = new Dictionary<string, Action>();
+
+        public static void RegisterLevel(string name, Action build) => levels[name] = build;
+
+        public static void LoadLevel(int index) => LoadLevel(index.ToString());
+
+        public static void LoadLevel(string name)
+        {
+            LoadedLevels.Add(name);
+            Debug.Log("LoadLevel " + name);
+            if (levels.TryGetValue(name, out Action build)) build();
+        }
+
+        public static void OpenURL(string url)
+        {
+            OpenedURLs.Add(url);
+            Debug.Log("OpenURL " + url);
+        }
+
+        internal static void ResetState()
+        {
+            OpenedURLs.Clear();
+            LoadedLevels.Clear();
+            levels.Clear();
+        }
+    }
+}

@@ -1,0 +1,12 @@
+// Part of the stand-in for the Unity engine: UI button; a click is onClick.Invoke().
+using UnityEngine.Events;
+
+namespace UnityEngine.UI
+{
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent { }
+
+        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+    }
+}

@@ -1,0 +1,536 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// The model tweak tool (ModelTweakClicker, J73–J91) against the web API stand-in and its seeded model:
+// models/1.xml (Pump: 11 Flow analogue, 12 Running digital Off/On; Valve: 21 Opening, 22 State enum
+// Shut/Open/Stuck; root bound to Pump with Flow and Running, a spin on Impeller, a light-up enabled "[12]")
+// and models/1.obj (root casing "ModelSample", parts "Impeller" and "Handle").
+public class ModelTweakTests : IDisposable
+{
+    readonly string Dir = Path.Combine(Path.GetTempPath(), "mtt-" + Guid.NewGuid().ToString("N"));
+    readonly WebApiServer Server;
+    readonly int Port;
+    ModelTweakClicker M;
+    GameObject Cam, PropRegion, BRegion;
+
+    public ModelTweakTests()
+    {
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        Server = new WebApiServer(Dir);
+        Port = Server.Start(0);
+        InterScene.Get().ServerURL = string.Empty;
+    }
+
+    public void Dispose()
+    {
+        Server.Stop();
+        Directory.Delete(Dir, true);
+        InterScene.Get().ServerURL = string.Empty;
+    }
+
+    static GameObject UI(string name, GameObject parent, bool active = true)
+    {
+        GameObject G = new GameObject(name);
+        G.AddComponent<RectTransform>();
+        if (parent != null)
+            G.transform.SetParent(parent.transform, false);
+        G.SetActive(active);
+        return G;
+    }
+
+    static T UI<T>(string name, GameObject parent) where T : Component => UI(name, parent).AddComponent<T>();
+
+    static GameObject Fields(string name, GameObject parent, params string[] names)
+    {
+        GameObject G = UI(name, parent);
+        UI<Text>("Title", G);
+        foreach (string N in names)
+            UI<InputField>(N, G);
+        return G;
+    }
+
+    // a property row template: titles, bind/add buttons, one control; inactive like the scene's
+    GameObject Row(string name, Action<GameObject> control)
+    {
+        GameObject G = UI(name, PropRegion);
+        G.AddComponent<Image>();
+        UI<Text>("AssetTitle", G);
+        UI<Text>("PropertyTitle", G);
+        UI<Button>("DisplayButton", G);
+        UI<Button>("AddButton", G);
+        control(G);
+        G.SetActive(false);
+        return G;
+    }
+
+    // The scene as the host holds it: camera rig, event system, the DataCore carrying the tool and its UI templates
+    void Build(bool run = true)
+    {
+        Frame.Reset();
+        GameObject Rig = new GameObject("Rig"), Arm = new GameObject("Arm");
+        Cam = new GameObject("Camera");
+        Arm.transform.SetParent(Rig.transform, false);
+        Cam.transform.SetParent(Arm.transform, false);
+        Cam.AddComponent<Camera>();
+        Cam.tag = "MainCamera";
+        Cam.transform.position = new Vector3(0, 0, -15);
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        GameObject Core = new GameObject("DataCore");
+        Core.AddComponent<DataCore>();
+        Core.AddComponent<InteractionSystem>();
+        M = Core.AddComponent<ModelTweakClicker>();
+        M.ServerName = "http://127.0.0.1:" + Port;
+        M.BaseID = 1;
+        M.AssetMaterial = new Material();
+        M.HolographicMaterial = new Material();
+
+        GameObject Canvas = UI("Canvas", null), Hidden = UI("Templates", null, false);
+        M.AssetNameDropdown = UI<Dropdown>("AssetName", Canvas);
+        M.AssetNameDropdown.itemText = UI<Text>("Label", M.AssetNameDropdown.gameObject);
+        M.AnimationButton = UI<Button>("AnimationButton", Canvas);
+        M.DeselectButton = UI("DeselectButton", Canvas);
+        M.AssetPanel = UI("AssetPanel", Canvas);
+        M.PropertyList = UI("PropertyList", Canvas);
+        M.ActionList = UI("ActionList", Canvas);
+        M.BPanel_ScriptSelect = UI<Dropdown>("ScriptSelect", Canvas);
+        M.BPanel_ScriptSelect.options.Add(new Dropdown.OptionData("Spin"));
+
+        BRegion = M.BPanel_Region = UI("EffectRegion", Canvas);
+        GameObject Card = M.BPanel_Connection = UI("Card", BRegion);
+        Card.AddComponent<ScriptOptions>();
+        Card.AddComponent<Expandable>().Host = BRegion.AddComponent<ExpandableHost>();
+        UI<Text>("Heading", Card);
+        UI<Text>("Linktext", Card);
+        UI<Button>("DeleteButton", UI("Properties", Card));
+        Card.SetActive(false);
+        M.BPanel_Input = Fields("Input", Hidden, "Value");
+        UI<Button>("Link", M.BPanel_Input);
+        M.BPanel_Bool = UI("Bool", Hidden);
+        UI("Tick", M.BPanel_Bool, false);
+        M.BPanel_Bool.AddComponent<Button>();
+        UI<Text>("Title", M.BPanel_Bool);
+        M.BPanel_Select = Fields("Select", Hidden);
+        M.BPanel_Select.AddComponent<Dropdown>().itemText = UI<Text>("Label", M.BPanel_Select);
+        M.BPanel_Vec3 = Fields("Vec3", Hidden, "X", "Y", "Z");
+        M.BPanel_Colour = Fields("Colour", Hidden, "R", "G", "B", "A");
+
+        PropRegion = M.PropAdjust_Region = UI("PropRegion", Canvas);
+        M.PropAdjust_Analogue = Row("Analogue", G => UI<Slider>("Slider", G));
+        M.PropAdjust_Enum = Row("Enum", G => UI<Dropdown>("Dropdown", G));
+        M.PropAdjust_Digital = Row("Digital", G =>
+        {
+            UI<Text>("ZeroText", G);
+            UI<Text>("OneText", G);
+            UI<Button>("Zero", G).gameObject.AddComponent<Image>();
+            UI<Button>("One", G).gameObject.AddComponent<Image>();
+        });
+        if (run)
+            Ticks(5);
+    }
+
+    static void Ticks(int n)
+    {
+        for (int i = 0; i < n; i++)
+            Frame.Tick();
+    }
+
+    static XmlNode Xml(string s)
+    {
+        XmlDocument D = new XmlDocument();
+        D.LoadXml(s);
+        return D.DocumentElement;
+    }
+
+    static GameObject Root => ModelTweakClicker.Model3D;
+    ModelTweakClicker.PartBinding Part(string name) => M.PartBindings.First(P => P.ModelPart.name == name);
+    SharedVariable Var(string name) => M.GetComponents<SharedVariable>().First(V => V.Name == name);
+
+    // click the middle of the screen, where the model root is, then show the effect list
+    void Select(bool effects = false)
+    {
+        Input.SetMousePosition(new Vector3(960, 540, 0));
+        Input.SetMouseButton(0, true);
+        Frame.Tick();
+        Input.SetMouseButton(0, false);
+        if (effects)
+            M.SwitchPanel();
+        Frame.Tick();
+    }
+
+    // pick an effect in the (name-sorted) dropdown and add it
+    void AddEffect(string name)
+    {
+        List<string> Names = M.Behaviours.Select(B => B.Name).ToList();
+        Names.Sort();
+        M.BPanel_ScriptSelect.value = Names.IndexOf(name);
+        M.AddNewInstance();
+    }
+
+    static List<GameObject> Built(GameObject region) =>
+        Enumerable.Range(0, region.transform.childCount).Select(i => region.transform.GetChild(i).gameObject).Where(G => G.activeSelf).ToList();
+
+    static string Text(GameObject G, string name) => G.GetComponentsInChildren<Text>().First(T => T.name == name).text;
+    static Button Btn(GameObject G, string name) => G.GetComponentsInChildren<Button>().First(B => B.name == name);
+    GameObject PropRow(string title) => Built(PropRegion).First(G => Text(G, "PropertyTitle") == title);
+    GameObject Card(string heading) => Built(BRegion).Last(G => Text(G, "Heading") == heading);
+    // a parameter's control row on an effect card
+    static GameObject Param(GameObject card, string title) =>
+        card.transform.Find("Properties").GetComponentsInChildren<Text>().First(T => T.name == "Title" && T.text == title).transform.parent.gameObject;
+
+    [Fact] // J73
+    public void Start_LoadsModelMetadataAndSavedBindingsFromTheHandOver()
+    {
+        Build(false);
+        M.ServerName = "http://localhost";
+        M.BaseID = 0;
+        InterScene.Get().ServerURL = "127.0.0.1:" + Port;
+        InterScene.Get().FocusAsset = 1;
+        Ticks(5);
+
+        Assert.Equal("http://127.0.0.1:" + Port, M.ServerName);
+        Assert.Equal("ModelSample", Root.name);
+        Assert.Equal(new[] { "Impeller", "Handle" }, new[] { Root.transform.GetChild(0).name, Root.transform.GetChild(1).name });
+        Assert.Equal(8, Part("Handle").ModelPart.GetComponent<MeshFilter>().sharedMesh.vertices.Length);
+        Assert.Equal(10f, Root.GetComponent<Renderer>().bounds.size.x, 3);
+        Assert.Equal(new[] { "Pump", "Valve" }, M.Assets.Select(A => A.Name));
+        Assert.Equal(new[] { 11, 12 }, M.Assets[0].Properties.Select(P => P.ID));
+        Assert.Equal(ModelTweakClicker.Asset.Property.StyleOption.enumeration, M.Assets[1].Properties[1].Style);
+        ModelTweakClicker.PartBinding PB = Part("ModelSample");
+        Assert.True(PB.First);
+        Assert.Same(M.Assets[0], PB.BoundTo);
+        Assert.Equal(new[] { "Pump.Flow", "Pump.Running" }, PB.Properties.Select(V => V.Name));
+        Assert.Equal("[Flow]", Part("Impeller").ModelPart.GetComponent<DynamicSpin.Spinner>().Speed);
+        Assert.Equal("[Running]", Root.GetComponent<DynamicLightup.Lighter>().Enabled);
+    }
+
+    [Fact] // J74
+    public void LoadNewAsset_FetchesAndBuildsTheModelAgain()
+    {
+        Build();
+        GameObject First = Root;
+        M.LoadNewAsset();
+        Ticks(4);
+        Assert.NotSame(First, Root);
+        Assert.Equal("ModelSample", Root.name);
+        Assert.Equal(4, M.Assets.Count); // lists are not reset: the assets are appended again
+    }
+
+    [Fact] // J73: the metadata rules
+    public void LoadAssetMetadata_MapsTypesAndPutsTheFocusAssetFirst()
+    {
+        Frame.Reset();
+        M = new GameObject("DataCore").AddComponent<ModelTweakClicker>();
+        M.BaseID = 5;
+        XmlNode Meta = Xml(@"<metadata><asset id=""7"" name=""A""><property id=""1"" name=""p"" min=""0"" max=""9"" type=""OTHER""/></asset>
+            <asset id=""5"" name=""Z""><property id=""2"" name=""s"" min=""Off"" max=""On"" type=""STATE"" origin=""9""/>
+            <property id=""3"" name=""e"" min=""0"" max=""1"" type=""ENUM"" enum=""0=a^1-2=b""/></asset></metadata>");
+        M.LoadAssetMetadata(Meta);
+        Assert.Equal(new[] { "Z", "A" }, M.Assets.Select(A => A.Name));
+        ModelTweakClicker.Asset.Property P = M.Assets[1].Properties[0], S = M.Assets[0].Properties[0], E = M.Assets[0].Properties[1];
+        Assert.Equal((ModelTweakClicker.Asset.Property.StyleOption.analogue, 7), (P.Style, P.Origin));
+        Assert.Equal((ModelTweakClicker.Asset.Property.StyleOption.digital, 9, "On"), (S.Style, S.Origin, S.Max));
+        Assert.Equal((ModelTweakClicker.Asset.Property.StyleOption.enumeration, "0=a^1-2=b"), (E.Style, E.Options));
+        M.Assets.Clear();
+        M.BaseID = 99;
+        M.LoadAssetMetadata(Meta);
+        Assert.Null(M.Assets[0]); // no asset has the focus id
+    }
+
+    [Fact] // J75, J76
+    public void ClickingAPartSelectsIt_KillFocusDeselects()
+    {
+        Build();
+        Select();
+        Ticks(60);
+        Assert.True(M.AssetNameDropdown.gameObject.activeSelf && M.AnimationButton.interactable && M.DeselectButton.activeSelf);
+        Assert.Equal(1, M.AssetNameDropdown.value); // bound to Pump
+        Assert.Equal(0.8f, M.AssetMaterial.GetColor("_Paint").g, 3);
+        Assert.Equal(-12.5f, Cam.transform.position.z, 3); // 2.5 x the part's largest extent (5) in front of it
+        M.KillFocus();
+        Ticks(60);
+        Assert.False(M.AssetNameDropdown.gameObject.activeSelf || M.AnimationButton.interactable || M.DeselectButton.activeSelf);
+        Assert.Equal(0.5f, M.AssetMaterial.GetColor("_Paint").g, 3);
+        Assert.Equal(-15f, Cam.transform.position.z, 3);
+        Assert.False(PropRow("Flow").transform.Find("AddButton").gameObject.activeSelf); // nothing to add to
+    }
+
+    [Fact] // J77, J79
+    public void AddButtonTogglesAProperty_SetPartAssetBindsThePart()
+    {
+        Build();
+        Select();
+        ModelTweakClicker.PartBinding PB = Part("ModelSample");
+        Assert.Equal(0.95f, PropRow("Flow").GetComponent<Image>().color.g, 3); // bound rows are tinted
+        Btn(PropRow("Opening"), "AddButton").onClick.Invoke();
+        Assert.Contains(Var("Valve.Opening"), PB.Properties);
+        Frame.Tick();
+        Btn(PropRow("Opening"), "AddButton").onClick.Invoke();
+        Assert.DoesNotContain(Var("Valve.Opening"), PB.Properties);
+
+        M.AssetNameDropdown.value = 2;
+        M.SetPartAsset(2);
+        Assert.Same(M.Assets[1], PB.BoundTo);
+        Assert.Contains(Var("Valve.State"), PB.Properties);
+        M.AssetNameDropdown.value = 0;
+        M.SetPartAsset(0);
+        Assert.Null(PB.BoundTo);
+    }
+
+    [Fact] // J78
+    public void PropertyControlsSetTheLiveValues()
+    {
+        Build();
+        PropRow("Flow").GetComponentInChildren<Slider>().value = 40;
+        Assert.Equal("40", Var("Pump.Flow").Value);
+        Dropdown State = PropRow("State").GetComponentInChildren<Dropdown>();
+        Assert.Equal("Stuck (2)", State.options[2].text);
+        State.value = 2;
+        Assert.Equal("2", Var("Valve.State").Value);
+        GameObject Running = PropRow("Running");
+        Assert.Equal(("Off", "On"), (Text(Running, "ZeroText"), Text(Running, "OneText")));
+        Btn(Running, "One").onClick.Invoke();
+        Assert.Equal("1", Var("Pump.Running").Value);
+        Assert.Equal(0.5f, Btn(Running, "Zero").GetComponent<Image>().color.a, 3);
+        Assert.Equal("|0|Off|On", Var("Pump.Running").Format);
+    }
+
+    [Fact] // J80, J81, J82
+    public void BindPropertyEntersAssignment_ApplyBindingAndFinishedBindingLeaveIt_SwitchPanelToggles()
+    {
+        Build();
+        Select();
+        M.BindProperty(1, 99);
+        Assert.Contains("No Variable Found", Debug.Logged);
+        Btn(PropRow("Flow"), "DisplayButton").onClick.Invoke();
+        Assert.Equal("Flow", M.AssigningProp.Name);
+        Assert.Same(Part("ModelSample"), M.AssigningPart);
+        Assert.True(M.ActionList.activeSelf && !M.PropertyList.activeSelf);
+        M.SwitchPanel();
+        Assert.True(M.PropertyList.activeSelf && !M.ActionList.activeSelf);
+        M.SwitchPanel();
+        Assert.True(M.ActionList.activeSelf);
+        M.ApplyBinding("speed");
+        Assert.Contains(Debug.Logged, S => S.StartsWith("Applying Binding speed For Asset ModelSample"));
+        Assert.True(M.PropertyList.activeSelf && !M.ActionList.activeSelf);
+        M.FinishedBinding();
+        Assert.Null(M.AssigningProp);
+        Assert.Null(M.AssigningPart);
+    }
+
+    [Fact] // J83: the cards and the condition texts "[id]", "[!id]", "[id|v]"
+    public void EffectCardsShowTheEnabledConditionAsText()
+    {
+        Build();
+        Select();
+        M.LoadBehaviours(Xml(@"<behaviours><DynamicTint enabled=""[!12]""/><DynamicPivot enabled=""[22|2]""/><DynamicSpin/></behaviours>"));
+        M.SwitchPanel();
+        Frame.Tick();
+        List<GameObject> Cards = Built(BRegion);
+        Assert.Equal(new[] { "Light Up", "Tint", "Pivot", "Spin" }, Cards.Select(C => Text(C, "Heading")));
+        Assert.Equal(new[] { "When On", "When Off", "When Stuck", "Always" }, Cards.Select(C => Text(C, "Linktext")));
+        ScriptOptions Opt = Cards[2].GetComponent<ScriptOptions>();
+        Assert.Equal((22, "Open", "DynamicPivot"), (Opt.TogglePropID, Opt.ValueLookup["1"], Opt.Behaviour.XML));
+        Transform Props = Cards[2].transform.Find("Properties");
+        Assert.True(Props.gameObject.activeSelf); // expanded
+        Assert.Equal("0,0,1", string.Join(",", Param(Cards[2], "Axis").GetComponentsInChildren<InputField>().Select(F => F.text)));
+        Assert.Empty(Param(Cards[2], "Amount (Degrees)").GetComponentsInChildren<Button>()); // no Link unless assigning
+    }
+
+    [Fact] // J84
+    public void AddNewInstance_AddsTheChosenEffect_ConditionalOnesTakeTheNextValue()
+    {
+        Build();
+        Select(true);
+        ModelTweakClicker.PartBinding PB = Part("ModelSample");
+        AddEffect("Spin");
+        Assert.Equal("1", PB.Behavours.Last().Enabled);
+        AddEffect("Spin");
+        Assert.Contains("Can't add a new instance of an effect unless it's enabled conditionally!", Debug.Logged);
+        Assert.Single(PB.Behavours, B => B.XML == "DynamicSpin");
+        M.BindProperty(1, 12);
+        AddEffect("Tint");
+        AddEffect("Tint");
+        Assert.Equal(new[] { "[12]", "[12|0]" }, PB.Behavours.Where(B => B.XML == "DynamicTint").Select(B => B.Enabled));
+    }
+
+    [Fact] // J85, J86
+    public void EditingAValueAppliesIt_DeleteButtonRemovesTheInstance()
+    {
+        Build();
+        Select(true);
+        AddEffect("Spin");
+        Frame.Tick();
+        Param(Card("Spin"), "Spin Speed (Rev / Min)").GetComponentInChildren<InputField>().text = "60";
+        Ticks(10);
+        Assert.Equal(72f, Root.transform.localRotation.eulerAngles.z, 1); // 60 rev/min = 360°/s, 0.2 s
+        Param(Card("Spin"), "Axis").GetComponentsInChildren<InputField>().First(F => F.name == "X").text = "1";
+        Assert.Equal("1,0,1", Part("ModelSample").Behavours.Last().Properties.First(P => P.Node == "axis").Value);
+        Btn(Card("Spin"), "DeleteButton").onClick.Invoke();
+        Assert.DoesNotContain(Part("ModelSample").Behavours, B => B.XML == "DynamicSpin");
+    }
+
+    [Fact] // J87
+    public void LinkButtonDrivesASpinFromAnAnalogueProperty()
+    {
+        Build();
+        Select(true);
+        AddEffect("Spin");
+        M.BindProperty(1, 11);
+        Frame.Tick();
+        GameObject Speed = Param(Card("Spin"), "Spin Speed (Rev / Min)");
+        Btn(Speed, "Link").onClick.Invoke();
+        Assert.Equal("[11]", Speed.GetComponentInChildren<InputField>().text);
+        Assert.False(Speed.GetComponentInChildren<InputField>().interactable);
+        Assert.Equal("[Flow]", Root.GetComponent<DynamicSpin.Spinner>().Speed);
+        Var("Pump.Flow").Set("30", true);
+        Ticks(10);
+        float Turned = Root.transform.localRotation.eulerAngles.z;
+        Assert.InRange(Turned, 30f, 40f); // 30 rev/min = 180°/s for 0.2 s
+        Var("Pump.Flow").Set("0", true);
+        Ticks(10);
+        Assert.Equal(Turned, Root.transform.localRotation.eulerAngles.z, 3);
+    }
+
+    [Fact] // J88, and conditions at run time
+    public void BindEnableMakesAnEffectFollowADigitalProperty()
+    {
+        Build();
+        Select();
+        M.BindProperty(1, 12);
+        ModelTweakClicker.ScriptedBehaviour Tint = M.Behaviours.First(B => B.XML == "DynamicTint");
+        M.BindEnable(Tint, "On", "[12]", -1);
+        Assert.Equal("[Running]", Root.GetComponent<DynamicTint.Tinter>().Enabled);
+        Var("Pump.Running").Set("1", true);
+        Ticks(2);
+        Assert.Equal(0.75f, M.AssetMaterial.GetColor("_Tint").r, 3);
+        Var("Pump.Running").Set("0", true);
+        Ticks(2);
+        Assert.Equal(1f, M.AssetMaterial.GetColor("_Tint").r, 3);
+        M.BindEnable(Tint, "Off", "[!12]", Part("ModelSample").Behavours.Last().UID);
+        Ticks(2);
+        Assert.Equal("[!Running]", Root.GetComponent<DynamicTint.Tinter>().Enabled);
+        Assert.Equal(0.75f, M.AssetMaterial.GetColor("_Tint").r, 3);
+        M.BindEnable(Tint, "Inactive", "", 0);
+        Frame.Tick();
+        Assert.Equal("0", Part("ModelSample").Behavours.Last().Enabled);
+        Assert.Null(Root.GetComponent<DynamicTint.Tinter>());
+    }
+
+    [Fact] // J89: each effect does what its name says on its part; Unapply undoes them
+    public void ApplyRunsEachEffect_UnapplyUndoesThem()
+    {
+        Build();
+        foreach (ModelTweakClicker.PartBinding P in M.PartBindings)
+            P.Behavours.Clear();
+        M.Apply();
+        Frame.Tick(); // the seeded effects are gone (their OnDestroy puts poses back at the end of a frame)
+        AnimationState Clip = Root.AddComponent<Animation>()["Open"];
+        AnimationState Loop = Part("Impeller").ModelPart.AddComponent<Animation>()["Run"];
+        AnimationState Shot = Part("Handle").ModelPart.AddComponent<Animation>()["Pull"];
+        M.LoadBehaviours(Xml(@"<behaviours>
+            <DynamicTint coloura=""0,0,1,1"" FlashRate=""0""/><DynamicLightup colour=""1,1,0,1"" FlashRate=""0""/>
+            <DynamicText text=""Hot"" offset=""0,2,0"" size=""1,1,1"" color=""1,0,0,1""/><DynamicAnimate amount=""50""/>
+            <DynamicVibrate amount=""10"" speed=""600"" maxspeed=""600"" axis=""1,0,0"" appliesto=""Impeller""/>
+            <DynamicAnimateLoop speed=""100"" maxspeed=""1"" appliesto=""Impeller""/>
+            <DynamicPivot amount=""90"" axis=""0,1,0"" invert=""0"" appliesto=""Handle""/><DynamicVisibility appliesto=""Handle""/>
+            <DynamicVibratePos amount=""100"" speed=""600"" maxspeed=""600"" axis=""0,1,0"" appliesto=""Handle""/>
+            <DynamicAnimateOneShot maxspeed=""1"" appliesto=""Handle""/></behaviours>"));
+        Transform Impeller = Part("Impeller").ModelPart.transform, Handle = Part("Handle").ModelPart.transform;
+        Vector3 Home = Handle.localPosition;
+        M.Apply();
+        Frame.Tick();
+        Assert.Equal(new Color(0, 0, 1, 1), M.AssetMaterial.GetColor("_Tint"));
+        Assert.Equal(new Color(1, 1, 0, 1), M.AssetMaterial.GetColor("_EmissionColor"));
+        Text Label = Root.GetComponentInChildren<Text>();
+        Assert.Equal(("Hot", 1f, 2f), (Label.text, Label.color.r, Label.transform.localPosition.y));
+        Assert.Equal(0.5f, Clip.normalizedTime, 3);
+        Assert.InRange(Quaternion.Angle(Impeller.localRotation, Quaternion.identity), 9f, 10f); // 10° x sin(1.26)
+        Assert.Equal(0.02f, Loop.normalizedTime, 3);
+        Assert.Equal(90f, Handle.localRotation.eulerAngles.y, 2);
+        Assert.False(Handle.GetComponent<Renderer>().enabled);
+        Assert.InRange(Handle.localPosition.y - Home.y, 0.9f, 1f);
+        Assert.Equal(0.02f, Shot.normalizedTime, 3);
+
+        M.Unapply();
+        Frame.Tick();
+        Assert.Equal(new Color(1, 1, 1, 1), M.AssetMaterial.GetColor("_Tint"));
+        Assert.Equal(new Color(0, 0, 0, 1), M.AssetMaterial.GetColor("_EmissionColor"));
+        Assert.Null(Root.GetComponentInChildren<Text>());
+        Assert.Equal(Quaternion.identity, Impeller.localRotation);
+        Assert.Equal(Quaternion.identity, Handle.localRotation);
+        Assert.Equal(Home, Handle.localPosition);
+        Assert.True(Handle.GetComponent<Renderer>().enabled);
+    }
+
+    [Fact] // J90, J91
+    public void SaveAndClosePostsTheConfiguration_AFreshStartReadsItBack()
+    {
+        Build();
+        Select(true);
+        AddEffect("Spin");
+        M.AssetNameDropdown.value = 2;
+        M.SetPartAsset(2);
+        M.ServerName = "http://127.0.0.1:1";
+        M.SaveAndClose();
+        Ticks(2);
+        Assert.Contains(Debug.Logged, S => S.StartsWith("Failed To Submit Updates: "));
+        Assert.Empty(Application.LoadedLevels);
+        M.ServerName = "http://127.0.0.1:" + Port;
+        M.SaveAndClose();
+        Ticks(2);
+        Assert.Contains("Submitted: Saved model details 1", Debug.Logged);
+        Assert.Equal(new[] { "0" }, Application.LoadedLevels);
+
+        Build();
+        ModelTweakClicker.PartBinding PB = Part("ModelSample");
+        Assert.Equal("Valve", PB.BoundTo.Name);
+        Assert.Equal(new[] { "Pump.Flow", "Pump.Running", "Valve.Opening", "Valve.State" }, PB.Properties.Select(V => V.Name));
+        Assert.Equal(new[] { "DynamicLightup:[12]", "DynamicSpin:1" }, PB.Behavours.Select(B => B.XML + ":" + B.Enabled));
+        Assert.Equal("[11]", Part("Impeller").Behavours[0].Properties.First(P => P.Node == "speed").Value);
+        M.Close();
+        Assert.Equal(new[] { "0" }, Application.LoadedLevels);
+    }
+
+    [Fact] // FBXCreator: the ';'-commented ASCII FBX form
+    public void FbxTextBuildsTheModelTree()
+    {
+        Frame.Reset();
+        GameObject G = FBXCreator.CreateFromText(@"; FBX 7.3.0 project file
+Objects:  {
+    Geometry: 10, ""Geometry::Box"", ""Mesh"" {
+        Vertices: *12 {
+            a: 0,0,0,1,0,0,1,1,0,0,1,0
+        }
+        PolygonVertexIndex: *4 {
+            a: 0,1,2,-4
+        }
+    }
+    Model: 20, ""Model::Body"", ""Mesh"" {
+    }
+    Model: 30, ""Model::Lid"", ""Mesh"" {
+        Properties70:  {
+            P: ""Lcl Translation"", ""Lcl Translation"", """", ""A"",0,2,0
+        }
+    }
+}
+Connections:  {
+    ;Model::Body, Model::RootNode
+    C: ""OO"",20,0
+    C: ""OO"",30,20
+    C: ""OO"",10,20
+}", false);
+        Assert.Equal("Body", G.name);
+        Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, G.GetComponent<MeshFilter>().sharedMesh.GetTriangles(0));
+        Transform Lid = G.transform.GetChild(0);
+        Assert.Equal(("Lid", new Vector3(0, 2, 0)), (Lid.name, Lid.localPosition));
+        Assert.Null(Lid.GetComponent<MeshFilter>());
+    }
+}

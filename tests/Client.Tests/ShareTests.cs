@@ -1,0 +1,368 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Issue 5: the share commands on sub-cameras, levels, the toolbar, pins, popups, broadcasting and the
+// camera, each from its sender's GetPayload (and popup) to its receiver's HandleShare.
+public class ShareTests
+{
+    GameObject Cam, Pump;
+    VEMouseUI Mouse;
+    IconToolbar Bar;
+    Toggle Pip;
+    RoamingCameras Roaming;
+    InteractionSystem Props;
+
+    // The host's scene: the DataCore, the main camera on its orbit rig with the mouse UI, the icon
+    // toolbar with its "pip" option, the sub-camera manager and an asset "Pump3".
+    public ShareTests()
+    {
+        Frame.Reset();
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        GameObject Core = new GameObject("DataCore");
+        Core.AddComponent<DataCore>();
+        Props = Core.AddComponent<InteractionSystem>();
+        Core.AddComponent<DynamicServerSource>();
+        GameObject Rig = new GameObject("Rig");
+        Rig.AddComponent<OrbitalCamera>();
+        Cam = new GameObject("Main Camera");
+        Cam.tag = "MainCamera";
+        Cam.AddComponent<Camera>();
+        Cam.transform.SetParent(Rig.transform);
+        Mouse = Cam.AddComponent<VEMouseUI>();
+        Bar = Ui("Toolbar").AddComponent<IconToolbar>();
+        Pip = Ui("pip", Bar.gameObject).AddComponent<Toggle>();
+        Roaming = Ui("SubCameras").AddComponent<RoamingCameras>();
+        Pump = new GameObject("Pump3");
+        Pump.AddComponent<Identity>().ARDIID = 3;
+    }
+
+    static GameObject Ui(string name, GameObject parent = null)
+    {
+        GameObject G = new GameObject(name);
+        G.AddComponent<RectTransform>();
+        if (parent != null)
+            G.transform.SetParent(parent.transform, false);
+        return G;
+    }
+
+    static T Share<T>() where T : Component
+    {
+        return new GameObject("Share").AddComponent<T>();
+    }
+
+    SubCameraUI Panel()
+    {
+        SubCameraUI P = Ui("SubCamPanel").AddComponent<SubCameraUI>();
+        P.Roaming = Roaming;
+        return P;
+    }
+
+    Camera AddCam(float x)
+    {
+        Roaming.AddCamera(new Vector3(x, 0, 0), Quaternion.identity, null);
+        return Roaming.cameras[Roaming.cameras.Count - 1].Cam;
+    }
+
+    SharedVariable Variable(string name)
+    {
+        SharedVariable V = Pump.AddComponent<SharedVariable>();
+        V.Name = name;
+        Props.UpdateList();
+        return V;
+    }
+
+    int Errors(string text)
+    {
+        return Debug.Logged.FindAll(m => m == text).Count;
+    }
+
+    [Fact]
+    public void J17_AddCamera_SendsTheMainCameraPose_ReceiverAddsItUnderTheSelectedAsset()
+    {
+        ShareAddCamera S = Share<ShareAddCamera>();
+        S.roaming = Roaming;
+        Cam.transform.position = new Vector3(1, 2, 3);
+        Cam.transform.rotation = Quaternion.LookRotation(new Vector3(1, 0, 0));
+        Mouse.Select(Pump, "Values", false);
+        string P = S.GetPayload();
+        Assert.StartsWith("ADDCAMERA^1,2,3 | ", P);
+        Assert.EndsWith("|Pump3", P);
+
+        S.HandleShare(P.Substring("ADDCAMERA^".Length));
+        Transform C = Roaming.cameras[0].Cam.transform;
+        Assert.True(C.position == new Vector3(1, 2, 3));
+        Assert.True(C.forward == new Vector3(1, 0, 0));
+        Assert.Same(Pump.transform, C.parent);
+        Assert.True(Pip.isOn);
+
+        S.HandleShare("0,0,0|0,0,0,1|Nowhere");
+        Assert.Contains("Alarm (ErrorMinor): Unable to locate asset: Nowhere", Debug.Logged);
+        Assert.Null(Roaming.cameras[1].Cam.transform.parent);
+    }
+
+    [Fact]
+    public void J18_AddFeed_AddsAFeedCameraUnderThatName()
+    {
+        ShareAddFeedCamera S = Share<ShareAddFeedCamera>();
+        S.SCU = Panel();
+        S.HandleShare(S.GetPayload());
+        Assert.Equal(RoamingCameras.SubCameraType.Feed, Roaming.cameras[0].CamType);
+        Assert.Equal("0", Roaming.cameras[0].Cam.name);
+    }
+
+    [Fact]
+    public void J19_AddPin_PinsTheNamedVariable_ASingleFieldIsAFormatError()
+    {
+        SharedVariable V = Variable("Pressure");
+        ShareAddPin S = Share<ShareAddPin>();
+        S.PUI = Ui("Pins").AddComponent<PinnedUI>();
+        S.HandleShare("Pump3,Pressure");
+        Assert.Same(V, Assert.Single(S.PUI.GetList()).Var);
+        Frame.Tick();
+        Assert.Equal("Pressure: 0", S.PUI.GetComponentInChildren<Text>().text);
+
+        // the sender's own payload is empty (left as it is), so its receiver always rejects it
+        Assert.Equal("ADDPIN^", S.GetPayload());
+        S.HandleShare("");
+        S.HandleShare("Pump3");
+        Assert.Equal(2, Errors("Error: Pin Format is incorrect"));
+        Assert.Single(S.PUI.GetList());
+    }
+
+    [Fact]
+    public void J21_AttachSubCam_AttachesThatCameraToTheAsset()
+    {
+        AddCam(0);
+        Camera Second = AddCam(5);
+        ShareAttachSubCamera S = Share<ShareAttachSubCamera>();
+        S.Roaming = Roaming;
+        S.HandleShare("1,Pump3");
+        Assert.Same(Pump.transform, Second.transform.parent);
+        Assert.True(Second.transform.position == new Vector3(5, 0, 0));
+        Assert.Null(Roaming.cameras[0].Cam.transform.parent);
+        // the sender's placeholder "0" names no asset (left as it is)
+        Assert.Throws<IndexOutOfRangeException>(() => S.HandleShare(S.GetPayload()));
+    }
+
+    [Fact]
+    public void J26_ToggleToolbar_HidesAndShowsTheToolbar()
+    {
+        ShareIconToolbar S = Share<ShareIconToolbar>();
+        S.ICT = Bar;
+        S.HandleShare(S.GetPayload());
+        Assert.False(Bar.gameObject.activeSelf);
+        S.HandleShare(S.GetPayload());
+        Assert.True(Bar.gameObject.activeSelf);
+    }
+
+    LevelUI Levels()
+    {
+        LevelUI L = new GameObject("Building").AddComponent<LevelUI>();
+        new GameObject("Ground").transform.SetParent(L.transform);
+        new GameObject("Level1").transform.SetParent(L.transform);
+        return L;
+    }
+
+    [Fact]
+    public void J27_ToggleLevel_TogglesThatLevelOnly()
+    {
+        ShareLevels S = Share<ShareLevels>();
+        S.Levels = Levels();
+        S.HandleShare("Level1");
+        Assert.False(S.Levels.transform.Find("Level1").gameObject.activeSelf);
+        Assert.True(S.Levels.transform.Find("Ground").gameObject.activeSelf);
+        S.HandleShare("Level1");
+        Assert.True(S.Levels.transform.Find("Level1").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void J33_SelectLevel_ShowsThatLevelAlone()
+    {
+        ShareSelectLevel S = Share<ShareSelectLevel>();
+        S.Levels = Levels();
+        S.HandleShare("Level1");
+        Assert.True(S.Levels.transform.Find("Level1").gameObject.activeSelf);
+        Assert.False(S.Levels.transform.Find("Ground").gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void J28_RemoveCamera_RemovesThatCamera()
+    {
+        Camera First = AddCam(0);
+        Camera Second = AddCam(1);
+        ShareRemoveCamera S = Share<ShareRemoveCamera>();
+        S.roaming = Roaming;
+        S.HandleShare(S.GetPayload());
+        Frame.Tick();
+        Assert.Same(Second, Assert.Single(Roaming.cameras).Cam);
+        Assert.True(First == null);
+    }
+
+    [Fact]
+    public void J31_ScrollSelect_SetsTheScrollbarOfTheOpenWindow()
+    {
+        GameObject Info = Ui("Info");
+        Scrollbar Bar = Ui("Scroll", Info).AddComponent<Scrollbar>();
+        Mouse.InfoPanel = Info;
+        Mouse.Select(Pump, "Values", true);
+        ShareScrollSelect S = Share<ShareScrollSelect>();
+        S.HandleShare("0.75");
+        Assert.Equal(0.75f, Bar.value);
+        Assert.Equal("0", S.GetPayload());
+    }
+
+    [Fact]
+    public void J34_SelectPoint_SelectsTheRowOfThatProperty()
+    {
+        GameObject Info = Ui("Info");
+        NewUIMode UI = Info.AddComponent<NewUIMode>();
+        UI.Values = Ui("Values", Info);
+        UI.Values.AddComponent<UIItemSelect>();
+        Image[] Rows = new Image[2];
+        string[] Names = { "Pressure", "Flow" };
+        for (int i = 0; i < 2; i++)
+        {
+            Rows[i] = Ui("Row" + i, UI.Values).AddComponent<Image>();
+            NewUIMode.PropLinks L = new NewUIMode.PropLinks();
+            L.Name = Names[i];
+            L.G = Pump;
+            L.T = Ui("Text", Rows[i].gameObject).AddComponent<Text>();
+            UI.PropertiesToUpdate.Add(L);
+        }
+        Mouse.InfoPanel = Info;
+        Mouse.Select(Pump, "Values", true);
+        ShareSelectPoint S = Share<ShareSelectPoint>();
+        Assert.Equal("", S.GetPayload());
+
+        S.HandleShare("Flow,Pump3");
+        Assert.Equal(Color.yellow, Rows[1].color);
+        S.HandleShare("Pressure,Pump3");
+        Assert.Equal(Color.yellow, Rows[0].color);
+        Assert.NotEqual(Color.yellow, Rows[1].color);
+    }
+
+    [Fact]
+    public void J35_SendPinList_SendsPinsWithAnAddress_ReceiverPinsThem()
+    {
+        DynamicServerSource Feed = DataCore.GetCore().GetComponent<DynamicServerSource>();
+        SharedVariable Pressure = Variable("Pressure"), Flow = Variable("Flow"), Local = Variable("Local");
+        Feed.AddData(Pressure, "3:Pressure:p", true);
+        Feed.AddData(Flow, "3:Flow:f", true);
+        ShareSendPinList S = Share<ShareSendPinList>();
+        S.PUI = Ui("Pins").AddComponent<PinnedUI>();
+        S.PUI.AddTag(Pressure);
+        S.PUI.AddTag(Local);
+        S.PUI.AddTag(Flow);
+        string P = S.GetPayload();
+        Assert.Equal("SENDPINLIST^Pump3,Pressure,3:Pressure:p,{0},3;Pump3,Flow,3:Flow:f,{0},3", P);
+
+        S.PUI = Ui("Pins2").AddComponent<PinnedUI>();
+        S.HandleShare(P.Substring("SENDPINLIST^".Length) + ";Pump3");
+        Assert.Equal(new[] { Pressure, Flow }, S.PUI.GetList().ConvertAll(p => p.Var));
+        Assert.Equal(1, Errors("Error: Pin Format is incorrect"));
+    }
+
+    [Fact]
+    public void J37_SortCamera_SwapsNeighbours_OtherDirectionsDoNothing()
+    {
+        Camera A = AddCam(0), B = AddCam(1), C = AddCam(2);
+        ShareSortCamera S = Share<ShareSortCamera>();
+        S.Roaming = Roaming;
+        S.HandleShare("UP,1");
+        Assert.Equal(new[] { B, A, C }, Roaming.cameras.ConvertAll(c => c.Cam));
+        S.HandleShare("LEFT,1");
+        Assert.Equal(new[] { B, A, C }, Roaming.cameras.ConvertAll(c => c.Cam));
+        S.HandleShare(S.GetPayload());
+        Assert.Equal(new[] { A, B, C }, Roaming.cameras.ConvertAll(c => c.Cam));
+    }
+
+    [Fact]
+    public void J38_MoveSubCams_SetsBothOffsets_AndMovesThePanels()
+    {
+        AddCam(0);
+        ShareSubCamPanelMove S = Share<ShareSubCamPanelMove>();
+        S.SubCamPanel = Panel();
+        S.HandleShare("12.5,-4");
+        Assert.Equal(new Vector2(12.5f, -4), S.SubCamPanel.Offset);
+        Assert.Equal(new Vector2(12.5f, -4), Roaming.Offset);
+        Frame.Tick();
+        Assert.Equal(new Vector2(12.5f, -4), Roaming.cameras[0].SortCanvas.GetComponent<RectTransform>().anchoredPosition);
+        // the sender's placeholder "0" has no y (left as it is)
+        Assert.Throws<IndexOutOfRangeException>(() => S.HandleShare(S.GetPayload()));
+    }
+
+    [Fact]
+    public void J39_ResizeSubCams_SetsTheCameraPanelSize()
+    {
+        AddCam(0);
+        ShareSubCamResize S = Share<ShareSubCamResize>();
+        S.Roaming = Roaming;
+        S.HandleShare("0.3");
+        Frame.Tick();
+        Assert.Equal(0.3f, Roaming.CamScreenSize);
+        Assert.Equal(0.3f * 1080, Roaming.cameras[0].SortCanvas.GetComponent<RectTransform>().sizeDelta.y, 3);
+    }
+
+    [Fact]
+    public void J40_ToggleCamView_TwiceReturnsToTheStart()
+    {
+        AddCam(0);
+        AddCam(1);
+        ShareToggleViewMode S = Share<ShareToggleViewMode>();
+        S.SCU = Panel();
+        GameObject Controls = Ui("Controls", S.SCU.gameObject);
+        RectTransform Second = Roaming.cameras[1].SortCanvas.GetComponent<RectTransform>();
+        Frame.Tick();
+        Vector2 Size = Second.sizeDelta, At = Second.anchoredPosition;
+
+        S.HandleShare(S.GetPayload());
+        Frame.Tick();
+        Assert.False(Controls.activeSelf);
+        Assert.Equal(new Vector2(960, 540), Second.sizeDelta);
+        Assert.Equal(new Vector2(960, 0), Second.anchoredPosition);
+
+        S.HandleShare(S.GetPayload());
+        Frame.Tick();
+        Assert.True(Controls.activeSelf);
+        Assert.Equal(Size, Second.sizeDelta);
+        Assert.Equal(At, Second.anchoredPosition);
+    }
+
+    [Fact]
+    public void J42_ShareCameras_SendsPerspectiveCameras_ReceiverAddsThem()
+    {
+        Roaming.AddCamera(new Vector3(1, 2, 3), Quaternion.identity, null);
+        Roaming.AddCamera(new Vector3(4, 5, 6), Quaternion.identity, Pump);
+        Panel().AddFeedCamera("Gate");
+        ShareUpdateAllSubCameras S = Share<ShareUpdateAllSubCameras>();
+        S.RC = Roaming;
+        string P = S.GetPayload();
+        Assert.Equal("SHARECAMERAS^1,2,3|0,0,0,1|null;4,5,6|0,0,0,1|Pump3;", P);
+
+        S.RC = Ui("Receiver").AddComponent<RoamingCameras>();
+        S.HandleShare(P.Substring("SHARECAMERAS^".Length) + "7,8,9|0,0,0,1");
+        Assert.Equal(2, S.RC.cameras.Count);
+        Assert.Null(S.RC.cameras[0].Cam.transform.parent);
+        Assert.Same(Pump.transform, S.RC.cameras[1].Cam.transform.parent);
+        Assert.True(S.RC.cameras[1].Cam.transform.position == new Vector3(4, 5, 6));
+        Assert.True(Pip.isOn);
+    }
+
+    [Fact]
+    public void J43_UpdateCamera_MovesTheViewToTheSentPose()
+    {
+        Cam.transform.position = new Vector3(1, 2, 3);
+        ShareUpdateCamera S = Share<ShareUpdateCamera>();
+        string P = S.GetPayload();
+        Assert.Equal("UPDATECAMERA^1,2,3 | 0,0,0,1", P);
+
+        Cam.transform.position = new Vector3(9, 9, 9);
+        Cam.transform.rotation = Quaternion.LookRotation(new Vector3(1, 0, 0));
+        S.HandleShare(P.Substring("UPDATECAMERA^".Length));
+        Assert.True(Camera.main.transform.position == new Vector3(1, 2, 3));
+        Assert.True(Camera.main.transform.rotation == Quaternion.identity);
+    }
+}
