@@ -300,9 +300,9 @@ public class AOESlicer : MonoBehaviour
         foreach (int v in IntersectedIds)
         {
             bool sortOut = true;
-            for (int k = v + 1; k < IntersectedIds.Count; k++)
+            for (int k = IntersectedIds.IndexOf(v) + 1; k < IntersectedIds.Count; k++)
             {
-                if (newVertex[IntersectedIds[k]] == newVertex[IntersectedIds[v]])
+                if (newVertex[IntersectedIds[k]] == newVertex[v])
                 {
                     sortOut = false;
                     break;

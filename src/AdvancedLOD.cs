@@ -6,6 +6,14 @@ public class AdvancedLOD : MonoBehaviour
     public static float MaxDist = 500;
     public Vector3 Thresholds = new Vector3(25, 50, 100);
 
+    // Takes up the distance last chosen on the options page
+    void OnEnable()
+    {
+        int d = PlayerPrefs.GetInt("LODDistance");
+        if (d > 0 && Thresholds.z != 0)
+            Thresholds = Thresholds * (d / Thresholds.z);
+    }
+
     // Applies a new detail distance to every LOD controller, keeping their nearer thresholds in proportion.
     public static void ChangeThresholdBase(int d)
     {

@@ -27,9 +27,10 @@ public class PopupConfirm : MonoBehaviour
         }
     }
 
+    // The handler runs while the buttons can still be found under the popup
     void Respond(Result r)
     {
-        gameObject.SetActive(false);
         ClickHandler(r);
+        gameObject.SetActive(false);
     }
 }

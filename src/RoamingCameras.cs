@@ -88,7 +88,7 @@ public class RoamingCameras : MonoBehaviour
     void Update()
     {
         int cols = viewAll ? (int)Math.Ceiling(Math.Sqrt(cameras.Count)) : 1;
-        float h = viewAll ? Screen.height / (float)Math.Max(cols, 1) : Screen.height * CamScreenSize;
+        float h = viewAll ? Screen.height / (float)cols : Screen.height * CamScreenSize;
         float w = h * Screen.width / Screen.height;
         for (int i = 0; i < cameras.Count; i++)
         {

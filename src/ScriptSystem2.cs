@@ -5,7 +5,7 @@ using UnityEngine;
 // Runs a script at once: "<script><step …/>…</script>" or bare steps.
 public static class ScriptSystem2
 {
-    // arg is passed on by callers that have none ("")
+    // arg: the script's argument text (every caller passes "")
     public static void Run(GameObject core, string script, string arg)
     {
         foreach (XmlElement E in Parse(script))

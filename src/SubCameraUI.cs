@@ -8,9 +8,9 @@ public class SubCameraUI : MonoBehaviour
     public RoamingCameras Roaming;
 
     // A security-feed camera under that name.
-    public void AddFeedCamera(string payload)
+    public void AddFeedCamera(string name)
     {
-        Roaming.AddSubCamera(payload, RoamingCameras.SubCameraType.Feed);
+        Roaming.AddSubCamera(name, RoamingCameras.SubCameraType.Feed);
     }
 
     public void ToggleViewAllMode()

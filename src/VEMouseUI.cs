@@ -64,7 +64,7 @@ public class VEMouseUI : MonoBehaviour
     }
 
     // Closes the information window
-    internal void CloseUI()
+    void CloseUI()
     {
         if (SelectedUI != null)
             SelectedUI.SetActive(false);

@@ -8,10 +8,21 @@ public static class CollabScene
     {
         if (Camera.main == null)
         {
-            GameObject Cam = new GameObject("Main Camera");
+            // the main camera sits on an orbit rig, as the shares' camera steps expect
+            GameObject Rig = new GameObject("Camera Rig");
+            Rig.AddComponent<OrbitalCamera>();
+            GameObject Cam = Node("Main Camera", Rig.transform);
             Cam.tag = "MainCamera";
             Cam.AddComponent<Camera>();
             Cam.AddComponent<VEMouseUI>();
+        }
+        if (GameObject.FindObjectsOfType<DataCore>().Length == 0)
+        {
+            // the DataCore runs the scripts that accepted shares queue
+            GameObject Core = new GameObject("DataCore");
+            Core.AddComponent<DataCore>();
+            Core.AddComponent<InteractionSystem>();
+            Core.AddComponent<ScriptQueue>();
         }
 
         GameObject Root = Node("Collaboration " + username, null);

@@ -1,7 +1,9 @@
 // The start: plays the host for the collaboration panel against the collaboration server stand-in.
 //   dotnet run --project examples/Scene -- --host 127.0.0.1 --port 6502 --name Alice [--say hello] [--frames 500]
+using System;
 using System.Threading;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Program
 {
@@ -19,10 +21,21 @@ public static class Program
         }
 
         CollabConnection Con = CollabScene.Build(Host, Port, Name);
+        Transform ChatLog = Con.TextChat.IncomingPrefab.transform.parent;
+        int Shown = ChatLog.childCount;
         // 20 ms frames; the group message is typed once the server has synced
         for (int f = 0; f < Frames; f++)
         {
             Frame.Tick(0.02f);
+            // what the chat window shows
+            for (; Shown < ChatLog.childCount; Shown++)
+            {
+                string Line = "[chat]";
+                foreach (Text T in ChatLog.GetChild(Shown).gameObject.GetComponentsInChildren<Text>())
+                    if (T.name != "Time")
+                        Line += " " + T.text;
+                Console.WriteLine(Line);
+            }
             if (Say != null && CollabConnection.GetSessionID() >= 0)
             {
                 Con.TextChat.Field.text = Say;

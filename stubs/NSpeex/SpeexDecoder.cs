@@ -34,8 +34,11 @@ namespace NSpeex
 
         ~SpeexDecoder()
         {
-            speex_decoder_destroy(State);
-            speex_bits_destroy(Bits);
+            if (State != IntPtr.Zero)
+            {
+                speex_decoder_destroy(State);
+                speex_bits_destroy(Bits);
+            }
             Marshal.FreeHGlobal(Bits);
         }
 

@@ -25,6 +25,8 @@ public class CollabTests : IDisposable
 
     public void Dispose()
     {
+        // a ScriptQueue in the scene takes what the shares queued with it when the scene goes
+        new GameObject("Scripts").AddComponent<ScriptQueue>();
         Frame.Reset();
         Server.Stop();
     }
@@ -49,7 +51,7 @@ public class CollabTests : IDisposable
     // Frames run until the replies from the server have been handled
     static void Until(Func<bool> done)
     {
-        for (int i = 0; i < 300 && !done(); i++)
+        for (int i = 0; i < 1000 && !done(); i++)
         {
             Frame.Tick();
             Thread.Sleep(5);

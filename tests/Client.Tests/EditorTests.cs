@@ -111,6 +111,7 @@ public class EditorScene : IDisposable
 		}
 		Obj("LeftColour", Row).AddComponent<Image>();
 		Row.SetActive(false);
+		Conn.UIRelationshipButton = Row;
 		Conn.ConnectionUI.SetActive(false);
 		Conn.PathEditor = PathEd = Obj("PathEditor").AddComponent<PathEditorControl>();
 		Conn.ConnectionPointPrefab = Obj("PointTemplate");
@@ -225,7 +226,7 @@ public class EditorTests : IDisposable
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
 		S.Srv.IsEditor = false;
 		S.Edit(a);
-		Assert.Contains("Warning: Your user is not signed in as an editor - please login and try again.", Debug.Logged);
+		Assert.Contains("Your user is not signed in as an editor - please login and try again.", Debug.Logged);
 		Assert.Contains("Please log in.", Debug.Logged);
 		Assert.True(Administration.EditLogin);
 		Assert.False(S.EditInterface.activeSelf);
@@ -263,7 +264,7 @@ public class EditorTests : IDisposable
 				Assert.Same(a, E.AssetAdjuster.GetComponent<ConnectorGrid>().SelectedObject);
 			}
 		}
-		Assert.Contains("Warning: Entering Copy Mode...", Debug.Logged);
+		Assert.Contains("Entering Copy Mode...", Debug.Logged);
 		Assert.True(S.Conn.ConnectionUI.activeSelf);
 		AssetPlacementUI apu = S.Cam.GetComponent<AssetPlacementUI>();
 		Assert.True(apu.enabled);

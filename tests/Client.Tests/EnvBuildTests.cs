@@ -41,14 +41,11 @@ public class EnvBuildTests : IDisposable
             Frame.Tick();
     }
 
-    OptimisedEnvBuild Optimise()
+    void Optimise()
     {
-        OptimisedEnvBuild O = new GameObject("Optimiser").AddComponent<OptimisedEnvBuild>();
-        Frame.Tick();
-        O.Scene_BuildOptimisedVer();
+        new GameObject("Optimiser").AddComponent<OptimisedEnvBuild>().Scene_BuildOptimisedVer();
         for (int i = 0; i < 4; i++)
             Frame.Tick();
-        return O;
     }
 
     GameObject Asset(string Name)

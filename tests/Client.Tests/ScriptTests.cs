@@ -14,6 +14,7 @@ public class ScriptTests
     public ScriptTests()
     {
         Frame.Reset();
+        VEMouseUI.DisableSelection = false;
         Core = new GameObject("DataCore");
         Core.AddComponent<DataCore>();
         Core.AddComponent<InteractionSystem>();
@@ -285,7 +286,7 @@ public class ScriptTests
             ARDIServer Srv = Core.AddComponent<ARDIServer>();
             Srv.WebServerURL = "127.0.0.1:" + Port;
             Frame.Tick();
-            Assert.True(Srv.ARDIProperties.Count > 0, string.Join("|", Debug.Logged));
+            Frame.Tick();
             Assert.Contains(Srv.ARDIProperties, P => P.ID == 11 && P.Name == "Flow" && P.Type == "MEASUREMENT");
             ARDIServer.Rel R = Srv.ARDIRelationships.Find(X => X.Name == "Int_Connected");
             Assert.Equal("physical", R.Style);

@@ -1,13 +1,15 @@
 using System;
 using System.Globalization;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 // Issue 5: the share commands on sub-cameras, levels, the toolbar, pins, popups, broadcasting and the
 // camera, each from its sender's GetPayload (and popup) to its receiver's HandleShare.
-public class ShareTests
+public class ShareTests : IDisposable
 {
+    CollabServer Server;
     GameObject Cam, Pump;
     VEMouseUI Mouse;
     IconToolbar Bar;
@@ -37,6 +39,29 @@ public class ShareTests
         Roaming = Ui("SubCameras").AddComponent<RoamingCameras>();
         Pump = new GameObject("Pump3");
         Pump.AddComponent<Identity>().ARDIID = 3;
+    }
+
+    public void Dispose()
+    {
+        Frame.Reset();
+        if (Server != null)
+            Server.Stop();
+    }
+
+    // The collaboration panel as the host builds it, connected to a server when asked
+    CollabConnection Collab(bool connect)
+    {
+        if (!connect)
+            return CollabScene.Build("127.0.0.1", 1, "Ann");
+        Server = new CollabServer();
+        CollabConnection C = CollabScene.Build("127.0.0.1", Server.Start(0), "Ann");
+        for (int i = 0; i < 300 && CollabConnection.GetUserNameList().Count == 0; i++)
+        {
+            Frame.Tick();
+            Thread.Sleep(5);
+        }
+        Assert.Single(CollabConnection.GetUserNameList());
+        return C;
     }
 
     static GameObject Ui(string name, GameObject parent = null)
@@ -364,5 +389,92 @@ public class ShareTests
         S.HandleShare(P.Substring("UPDATECAMERA^".Length));
         Assert.True(Camera.main.transform.position == new Vector3(1, 2, 3));
         Assert.True(Camera.main.transform.rotation == Quaternion.identity);
+    }
+
+    [Fact]
+    public void J20_AskBroadcast_ThePopupPicksAUser_ReceiverStartsBroadcasting()
+    {
+        CollabConnection C = Collab(true);
+        ShareAskBroadcast S = C.GetComponent<ShareAskBroadcast>();
+        Transform List = S.PopupList.transform;
+        Assert.Equal("ASKBROADCAST^0", S.GetPayload());
+        Assert.True(List.gameObject.activeSelf);
+        Assert.Equal("Select User", List.Find("Title").GetComponent<Text>().text);
+        Assert.Equal("Ann", List.Find("Item0").GetComponent<Text>().text);
+        List.Find("Item0").GetComponent<Button>().onClick.Invoke();
+        Assert.False(List.gameObject.activeSelf);
+        // the pick goes out with the next request (left as it is)
+        int Me = CollabConnection.GetSessionID();
+        Assert.Equal("ASKBROADCAST^" + Me, S.GetPayload());
+        Assert.Equal(Me, C.BroadcasterID);
+
+        S.HandleShare("");
+        Assert.True(C.IsBroadcasting);
+    }
+
+    [Fact]
+    public void J22_CancelBroadcast_ClearsOnlyTheCurrentBroadcaster()
+    {
+        CollabConnection C = Collab(false);
+        ShareCancelBroadcast S = C.GetComponent<ShareCancelBroadcast>();
+        C.BroadcasterID = 5;
+        S.HandleShare("4");
+        Assert.Equal(5, C.BroadcasterID);
+        S.HandleShare("5");
+        Assert.Equal(-1, C.BroadcasterID);
+        Assert.Equal("0", S.GetPayload());
+    }
+
+    [Fact]
+    public void J24_ConfirmBroadcast_SendsMySession_OnlyMyOwnStartsBroadcasting()
+    {
+        CollabConnection C = Collab(true);
+        ShareConfirmBroadcast S = C.GetComponent<ShareConfirmBroadcast>();
+        string P = S.GetPayload();
+        Assert.Equal("CONFIRMBROADCAST^" + CollabConnection.GetSessionID(), P);
+        S.HandleShare("999");
+        Assert.False(C.IsBroadcasting);
+        S.HandleShare(P.Substring("CONFIRMBROADCAST^".Length));
+        Assert.True(C.IsBroadcasting);
+    }
+
+    [Fact]
+    public void J29_RequestBroadcast_SendsMySession_ReceiverFollowsTheSender()
+    {
+        CollabConnection C = Collab(true);
+        ShareRequestBroadcast S = C.GetComponent<ShareRequestBroadcast>();
+        Assert.Equal("REQUESTBROADCAST^" + CollabConnection.GetSessionID(), S.GetPayload());
+        S.HandleShare("7");
+        Assert.Equal(7, C.BroadcasterID);
+    }
+
+    [Fact]
+    public void J41_Url_OpensThePrompt_ReceiverOpensOnlyWebLinks()
+    {
+        ShareURL S = Collab(false).GetComponent<ShareURL>();
+        Assert.Equal("", S.GetPayload());
+        Assert.True(S.PopupText.gameObject.activeSelf);
+        Assert.Equal("Enter a URL:", S.PopupText.transform.Find("Prompt").GetComponent<Text>().text);
+        Assert.Equal("http://www.google.com.au", S.PopupText.transform.Find("Input").GetComponent<InputField>().text);
+
+        S.HandleShare("ftp://x");
+        S.HandleShare("not a url");
+        S.HandleShare("https://example.org/a");
+        Assert.Equal(new[] { "https://example.org/a" }, Application.OpenedURLs);
+        Assert.Equal(2, Errors("Error: URL format is incorrect"));
+    }
+
+    // PopupConfirm: OK reaches the handler, which puts the Yes button back, and hides the popup
+    [Fact]
+    public void PopupConfirm_OkReachesTheHandler()
+    {
+        GroupHandler G = Collab(false).GetComponentInChildren<GroupHandler>();
+        G.HandleGroupChange("ab");
+        Transform Ok = G.PopupConf.transform.Find("OK");
+        Assert.Equal("OK", Ok.GetComponentInChildren<Text>().text);
+        Ok.GetComponent<Button>().onClick.Invoke();
+        Assert.False(G.PopupConf.gameObject.activeSelf);
+        Assert.Equal("Yes", Ok.Find("Text").GetComponent<Text>().text);
+        Assert.Equal(-56.2f, Ok.GetComponent<RectTransform>().anchoredPosition.x);
     }
 }

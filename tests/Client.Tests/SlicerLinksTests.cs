@@ -2,28 +2,29 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
+// Issue 10: the mesh slicer, the tube links, the mouse light and the held object.
 public class SlicerLinksTests
 {
-    ITestOutputHelper Out;
-    public SlicerLinksTests(ITestOutputHelper o) { Out = o; Frame.Reset(); }
+    public SlicerLinksTests()
+    {
+        Frame.Reset();
+    }
 
-    // A unit cube centred on the origin, four vertices per face as an imported cube has.
-    static Mesh Cube()
+    // A unit cube on the origin with four vertices per face, faces listed +y, +z, -z, +x, -x, -y.
+    internal static Mesh Cube()
     {
         var V = new List<Vector3>();
         var T = new List<int>();
-        int[][] N = { new[] { 1, 0, 0 }, new[] { -1, 0, 0 }, new[] { 0, 1, 0 }, new[] { 0, -1, 0 }, new[] { 0, 0, 1 }, new[] { 0, 0, -1 } };
-        foreach (int[] n in N)
+        foreach (var (k, side) in new[] { (1, 0.5f), (2, 0.5f), (2, -0.5f), (0, 0.5f), (0, -0.5f), (1, -0.5f) })
         {
             int b = V.Count;
             foreach (var (a, c) in new[] { (-1, -1), (-1, 1), (1, 1), (1, -1) })
             {
-                // n's axis fixed at its sign, the other two axes at a, c
                 float[] p = new float[3];
-                int k = System.Array.FindIndex(n, x => x != 0);
-                p[k] = n[k] * 0.5f; p[(k + 1) % 3] = a * 0.5f; p[(k + 2) % 3] = c * 0.5f;
+                p[k] = side;
+                p[(k + 1) % 3] = a * 0.5f;
+                p[(k + 2) % 3] = c * 0.5f;
                 V.Add(new Vector3(p[0], p[1], p[2]));
             }
             T.AddRange(new[] { b, b + 1, b + 2, b, b + 2, b + 3 });
@@ -34,19 +35,124 @@ public class SlicerLinksTests
         return M;
     }
 
+    static float Area(Vector3 a, Vector3 b, Vector3 c)
+    {
+        Vector3 u = b - a, v = c - a;
+        return new Vector3(u.y * v.z - u.z * v.y, u.z * v.x - u.x * v.z, u.x * v.y - u.y * v.x).magnitude / 2;
+    }
+
+    // total area of the mesh's triangles, and of those lying in the cut plane x = 0
+    static void Areas(Mesh M, out float all, out float cap)
+    {
+        Vector3[] V = M.vertices;
+        int[] T = M.GetTriangles(0);
+        all = cap = 0;
+        for (int i = 0; i < T.Length; i += 3)
+        {
+            float A = Area(V[T[i]], V[T[i + 1]], V[T[i + 2]]);
+            all += A;
+            if (Mathf.Abs(V[T[i]].x) + Mathf.Abs(V[T[i + 1]].x) + Mathf.Abs(V[T[i + 2]].x) < 1e-4f)
+                cap += A;
+        }
+    }
+
     [Fact]
-    public void Explore()
+    public void J125_Slicer_CutsAwayTheBackHalf_CapsTheWholeCut_AndRestoresTheBaseMesh()
     {
         GameObject G = new GameObject("Tank");
         Mesh Base = Cube();
-        G.AddComponent<MeshFilter>().sharedMesh = Base;
+        MeshFilter F = G.AddComponent<MeshFilter>();
+        F.sharedMesh = Base;
         AOESlicer S = G.AddComponent<AOESlicer>();
         Frame.Tick();
-        Mesh M = G.GetComponent<MeshFilter>().sharedMesh;
-        Out.WriteLine(M.name);
-        Vector3[] v = M.vertices; int[] t = M.GetTriangles(0);
-        for (int i = 0; i < v.Length; i++) Out.WriteLine(i + " " + v[i]);
-        for (int i = 0; i < t.Length; i += 3) Out.WriteLine(t[i] + "," + t[i + 1] + "," + t[i + 2]);
-        foreach (string s in Debug.Logged) if (!s.Contains("=") && !s.Contains("Triangle")) Out.WriteLine(s);
+
+        Mesh M = F.sharedMesh;
+        Assert.Equal("Sliced Mesh", M.name);
+        Assert.True(M.bounds.min == new Vector3(0, -0.5f, -0.5f) && M.bounds.size == new Vector3(0.5f, 1, 1));
+        float All, Cap;
+        Areas(M, out All, out Cap);
+        // the +x face, half of each side face, and a cap over the whole 1 x 1 cut
+        Assert.Equal(1, Cap, 4);
+        Assert.Equal(4, All, 4);
+
+        S.SliceX = 0;
+        S.SliceY = 0;
+        Frame.Tick();
+        Assert.Same(Base, F.sharedMesh);
+
+        S.SliceX = 0.3f;
+        Frame.Tick();
+        Assert.Equal("Sliced Mesh", F.sharedMesh.name);
+        S.enabled = false;
+        Assert.Same(Base, F.sharedMesh);
+        S.enabled = true;
+        Assert.Equal("Sliced Mesh", F.sharedMesh.name);
+    }
+
+    [Fact]
+    public void J126_CosmeticLinks_BuildsSixVertexRingsThroughThePoints_ShortenedAtTheBend()
+    {
+        CosmeticLinks L = new GameObject("Pipe").AddComponent<CosmeticLinks>();
+        L.transform.position = new Vector3(0, 1, 0);
+        L.Points = new List<Vector3> { new Vector3(0, 1, 0), new Vector3(0, 1, 4), new Vector3(4, 1, 4) };
+        L.MaterialToUse = new Material();
+        Frame.Tick();
+
+        Mesh M = L.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Equal("Pipe Mesh", M.name);
+        Assert.Same(L.MaterialToUse, L.GetComponent<MeshRenderer>().material);
+        Vector3[] V = M.vertices;
+        // local ring centres: both ends, and either side of the bend pulled back by a quarter turn of radius 0.5
+        float Cut = (float)System.Math.PI / 8;
+        Vector3[] Centres = { Vector3.zero, new Vector3(0, 0, 4 - Cut), new Vector3(Cut, 0, 4), new Vector3(4, 0, 4) };
+        Assert.Equal(24, V.Length);
+        for (int i = 0; i < 24; i++)
+            Assert.Equal(0.5f, (V[i] - Centres[i / 6]).magnitude, 4);
+        int[] T = M.GetTriangles(0);
+        Assert.Equal(3 * 36, T.Length);
+        Assert.All(T, t => Assert.InRange(t, 0, 23));
+    }
+
+    [Fact]
+    public void J127_MouseLight_FadesInOverASecondWhileTheMouseHits_AndOutAfter()
+    {
+        Camera C = new GameObject("Main Camera").AddComponent<Camera>();
+        C.gameObject.tag = "MainCamera";
+        GameObject Wall = new GameObject("Wall");
+        Wall.transform.position = new Vector3(0, 0, 10);
+        Wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 2);
+        Light Lamp = new GameObject("Lamp").AddComponent<Light>();
+        MouseLight ML = new GameObject("Pointer").AddComponent<MouseLight>();
+        ML.Target = Lamp;
+        ML.Layers = 1;
+        Input.SetMousePosition(new Vector3(960, 540, 0));
+
+        var Seen = new List<float>();
+        for (int i = 0; i < 6; i++)
+        {
+            if (i == 3)
+                Input.SetMousePosition(Vector3.zero);
+            Frame.Tick(i == 0 ? 0.02f : 0.5f);
+            Seen.Add(Lamp.intensity);
+            if (i == 0)
+                Assert.True(Lamp.transform.position == new Vector3(0, 0, 8));
+            Assert.Equal(i < 5, Lamp.enabled);
+        }
+        Assert.Equal(new[] { 0, 2.5f, 5, 5, 2.5f, 0 }, Seen.Select(x => (float)System.Math.Round(x, 3)));
+    }
+
+    [Fact]
+    public void J128_HoldMouse_KeepsTheHeldObjectAtTheWorldOffset()
+    {
+        HoldMouse H = new GameObject("Hand").AddComponent<HoldMouse>();
+        H.HoldInHand = new GameObject("Torch");
+        H.Offset = new Vector3(0, 1, 0);
+        H.transform.position = new Vector3(1, 2, 3);
+        H.transform.rotation = Quaternion.Euler(0, 90, 0);
+        Frame.Tick();
+        Assert.True(H.HoldInHand.transform.position == new Vector3(1, 3, 3));
+        H.transform.position = new Vector3(-2, 0, 0);
+        Frame.Tick();
+        Assert.True(H.HoldInHand.transform.position == new Vector3(-2, 1, 0));
     }
 }

@@ -1,0 +1,451 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+// Issue 10: the options page, the tutorial checks and the kinematic solvers of kinv2.cs.
+public class OptionsTutorialKinTests
+{
+    public OptionsTutorialKinTests()
+    {
+        Frame.Reset();
+    }
+
+    static T Make<T>(string name, Vector3 at = default(Vector3), Transform parent = null) where T : Component
+    {
+        GameObject G = new GameObject(name);
+        if (parent != null)
+            G.transform.SetParent(parent);
+        G.transform.position = at;
+        return G.AddComponent<T>();
+    }
+
+    static void Near(Vector3 expected, Vector3 actual)
+    {
+        Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + " got " + actual);
+    }
+
+    static int Reported(string action)
+    {
+        return Debug.Logged.Count(s => s == "Scenario action complete: " + action);
+    }
+
+    // -- Options page (J102-J110) --
+
+    static Resolution Res(int w, int h, int hz = 60)
+    {
+        return new Resolution { width = w, height = h, refreshRate = hz };
+    }
+
+    // The options panel as a scene holds it: the page wired to its controls, the camera rig, the touch pad.
+    static OptionsPage Page()
+    {
+        OrbitalCamera Rig = Make<OrbitalCamera>("Rig");
+        Camera Cam = Make<Camera>("Main Camera", Vector3.zero, Rig.transform);
+        Cam.gameObject.tag = "MainCamera";
+        OptionsPage P = Make<OptionsPage>("Options");
+        P.Cam = Rig;
+        P.LODTweaking = Make<AdvancedLOD>("LOD");
+        P.ResolutionList = Make<Dropdown>("Resolution");
+        P.ReloadList = Make<Dropdown>("Reload");
+        P.ReloadList.AddOptions(new List<string> { "Never", "Hourly", "Daily" });
+        P.Fullscreen = Make<Toggle>("Fullscreen");
+        P.HWCursor = Make<Toggle>("HWCursor");
+        P.InvertY = Make<Toggle>("InvertY");
+        P.NeverDisableAnim = Make<Toggle>("NeverDisable");
+        P.TouchOption = Make<Toggle>("TouchOption");
+        P.DetailSlide = Make<Slider>("Detail");
+        P.TouchPad = new GameObject("TouchPad");
+        return P;
+    }
+
+    static GameObject Core()
+    {
+        GameObject C = DataCore.GetCore();
+        C.AddComponent<SceneReloader>();
+        C.AddComponent<DynamicServerSource>();
+        return C;
+    }
+
+    [Fact]
+    public void J102_Start_ListsEachSizeOnceWithItsRatio_AndSelectsTheCurrentOrCustom()
+    {
+        Core();
+        Screen.SetResolutions(new[] { Res(1920, 1080), Res(1920, 1080, 144), Res(1280, 1024), Res(2560, 1080), Res(2048, 1024) });
+        Screen.SetResolution(2560, 1080, true);
+        OptionsPage P = Page();
+        Frame.Tick();
+
+        Assert.Equal(new[] { "1920x1080 (16:9)", "1280x1024 (4:3)", "2560x1080 (21:9)", "2048x1024" }, P.ResolutionList.options.Select(o => o.text));
+        Assert.Equal(2, P.ResolutionList.value);
+        Assert.Equal(500, P.DetailSlide.maxValue);
+        Assert.Equal(100, P.DetailSlide.value);
+        Assert.True(P.Fullscreen.isOn);
+        Assert.False(P.HWCursor.isOn);
+        Assert.False(P.NeverDisableAnim.isOn);
+        Assert.Equal(0, P.ReloadList.value);
+
+        // a size the screen does not list gets a "Custom" entry, which has no resolution behind it
+        Screen.SetResolution(1600, 900, true);
+        P = Page();
+        Frame.Tick();
+        Assert.Equal("Custom", P.ResolutionList.options.Last().text);
+        Assert.Equal(5, P.ResolutionList.options.Count);
+        Assert.Equal(4, P.ResolutionList.value);
+        Assert.Throws<ArgumentOutOfRangeException>(() => P.ChangeResolution(4));
+    }
+
+    [Fact]
+    public void J103_J110_EachHandlerChangesItsSetting_AndANewPageReadsThemBack()
+    {
+        GameObject C = Core();
+        Screen.SetResolutions(new[] { Res(1920, 1080), Res(1280, 1024) });
+        OptionsPage P = Page();
+        Frame.Tick();
+
+        P.ChangeResolution(1);
+        Assert.Equal(1280, Screen.width);
+        Assert.Equal(1024, Screen.height);
+        P.ChangeDistance(37.9f);
+        Assert.Equal(37, P.LODTweaking.Thresholds.z, 3);
+        P.ChangeMode(false);
+        Assert.False(Screen.fullScreen);
+        P.ChangeHWCursor(true);
+        Assert.True(P.Cam.RemoteEnabled);
+        Assert.Equal(1, PlayerPrefs.GetInt("UseHardwareCursor"));
+        P.NeverDisable(true);
+        Assert.Equal(0, C.GetComponent<DynamicServerSource>().SmoothingThreshold);
+        Assert.Equal(0, PlayerPrefs.GetInt("SmoothingThreshold"));
+        P.NeverDisable(false);
+        Assert.Equal(20, C.GetComponent<DynamicServerSource>().SmoothingThreshold);
+        Assert.Equal(20, PlayerPrefs.GetInt("SmoothingThreshold"));
+        P.NeverDisable(true);
+        P.TouchOption.isOn = false;
+        P.ToggleTouchControls();
+        Assert.False(P.TouchPad.activeSelf);
+        Assert.False(P.Cam.TouchControlsActivated);
+        P.TouchOption.isOn = true;
+        P.ToggleTouchControls();
+        Assert.True(P.TouchPad.activeSelf);
+        Assert.True(P.Cam.TouchControlsActivated);
+        Assert.Equal(1, PlayerPrefs.GetInt("TouchControls"));
+        P.ChangeYAxis(true);
+        Assert.True(P.Cam.InvertYAxis);
+        Assert.Equal(1, PlayerPrefs.GetInt("InvertControllerY"));
+        P.ReloadList.value = 2;
+        P.SetReloadInterval();
+        Assert.Equal("Daily", C.GetComponent<SceneReloader>().GetReloadInterval());
+
+        // the panel, its camera rig and LOD controller are built again; the core stays
+        foreach (GameObject G in UnityEngine.Object.FindObjectsOfType<GameObject>())
+            if (G != C)
+                UnityEngine.Object.Destroy(G);
+        Frame.Tick();
+        P = Page();
+        Frame.Tick();
+        Assert.Equal(1, P.ResolutionList.value);
+        Assert.False(P.Fullscreen.isOn);
+        Assert.Equal(37, P.DetailSlide.value, 3);
+        Assert.True(P.HWCursor.isOn);
+        Assert.True(P.Cam.RemoteEnabled);
+        Assert.True(P.InvertY.isOn);
+        Assert.True(P.Cam.InvertYAxis);
+        Assert.True(P.NeverDisableAnim.isOn);
+        Assert.Equal(2, P.ReloadList.value);
+    }
+
+    // -- Tutorial checks (J111-J115) --
+
+    static void Begin()
+    {
+        Scenario S = Make<Scenario>("Tutorial");
+        S.enabled = false;
+        BeginTutorial B = Make<BeginTutorial>("Start Button");
+        B.Tut = S;
+        B.Begin();
+        Assert.True(S.enabled);
+        Assert.Same(S, Scenario.Instance);
+    }
+
+    [Fact]
+    public void J111_J112_Begin_ThenARayFromOriginHittingTheObject_ReportsOnceAndRemovesTheCheck()
+    {
+        Begin();
+        GameObject Valve = new GameObject("Valve");
+        Valve.layer = 8;
+        Valve.transform.position = new Vector3(0, 0, 5);
+        Valve.AddComponent<MeshFilter>().sharedMesh = SlicerLinksTests.Cube();
+        CheckRaycast Check = Valve.AddComponent<CheckRaycast>();
+        Check.ActionComplete = "LookAtValve";
+        Check.Origin = new GameObject("Eye");
+        Check.Origin.transform.rotation = Quaternion.Euler(0, 180, 0);
+        Frame.Tick();
+        Assert.Equal(0, Reported("LookAtValve"));
+        Assert.NotNull(Valve.GetComponent<MeshCollider>());
+
+        Check.Origin.transform.rotation = Quaternion.identity;
+        Frame.Tick();
+        Frame.Tick();
+        Assert.Equal(1, Reported("LookAtValve"));
+        Assert.Null(Valve.GetComponent<CheckRaycast>());
+        Assert.Null(Valve.GetComponent<MeshCollider>());
+    }
+
+    [Fact]
+    public void J113_KeyChecks_ReportOnPressOnReleaseAndAfterHoldTimeAddsUp()
+    {
+        Begin();
+        GameObject G = new GameObject("Checks");
+        KeyPressCheck Press = G.AddComponent<KeyPressCheck>(), Release = G.AddComponent<KeyPressCheck>(), Hold = G.AddComponent<KeyPressCheck>();
+        Press.WaitForKey = new List<KeyCode> { KeyCode.L };
+        Press.ActionComplete = "Pressed";
+        Release.WaitForKey = new List<KeyCode> { KeyCode.R };
+        Release.CheckType = KeyPressCheck.KeyPressType.OnRelease;
+        Release.ActionComplete = "Released";
+        Hold.WaitForKey = new List<KeyCode> { KeyCode.KeypadEnter };
+        Hold.CheckType = KeyPressCheck.KeyPressType.Hold;
+        Hold.ActionComplete = "Held";
+
+        Input.SetKey(KeyCode.L, true);
+        Input.SetKey(KeyCode.R, true);
+        Input.SetKey(KeyCode.KeypadEnter, true);
+        Frame.Tick(0.6f);
+        Assert.Equal(1, Reported("Pressed"));
+        Assert.False(Press.enabled);
+        Assert.Equal(0, Reported("Released"));
+        Assert.Equal(0, Reported("Held"));
+
+        Input.SetKey(KeyCode.R, false);
+        Input.SetKey(KeyCode.KeypadEnter, false);
+        Frame.Tick(0.6f);
+        Assert.Equal(1, Reported("Released"));
+        Assert.Equal(0, Reported("Held"));
+
+        Input.SetKey(KeyCode.KeypadEnter, true);
+        Frame.Tick(0.6f);
+        Frame.Tick(0.6f);
+        Assert.Equal(1, Reported("Held"));
+        Assert.False(Hold.enabled);
+    }
+
+    [Fact]
+    public void J114_J115_RotateCheck_ReportsPastMaxRotate_EvenWithoutAScenario_AndEnableMonitorLogs()
+    {
+        RotateCheck R = Make<RotateCheck>("Wheel");
+        R.RotateObject = R.gameObject;
+        R.MaxRotate = 30;
+        R.BeginRotation = Quaternion.identity;
+        R.transform.rotation = Quaternion.Euler(0, 45, 0);
+        Frame.Tick();
+        Assert.False(R.enabled);
+        Assert.DoesNotContain(Debug.Logged, s => s.Contains("Exception"));
+
+        Begin();
+        R = Make<RotateCheck>("Wheel");
+        R.RotateObject = R.gameObject;
+        R.MaxRotate = 30;
+        R.BeginRotation = Quaternion.identity;
+        R.ActionComplete = "Turned";
+        R.transform.rotation = Quaternion.Euler(0, 20, 0);
+        Frame.Tick();
+        Assert.Equal(20, R.CurrentRotation, 2);
+        Assert.True(R.enabled);
+        R.transform.rotation = Quaternion.Euler(0, 45, 0);
+        Frame.Tick();
+        Assert.Equal(1, Reported("Turned"));
+        Assert.False(R.enabled);
+
+        EnableMonitor M = Make<EnableMonitor>("Panel");
+        M.gameObject.SetActive(false);
+        Assert.Equal(new[] { "Panel has been enabled", "Panel has been disabled" }, Debug.Logged.Skip(Debug.Logged.Count - 2));
+    }
+
+    // -- Kinematics (J116-J124) --
+
+    static SharedVariable Var(GameObject G, string name, string value, float max = 100)
+    {
+        SharedVariable V = G.AddComponent<SharedVariable>();
+        V.Name = name;
+        V.Value = value;
+        V.Maximum = max;
+        return V;
+    }
+
+    [Fact]
+    public void J116_AnimationSplitter_FindsItsPropertiesLate_SwitchesClipOverThreshold_AndSetsTimeFromRange()
+    {
+        GameObject G = new GameObject("Door");
+        Animation A = G.AddComponent<Animation>();
+        ConditionalAnimationSplitter S = G.AddComponent<ConditionalAnimationSplitter>();
+        S.AnimOne = new AnimationClip { name = "Swing" };
+        S.AnimTwo = new AnimationClip { name = "Slide" };
+        S.ConditionProperty = "Mode";
+        S.AnimateProperty = "Open";
+        Frame.Tick();
+
+        SharedVariable Mode = Var(G, "Mode", "100");
+        SharedVariable Open = Var(G, "Open", "50", 200);
+        Frame.Tick();
+        Assert.Equal(0.25f, A["Swing"].normalizedTime);
+        Assert.Equal(0, A["Swing"].speed);
+
+        Mode.Set("101", true);
+        Open.Set("150", true);
+        Assert.Equal(0.75f, A["Slide"].normalizedTime);
+        Assert.Equal(0, A["Slide"].speed);
+        Assert.Equal(0.25f, A["Swing"].normalizedTime);
+
+        S.Invert = true;
+        Open.Set("150", true);
+        Assert.Equal(0.25f, A["Slide"].normalizedTime);
+    }
+
+    [Fact]
+    public void J117_HoldAbsoluteAngle_TiltsForwardAxisToAmount_WhenAmountChanges()
+    {
+        Transform Arm = new GameObject("Arm").transform;
+        HoldAbsoluteAngle H = Make<HoldAbsoluteAngle>("Bucket", Vector3.zero, Arm);
+        H.Amount = 30;
+        Frame.Tick();
+        // the code's sign: a positive angle holds the forward (y) axis below the horizontal
+        Near(new Vector3(0, -0.5f, Mathf.Sqrt(3) / 2), H.transform.up);
+        Frame.Tick();
+        Near(new Vector3(0, -0.5f, Mathf.Sqrt(3) / 2), H.transform.up);
+
+        H.Amount = -20;
+        Frame.Tick();
+        Near(new Vector3(0, Mathf.Sin(20 * Mathf.Deg2Rad), Mathf.Cos(20 * Mathf.Deg2Rad)), H.transform.up);
+    }
+
+    [Fact]
+    public void J118_KinAngleSolver_TurnsToTheCircleIntersection_AndHandsTheHingeAngleOn()
+    {
+        // the local hinge 5 from the solver and 3.9 from the remote one (reach 3.9 + 0.1):
+        // circles of radius 5 about the solver and 4 about the remote hinge meet at (y 4, z 3)
+        KinAngleSolver K = Make<KinAngleSolver>("Boom");
+        Transform Remote = new GameObject("Remote").transform;
+        Remote.position = new Vector3(0, 0, 3);
+        float z = (25 - 3.9f * 3.9f + 9) / 6;
+        K.HingePointLocal = new GameObject("Local").transform;
+        K.HingePointLocal.position = new Vector3(0, Mathf.Sqrt(25 - z * z), z);
+        K.HingePointRemote = Remote;
+        K.HingedObject = Make<HoldAbsoluteAngle>("Stick", Vector3.zero, new GameObject("Base").transform).transform;
+        K.DebugSphere = new GameObject("Debug").transform;
+        Frame.Tick();
+
+        Near(new Vector3(0, 4, 3), K.DebugSphere.position);
+        Assert.Equal(-90, K.HingedObject.GetComponent<HoldAbsoluteAngle>().Amount, 3);
+        // local X turned by asin(3/5) + OffsetB 180: the solver's -y points at the intersection
+        Near(new Vector3(0, -0.8f, -0.6f), K.transform.up);
+
+        // nothing solved again while the reach length stays the same
+        K.transform.localRotation = Quaternion.identity;
+        Frame.Tick();
+        Assert.True(K.transform.localRotation == Quaternion.identity);
+    }
+
+    [Fact]
+    public void J119_ElbowSolver_TurnsTheOtherObjectTowardTheHingeCircle_UnlessHingesMeet()
+    {
+        KinElbowSolver E = Make<KinElbowSolver>("Elbow");
+        E.HingePointLocal = new GameObject("Local").transform;
+        E.HingePointLocal.position = new Vector3(0, 0, 2);
+        E.HingePointOther = new GameObject("Other").transform;
+        E.HingePointOther.position = new Vector3(0, 3, 4);
+        // the hinge point on the radius-2 circle is (0, 1.2, 1.6); from the other object it lies 60 degrees off z
+        E.OtherObject = new GameObject("Forearm").transform;
+        E.OtherObject.position = new Vector3(0, 1.2f - Mathf.Sqrt(3) / 2, 1.1f);
+        E.OtherObject.rotation = Quaternion.Euler(0, 90, 0);
+        Frame.Tick();
+        Assert.True(E.OtherObject.rotation == Quaternion.Euler(0, 30, 0), E.OtherObject.rotation.eulerAngles.ToString());
+
+        E.HingePointLocal.position = new Vector3(0, 3, 4.1f);
+        Frame.Tick();
+        Assert.True(E.OtherObject.rotation == Quaternion.Euler(0, 30, 0));
+    }
+
+    [Fact]
+    public void J120_JointSolver2_TurnsItselfAndLinkSideOnToTheCircleIntersection()
+    {
+        // radius 3 about the solver, radius 4 about the crank at x 5: they meet at (1.8, 0, 2.4)
+        KinJointSolver2 J = Make<KinJointSolver2>("Rod");
+        J.LocalPoint = new GameObject("Pin").transform;
+        J.LocalPoint.SetParent(J.transform);
+        J.LocalPoint.localPosition = new Vector3(3, 0, 0);
+        Transform Crank = new GameObject("Crank").transform;
+        Crank.position = new Vector3(5, 0, 0);
+        J.RotatingPoint = new GameObject("CrankPin").transform;
+        J.RotatingPoint.SetParent(Crank);
+        J.RotatingPoint.localPosition = new Vector3(0, 0, 4);
+        J.Link = new GameObject("Link");
+        Frame.Tick();
+        Frame.Tick();
+
+        Near(new Vector3(0.6f, 0, 0.8f), -J.transform.right);
+        Near(new Vector3(0.6f, 0, 0.8f), -J.Link.transform.right);
+    }
+
+    [Fact]
+    public void J121_KinLevelOut_TurnsAboutYByTheMeasuredDifference_WhenTheParentTurns()
+    {
+        Transform Arm = new GameObject("Arm").transform;
+        KinLevelOut L = Make<KinLevelOut>("Platform", Vector3.zero, Arm);
+        L.Amount = 10;
+        Frame.Tick();
+        Assert.True(L.transform.localRotation == Quaternion.identity);
+
+        // rolled 30 degrees: -right points 30 below the horizontal, so the difference is 10 - (-30)
+        Arm.rotation = Quaternion.Euler(0, 0, 30);
+        Frame.Tick();
+        Frame.Tick();
+        Assert.True(L.transform.localRotation == Quaternion.Euler(0, -40, 0), L.transform.localRotation.eulerAngles.ToString());
+    }
+
+    [Fact]
+    public void J122_J123_PointTowards_FacesTarget_AndStretchTowards_ScalesWithDistance()
+    {
+        KinPointTowards P = Make<KinPointTowards>("Pointer");
+        P.Target = new GameObject("Goal");
+        P.Target.transform.position = new Vector3(0, 0, 4);
+        P.Offset = new Vector3(0, 90, 0);
+        KinStretchTowards S = Make<KinStretchTowards>("Spring");
+        S.transform.localScale = new Vector3(1, 2, 1);
+        S.Axis = KinStretchTowards.StretchAxis.YAxis;
+        S.Target = new GameObject("Anchor");
+        S.Target.transform.position = new Vector3(0, 4, 0);
+        Frame.Tick();
+        Near(new Vector3(1, 0, 0), P.transform.forward);
+        Near(new Vector3(1, 2, 1), S.transform.localScale);
+
+        P.Target.transform.position = new Vector3(-3, 0, 0);
+        S.Target.transform.position = new Vector3(0, -6, 0);
+        Frame.Tick();
+        Near(new Vector3(0, 0, 1), P.transform.forward);
+        Near(new Vector3(1, 3, 1), S.transform.localScale);
+    }
+
+    [Fact]
+    public void J124_KinStroke_MovesTargetAgainstWorldDirectionByValueTimesScale()
+    {
+        KinStroke K = Make<KinStroke>("Cylinder");
+        K.transform.rotation = Quaternion.Euler(0, 90, 0);
+        K.PropName = "Stroke";
+        K.Target = new GameObject("Rod");
+        K.Target.transform.SetParent(K.transform);
+        K.Target.transform.localPosition = new Vector3(0, 0, 1);
+        SharedVariable V = Var(K.gameObject, "Stroke", "500", 1000);
+        Frame.Tick();
+        // local +x is world -z, so the rod moves 0.5 along +z
+        Near(new Vector3(1, 0, 0.5f), K.Target.transform.position);
+
+        V.Set("200", true);
+        Near(new Vector3(1, 0, 0.2f), K.Target.transform.position);
+        V.Set("^", true);
+        Near(new Vector3(1, 0, 0.2f), K.Target.transform.position);
+        K.Invert = true;
+        V.Set("200", true);
+        Near(new Vector3(1, 0, 0.8f), K.Target.transform.position);
+    }
+}
