@@ -347,7 +347,7 @@ public class ModelTweakClicker : MonoBehaviour
     /// segment stops the walk at the current object, so an empty path returns Base itself. On a
     /// branch with the same name that fails, it tries the next sibling.
     /// </summary>
-    GameObject FollowPath(GameObject Base, int Depth, ref string[] Route)
+    internal static GameObject FollowPath(GameObject Base, int Depth, ref string[] Route)
     {
         if (Route[Depth].Trim() == string.Empty)
         {
@@ -382,7 +382,7 @@ public class ModelTweakClicker : MonoBehaviour
         return null;
     }
 
-    private GameObject SearchForName(GameObject Base, string Name)
+    private static GameObject SearchForName(GameObject Base, string Name)
     {
         if (Base.name == Name)
         {

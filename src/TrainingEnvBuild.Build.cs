@@ -257,29 +257,10 @@ public partial class TrainingEnvBuild : MonoBehaviour
         }
     }
 
-    // The same walk as the model tweak tool's (TEMPORARY copy until ModelTweakClicker.FollowPath is reachable)
+    // The model tweak tool's walk: one child name per level from Base
     GameObject FollowPath(GameObject Base, int Depth, ref string[] Route)
     {
-        if (Route[Depth].Trim() == string.Empty)
-        {
-            return Base;
-        }
-        for (int i = 0; i < Base.transform.childCount; i++)
-        {
-            if (Base.transform.GetChild(i).name == Route[Depth])
-            {
-                if (Depth + 1 >= Route.Length)
-                {
-                    return Base.transform.GetChild(i).gameObject;
-                }
-                GameObject Found = FollowPath(Base.transform.GetChild(i).gameObject, Depth + 1, ref Route);
-                if (Found != null)
-                {
-                    return Found;
-                }
-            }
-        }
-        return null;
+        return ModelTweakClicker.FollowPath(Base, Depth, ref Route);
     }
 
     // "RRGGBB" to a colour

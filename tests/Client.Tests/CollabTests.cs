@@ -213,25 +213,31 @@ public class CollabTests : IDisposable
         Until(() => Chat(B).Count == 1);
         Assert.Equal("IncomingShare|Alice|Alice would like to show you a specific asset", Chat(B)[0]);
 
+        // accepting runs the shared selection on B's scene (the scene's own selection moved on meanwhile)
+        VEMouseUI.Instance.Select(Sphere, "Values", false);
         ClickNewestShare(B, 0);
-        Assert.Contains("<selectasset Target=\"Cube\" />", ScriptQueue.ProcessAll(true));
+        Frame.Tick();
+        Assert.Same(Cube, VEMouseUI.Instance.GetSelection());
         Assert.Single(Chat(B));
 
         // a second one is dismissed with a right click, unrun
         VEMouseUI.Instance.Select(Sphere, "Values", false);
         A.ShareWith(Session(B));
         ClickShare<ShareSelectAsset>(A);
+        VEMouseUI.Instance.Select(Cube, "Values", false);
         Until(() => Chat(B).Count == 2);
         ClickNewestShare(B, 1);
+        Frame.Tick();
         Assert.Single(Chat(B));
-        Assert.DoesNotContain("Sphere", ScriptQueue.ProcessAll(true));
+        Assert.Same(Cube, VEMouseUI.Instance.GetSelection());
 
         // a bare payload arrives the same way
         A.ShareWith(Session(B));
         ClickShare<ShareCreateCube>(A);
         Until(() => Chat(B).Count == 2);
         ClickNewestShare(B, 0);
-        Assert.Contains("Name=\"TestCube123\"", ScriptQueue.ProcessAll(true));
+        Frame.Tick();
+        Assert.Single(GameObject.FindObjectsOfType<BoxCollider>(), C => C.name == "TestCube123");
     }
 
     [Fact]
