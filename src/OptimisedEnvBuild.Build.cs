@@ -93,7 +93,6 @@ public partial class OptimisedEnvBuild : MonoBehaviour
     static XmlDocument Doc(string S)
     {
         XmlDocument D = new XmlDocument();
-        D.XmlResolver = null;
         D.LoadXml(S);
         return D;
     }

@@ -174,7 +174,6 @@ public partial class TrainingEnvBuild : MonoBehaviour
     static XmlDocument Doc(string S)
     {
         XmlDocument D = new XmlDocument();
-        D.XmlResolver = null;
         D.LoadXml(S);
         return D;
     }

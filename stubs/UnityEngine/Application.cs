@@ -1,6 +1,4 @@
-// Part of the stand-in for the Unity engine: level loads and opened URLs are recorded and logged;
-// a level the host registered under that name is built on load.
-using System;
+// Part of the stand-in for the Unity engine: level loads and opened URLs are recorded and logged.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,9 +7,6 @@ namespace UnityEngine
     {
         public static List<string> OpenedURLs = new List<string>();
         public static List<string> LoadedLevels = new List<string>();
-        static readonly Dictionary<string, Action> levels = new Dictionary<string, Action>();
-
-        public static void RegisterLevel(string name, Action build) => levels[name] = build;
 
         public static void LoadLevel(int index) => LoadLevel(index.ToString());
 
@@ -19,7 +14,6 @@ namespace UnityEngine
         {
             LoadedLevels.Add(name);
             Debug.Log("LoadLevel " + name);
-            if (levels.TryGetValue(name, out Action build)) build();
         }
 
         public static void OpenURL(string url)
@@ -32,7 +26,6 @@ namespace UnityEngine
         {
             OpenedURLs.Clear();
             LoadedLevels.Clear();
-            levels.Clear();
         }
     }
 }

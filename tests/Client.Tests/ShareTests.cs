@@ -147,7 +147,7 @@ public class ShareTests : IDisposable
         S.HandleShare("Pump3,Pressure");
         Assert.Same(V, Assert.Single(S.PUI.GetList()).Var);
         Frame.Tick();
-        Assert.Equal("Pressure: 0", S.PUI.GetComponentInChildren<Text>().text);
+        Assert.Equal("Pressure: 0", S.PUI.gameObject.GetComponentInChildren<Text>().text);
 
         // the sender's own payload is empty (left as it is), so its receiver always rejects it
         Assert.Equal("ADDPIN^", S.GetPayload());
@@ -468,10 +468,10 @@ public class ShareTests : IDisposable
     [Fact]
     public void PopupConfirm_OkReachesTheHandler()
     {
-        GroupHandler G = Collab(false).GetComponentInChildren<GroupHandler>();
+        GroupHandler G = Collab(false).gameObject.GetComponentInChildren<GroupHandler>();
         G.HandleGroupChange("ab");
         Transform Ok = G.PopupConf.transform.Find("OK");
-        Assert.Equal("OK", Ok.GetComponentInChildren<Text>().text);
+        Assert.Equal("OK", Ok.gameObject.GetComponentInChildren<Text>().text);
         Ok.GetComponent<Button>().onClick.Invoke();
         Assert.False(G.PopupConf.gameObject.activeSelf);
         Assert.Equal("Yes", Ok.Find("Text").GetComponent<Text>().text);
