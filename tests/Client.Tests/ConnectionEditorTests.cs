@@ -9,7 +9,7 @@ using Xunit;
 // pump with the camera 1.2 in front, so a click at the screen centre lands on the facing side.
 public class ConnectionEditorTests : IDisposable
 {
-	EditorScene S = new EditorScene();
+	EditorFixture S = new EditorFixture();
 	GameObject Pump, Tank, Board, Valve;
 	static readonly Vector3 Centre = new Vector3(960, 540, 0);
 
@@ -75,9 +75,9 @@ public class ConnectionEditorTests : IDisposable
 	// Start connector: click the pump at the centre, size it 0.2 out, commit; the tank's editor starts
 	void PlaceStart()
 	{
-		EditorScene.Click(Centre);
-		EditorScene.Click(Right(0.2f));
-		EditorScene.Click(Centre);
+		EditorFixture.Click(Centre);
+		EditorFixture.Click(Right(0.2f));
+		EditorFixture.Click(Centre);
 	}
 
 	[Fact]
@@ -102,16 +102,16 @@ public class ConnectionEditorTests : IDisposable
 		Assert.Equal((0f, 1f), (Paint(Tank).a, Paint(Pump).a)); // not faded (the pump keeps its highlight)
 		Assert.False(Pump.GetComponent<BoxCollider>().enabled);
 		Assert.True(Pump.GetComponent<MeshCollider>().enabled);
-		EditorScene.Near(new Vector3(-0.5f, 0, 0), Pump.transform.GetChild(0).position); // Inlet's marker
+		EditorFixture.Near(new Vector3(-0.5f, 0, 0), Pump.transform.GetChild(0).position); // Inlet's marker
 
 		PlaceStart();
 		Assert.Equal("Click where the connection ends, or choose below...", S.Conn.UIHelpText.text);
 		Transform end = Marker(Tank);
-		EditorScene.Near(new Vector3(5, 0, -0.5f), end.position);
+		EditorFixture.Near(new Vector3(5, 0, -0.5f), end.position);
 		Assert.Equal(0.2f * (float)Math.Sqrt(3), end.localScale.x, 3); // as wide as the start connector
-		EditorScene.Click(Centre);
+		EditorFixture.Click(Centre);
 		Assert.Equal("Use the keypad to perform any final adjustments on the position of the connector.", S.Conn.UIHelpText.text);
-		EditorScene.Click(Centre);
+		EditorFixture.Click(Centre);
 		Assert.Equal("Draw the route your pipework takes.\nUse <i>shift</i> to disable clamping.", S.Conn.UIHelpText.text);
 		Assert.Equal(4, Pump.transform.Find("Connection").GetComponent<LineRenderer>().positionCount);
 	}
@@ -121,8 +121,8 @@ public class ConnectionEditorTests : IDisposable
 	{
 		Choose();
 		PlaceStart();
-		EditorScene.Click(Centre);
-		EditorScene.Click(Centre);
+		EditorFixture.Click(Centre);
+		EditorFixture.Click(Centre);
 		Assert.Equal((0, 0), (Pump.layer, Tank.layer));
 		foreach (GameObject g in new[] { Pump, Tank })
 			Assert.True(g.GetComponent<BoxCollider>().enabled && !g.GetComponent<MeshCollider>().enabled);
@@ -137,18 +137,18 @@ public class ConnectionEditorTests : IDisposable
 	public void StartMarkerIsSizedByTheMouseWithAFloorAndSlidByTheKeypad()
 	{
 		Choose();
-		EditorScene.Click(Centre);
+		EditorFixture.Click(Centre);
 		Transform m = Marker(Pump);
-		EditorScene.Near(new Vector3(0, 0, -0.5f), m.position);
+		EditorFixture.Near(new Vector3(0, 0, -0.5f), m.position);
 		Assert.Equal(0.1f, m.localScale.x, 4);                          // never below 0.1
 		Input.SetMousePosition(Right(0.2f));
 		Frame.Tick();
 		Assert.Equal(0.2f * (float)Math.Sqrt(3), m.localScale.x, 3);    // distance on the face x |lossyScale|
-		EditorScene.Click(Right(0.2f));
-		EditorScene.Hold(KeyCode.Keypad6, 10);                          // 0.1 a second
-		EditorScene.Near(new Vector3(0.02f, 0, -0.5f), m.position, 1e-3f);
+		EditorFixture.Click(Right(0.2f));
+		EditorFixture.Hold(KeyCode.Keypad6, 10);                          // 0.1 a second
+		EditorFixture.Near(new Vector3(0.02f, 0, -0.5f), m.position, 1e-3f);
 		Input.SetKey(KeyCode.LeftShift, true);
-		EditorScene.Hold(KeyCode.Keypad8, 5);                           // 1 a second with Shift
-		EditorScene.Near(new Vector3(0.02f, 0.1f, -0.5f), m.position, 1e-3f);
+		EditorFixture.Hold(KeyCode.Keypad8, 5);                           // 1 a second with Shift
+		EditorFixture.Near(new Vector3(0.02f, 0.1f, -0.5f), m.position, 1e-3f);
 	}
 }

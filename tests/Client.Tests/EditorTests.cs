@@ -2,13 +2,11 @@ using System;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// The editor scene as a host builds it: DataCore with ARDIServer on the web API stand-in, a main
-// camera under an OrbitalCamera rig (20 above the ground, looking down), the editor object and its UI.
-public class EditorScene : IDisposable
+// The editor scene (examples/Scene/EditorScene) on the web API stand-in, with the test's assets and input helpers
+public class EditorFixture : IDisposable
 {
 	public WebApiServer Server;
 	public ARDIServer Srv;
@@ -18,108 +16,27 @@ public class EditorScene : IDisposable
 	public EditorMode Editor;
 	public EditPanel Panel;
 	public ConnectionEditor Conn;
-	public PathEditorControl PathEd;
 	public static readonly Mesh Cube = MakeCube();
 	string dir = Path.Combine(Path.GetTempPath(), "h5-" + Guid.NewGuid().ToString("N"));
 
-	public EditorScene()
+	public EditorFixture()
 	{
 		Frame.Reset();
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		EnvironmentConstraints.OffsetX = EnvironmentConstraints.OffsetY = 0;
 		OptimisedEnvBuild.InvertY = false;
 		Server = new WebApiServer(dir);
-		GameObject core = DataCore.GetCore();
-		Srv = core.AddComponent<ARDIServer>();
-		Srv.WebServerURL = "127.0.0.1:" + Server.Start(0);
-		Srv.IsEditor = true;
-		core.AddComponent<EnvironmentConstraints>();
-		core.AddComponent<FaderSystem>();
-		new GameObject("EventSystem").AddComponent<EventSystem>();
-
-		Rig = new GameObject("Rig");
-		Rig.transform.position = new Vector3(0, 20, 0);
-		Rig.transform.rotation = Quaternion.Euler(90, 0, 0);
-		OrbitalCamera orbit = Rig.AddComponent<OrbitalCamera>();
-		orbit.PerspUI = Rig.AddComponent<PerspectiveUI>();
-		GameObject cam = Obj("Camera", Rig);
-		cam.tag = "MainCamera";
-		Cam = cam.AddComponent<Camera>();
-		UI = cam.AddComponent<VEMouseUI>();
-		cam.AddComponent<AssetPlacementUI>().enabled = false;
-
-		GameObject ed = new GameObject("Editor");
-		ed.SetActive(false);
-		EditorMode E = Editor = ed.AddComponent<EditorMode>();
-		Conn = ed.AddComponent<ConnectionEditor>();
-		Conn.enabled = false;
-		Panel = ed.AddComponent<EditPanel>();
-		GameObject b = Obj("Builder");
-		b.SetActive(false);
-		E.Builder = Panel.Builder = b.AddComponent<OptimisedEnvBuild>();
-		E.Builder.AroundAsset = 3;
-		Panel.EditController = E;
-		Tooltip = Panel.TTControl = Obj("Tooltip");
-		Obj("Text", Tooltip).AddComponent<Text>();
-
-		E.EditInterface = EditInterface = Obj("EditInterface");
-		EditInterface.SetActive(false);
-		E.UserInterface = UI;
-		E.OrbitalCam = orbit;
-		E.MoveButton = Btn(); E.ScaleButton = Btn(); E.RotButton = Btn(); E.LinkButton = Btn(); E.CopyButton = Btn(); E.RelocButton = Btn();
-		E.AssetAdjuster = Obj("Gizmo");
-		GameObject plane = Obj("Plane", E.AssetAdjuster);
-		plane.layer = 8;
-		plane.AddComponent<BoxCollider>().size = new Vector3(100, 0.01f, 100);
-		E.AssetAdjuster.AddComponent<ConnectorGrid>().Panel = plane;
-		E.AssetAdjuster.SetActive(false);
-		E.EditorPanelScale = Obj("ScalePanel"); E.EditorPanelTranslate = Obj("TranslatePanel"); E.EditorPanelRotate = Obj("RotatePanel");
-		E.TranslatePanelX = Field(); E.TranslatePanelY = Field(); E.TranslatePanelZ = Field();
-		E.ScalePanelX = Field(); E.ScalePanelY = Field(); E.ScalePanelZ = Field();
-		E.RotatePanelX = Field(); E.RotatePanelY = Field(); E.RotatePanelZ = Field();
-		E.ControlDisplay = Obj("Controls");
-		E.ControlDisplay.AddComponent<Instructionator>();
-		E.Line = Obj("Line").AddComponent<LineRenderer>();
-		E.Line2 = Obj("Line2").AddComponent<LineRenderer>();
-		E.SnapIndicator = Obj("Snap");
-		E.SnapIndicator.AddComponent<MeshFilter>();
-		E.SnapIndicator.AddComponent<MeshRenderer>();
-		E.SnapIndicator.SetActive(false);
-		GameObject popup = Obj("Popup");
-		popup.AddComponent<RectTransform>();
-		Obj("Title", popup).AddComponent<Text>();
-		E.PopupMenu = popup.AddComponent<PopupListMenu>();
-		popup.SetActive(false);
-		E.ObjectLayer = 1;
-		E.PanelLayer = 1 << 8;
-		E.HighlightMat = new Material();
-		E.IndicatorMat = new Material();
-
-		// Connection editor: the relationship list with its template row
-		Conn.OtherUIs = Obj("OtherUIs");
-		Conn.ConnectionUI = Obj("ConnectionUI");
-		Conn.UIHelpText = Obj("Help", Conn.ConnectionUI).AddComponent<Text>();
-		List = Obj("List", Conn.ConnectionUI);
-		List.AddComponent<RectTransform>();
-		Row = Obj("Row", List);
-		Row.AddComponent<RectTransform>();
-		foreach (string n in new[] { "AssetName", "RelatedBy" })
-		{
-			GameObject l = Obj(n, Row);
-			l.AddComponent<Text>();
-			l.AddComponent<Button>();
-		}
-		Obj("LeftColour", Row).AddComponent<Image>();
-		Row.SetActive(false);
-		Conn.UIRelationshipButton = Row;
-		Conn.ConnectionUI.SetActive(false);
-		Conn.PathEditor = PathEd = Obj("PathEditor").AddComponent<PathEditorControl>();
-		Conn.ConnectionPointPrefab = Obj("PointTemplate");
-		Conn.ConnectionPointPrefab.SetActive(false);
-		Conn.LayerID = 1;
-		Conn.EditorMask = 2;
-
-		ed.SetActive(true);
+		Editor = EditorScene.Build("127.0.0.1:" + Server.Start(0));
+		Srv = DataCore.GetCore().GetComponent<ARDIServer>();
+		Panel = Editor.GetComponent<EditPanel>();
+		Conn = Editor.GetComponent<ConnectionEditor>();
+		UI = Editor.UserInterface;
+		Cam = UI.GetComponent<Camera>();
+		Rig = Editor.OrbitalCam.gameObject;
+		EditInterface = Editor.EditInterface;
+		Tooltip = Panel.TTControl;
+		Row = Conn.UIRelationshipButton;
+		List = Row.transform.parent.gameObject;
 		Frame.Tick();
 		Frame.Tick(); // the server's relationship catalogue arrives
 	}
@@ -137,9 +54,6 @@ public class EditorScene : IDisposable
 			g.transform.SetParent(parent.transform, false);
 		return g;
 	}
-
-	static GameObject Btn() { GameObject g = Obj("Button"); g.AddComponent<Button>(); return g; }
-	static InputField Field() { return Obj("Field").AddComponent<InputField>(); }
 
 	static Mesh MakeCube()
 	{
@@ -212,7 +126,7 @@ public class EditorScene : IDisposable
 
 public class EditorTests : IDisposable
 {
-	EditorScene S = new EditorScene();
+	EditorFixture S = new EditorFixture();
 	EditorMode E => S.Editor;
 
 	public void Dispose() { S.Dispose(); }
@@ -232,13 +146,13 @@ public class EditorTests : IDisposable
 		Assert.False(S.EditInterface.activeSelf);
 
 		S.Srv.IsEditor = true;
-		EditorScene.Press(KeyCode.KeypadDivide);
+		EditorFixture.Press(KeyCode.KeypadDivide);
 		Assert.True(S.EditInterface.activeSelf);
 		Assert.Equal(0.5f, Tint(E.MoveButton).a);
 		Assert.Equal(Color.green, Paint(a));
 
 		S.UI.Select(null, "", false);
-		EditorScene.Press(KeyCode.KeypadDivide);
+		EditorFixture.Press(KeyCode.KeypadDivide);
 		Assert.False(S.EditInterface.activeSelf);
 	}
 
@@ -277,12 +191,12 @@ public class EditorTests : IDisposable
 	{
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
 		S.Edit(a);
-		EditorScene.Hold(KeyCode.Keypad6, 50);
-		EditorScene.Near(new Vector3(1, 0, 0), a.transform.position);
+		EditorFixture.Hold(KeyCode.Keypad6, 50);
+		EditorFixture.Near(new Vector3(1, 0, 0), a.transform.position);
 		Assert.Equal(1f, float.Parse(E.TranslatePanelX.text), 3);
 		Input.SetKey(KeyCode.LeftShift, true);
-		EditorScene.Hold(KeyCode.Keypad6, 5);
-		EditorScene.Near(new Vector3(2, 0, 0), a.transform.position);
+		EditorFixture.Hold(KeyCode.Keypad6, 5);
+		EditorFixture.Near(new Vector3(2, 0, 0), a.transform.position);
 	}
 
 	[Fact]
@@ -293,12 +207,12 @@ public class EditorTests : IDisposable
 		GameObject n = S.Asset("Pole3", 9, new Vector3(6, 0, 0), "Pole");
 		Material tm = t.GetComponent<MeshRenderer>().material;
 		S.Edit(a);
-		Input.SetMousePosition(EditorScene.Over(0.5f, 0));
+		Input.SetMousePosition(EditorFixture.Over(0.5f, 0));
 		Input.SetMouseButton(0, true);
 		Frame.Tick();
-		Input.SetMousePosition(EditorScene.Over(1.2f, 0.1f));
+		Input.SetMousePosition(EditorFixture.Over(1.2f, 0.1f));
 		Frame.Tick();
-		EditorScene.Near(Vector3.zero, a.transform.position);
+		EditorFixture.Near(Vector3.zero, a.transform.position);
 		Assert.Same(E.HighlightMat, t.GetComponent<MeshRenderer>().material);
 		Input.SetMouseButton(0, false);
 		Frame.Tick();
@@ -306,14 +220,14 @@ public class EditorTests : IDisposable
 
 		// No identical neighbour: the asset follows the cursor
 		t.GetComponent<Tagged>().Tags = n.GetComponent<Tagged>().Tags = new[] { "Other" };
-		Input.SetMousePosition(EditorScene.Over(0, 0));
+		Input.SetMousePosition(EditorFixture.Over(0, 0));
 		Input.SetMouseButton(0, true);
 		Frame.Tick();
-		Input.SetMousePosition(EditorScene.Over(-2, 1));
+		Input.SetMousePosition(EditorFixture.Over(-2, 1));
 		Frame.Tick();
 		Input.SetMouseButton(0, false);
 		Frame.Tick();
-		EditorScene.Near(new Vector3(-2, 0, 1), a.transform.position, 0.02f);
+		EditorFixture.Near(new Vector3(-2, 0, 1), a.transform.position, 0.02f);
 	}
 
 	[Fact]
@@ -322,23 +236,23 @@ public class EditorTests : IDisposable
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
 		GameObject b = S.Asset("Valve", 8, new Vector3(4, 0, 0));
 		GameObject c = S.Asset("Tank", 9, new Vector3(-4, 0, 0));
-		GameObject roof = EditorScene.Obj("Roof");
+		GameObject roof = EditorFixture.Obj("Roof");
 		roof.transform.position = new Vector3(4, 2, 0);
 		roof.AddComponent<BoxCollider>().size = new Vector3(4, 0.2f, 2);
 		RelatedTo.DefineRelationship("Int_Connected", a, c);
 		S.Edit(a);
 
 		Input.SetKey(KeyCode.LeftShift, true);
-		EditorScene.Click(EditorScene.Over(4, 0)); // through the roof to the valve
+		EditorFixture.Click(EditorFixture.Over(4, 0)); // through the roof to the valve
 		Assert.Same(a.transform, b.transform.parent);
-		EditorScene.Hold(KeyCode.Keypad6, 5);      // the group moves 1 to the right
-		EditorScene.Near(new Vector3(5, 0, 0), b.transform.position);
-		EditorScene.Click(EditorScene.Over(5, 0));
+		EditorFixture.Hold(KeyCode.Keypad6, 5);      // the group moves 1 to the right
+		EditorFixture.Near(new Vector3(5, 0, 0), b.transform.position);
+		EditorFixture.Click(EditorFixture.Over(5, 0));
 		Assert.Null(b.transform.parent);
-		EditorScene.Near(new Vector3(4, 0, 0), b.transform.position);
+		EditorFixture.Near(new Vector3(4, 0, 0), b.transform.position);
 		Input.SetKey(KeyCode.LeftShift, false);
 
-		EditorScene.Press(KeyCode.R);
+		EditorFixture.Press(KeyCode.R);
 		Assert.Equal(new[] { "Int_Connected" }, E.PopupMenu.Items.ToArray());
 		E.PopupMenu.transform.Find("Item0").GetComponent<Button>().onClick.Invoke();
 		Assert.Same(a.transform, c.transform.parent);
@@ -353,7 +267,7 @@ public class EditorTests : IDisposable
 		E.TranslatePanelY.text = "0";
 		E.TranslatePanelZ.text = "5";
 		E.SyncTranslateText();
-		EditorScene.Near(new Vector3(10, 5, 0), a.transform.position);
+		EditorFixture.Near(new Vector3(10, 5, 0), a.transform.position);
 		E.TranslatePanelX.text = "abc";
 		E.SyncTranslateText();
 		Assert.Equal("10", E.TranslatePanelX.text);
@@ -365,8 +279,8 @@ public class EditorTests : IDisposable
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
 		S.Edit(a);
 		S.Panel.StartScaling();
-		EditorScene.Hold(KeyCode.KeypadPlus, 50);
-		EditorScene.Near(new Vector3(1.01f, 1.01f, 1.01f), a.transform.localScale, 1e-4f);
+		EditorFixture.Hold(KeyCode.KeypadPlus, 50);
+		EditorFixture.Near(new Vector3(1.01f, 1.01f, 1.01f), a.transform.localScale, 1e-4f);
 		Assert.Equal(1.01f, float.Parse(E.ScalePanelX.text), 4);
 	}
 
@@ -390,9 +304,9 @@ public class EditorTests : IDisposable
 		S.Edit(a);
 		S.Panel.StartRotating();
 		Input.SetKey(KeyCode.LeftControl, true);
-		EditorScene.Press(KeyCode.Keypad4);
+		EditorFixture.Press(KeyCode.Keypad4);
 		Assert.Equal(315f, a.transform.rotation.eulerAngles.y, 2);
-		EditorScene.Press(KeyCode.Keypad4);
+		EditorFixture.Press(KeyCode.Keypad4);
 		Assert.Equal(270f, a.transform.rotation.eulerAngles.y, 2);
 		Assert.Equal(270f, float.Parse(E.RotatePanelY.text), 2);
 	}
@@ -402,13 +316,13 @@ public class EditorTests : IDisposable
 	{
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
 		S.Edit(a);
-		EditorScene.Press(KeyCode.L);
+		EditorFixture.Press(KeyCode.L);
 		Assert.True(S.Cam.orthographic && E.AssetAdjuster.GetComponent<ConnectorGrid>().LockPlaneToCamera);
 		Input.SetAxis("Mouse ScrollWheel", 1);
 		Frame.Tick();
 		Input.SetAxis("Mouse ScrollWheel", 0);
 		Assert.Equal(6f, S.Cam.orthographicSize);
-		EditorScene.Press(KeyCode.L);
+		EditorFixture.Press(KeyCode.L);
 		Assert.False(S.Cam.orthographic);
 	}
 
@@ -421,13 +335,13 @@ public class EditorTests : IDisposable
 		GameObject a = S.Asset("Pump", 7, new Vector3(3, 4, 5));
 		a.transform.localScale = new Vector3(2, 2, 2);
 		S.Edit(a);
-		EditorScene.Press(KeyCode.KeypadEnter);
+		EditorFixture.Press(KeyCode.KeypadEnter);
 		Assert.Equal("id=7\nposition=103,195,4\nrotation=0,0,0\nscale=2,2,2\noffsets=\n", S.Server.Read("locations/7"));
 
-		EditorScene.Hold(KeyCode.Keypad6, 50);
-		EditorScene.Near(new Vector3(4, 4, 5), a.transform.position);
+		EditorFixture.Hold(KeyCode.Keypad6, 50);
+		EditorFixture.Near(new Vector3(4, 4, 5), a.transform.position);
 		S.Panel.StopEditing();
-		EditorScene.Near(new Vector3(3, 4, 5), a.transform.position);
+		EditorFixture.Near(new Vector3(3, 4, 5), a.transform.position);
 		Assert.False(S.EditInterface.activeSelf);
 	}
 
@@ -444,7 +358,7 @@ public class EditorTests : IDisposable
 		Frame.Tick();
 		Frame.Tick();
 		Assert.Same(a, S.UI.GetSelection());
-		EditorScene.Near(new Vector3(0, 0.3f, 0.2f), a.transform.position); // within 2.5% of the camera distance
+		EditorFixture.Near(new Vector3(0, 0.3f, 0.2f), a.transform.position); // within 2.5% of the camera distance
 		Assert.Equal(90f, a.transform.rotation.eulerAngles.y, 2);
 		Assert.Equal(new Vector3(3, 3, 3), a.transform.localScale);
 		Assert.Contains("<behaviours", S.Server.Read("models/7.saved.xml"));
@@ -457,6 +371,7 @@ public class EditorTests : IDisposable
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
 		S.Srv.Username = "ed";
 		S.Srv.Password = "pw";
+		E.Builder.AroundAsset = 3;
 		S.UI.Select(a, "Values", false);
 		S.Panel.StartAnimating();
 		InterScene I = InterScene.Get();
@@ -482,17 +397,17 @@ public class EditorTests : IDisposable
 	public void J64_EditModeSwapsCamerasAndEscapeEndsIt()
 	{
 		GameObject target = S.Asset("Pump", 7, new Vector3(10, 0, 0));
-		GameObject bas = EditorScene.Obj("EditBase");
-		Camera editCam = EditorScene.Obj("EditCam", bas).AddComponent<Camera>();
+		GameObject bas = EditorFixture.Obj("EditBase");
+		Camera editCam = EditorFixture.Obj("EditCam", bas).AddComponent<Camera>();
 		bas.AddComponent<ObjectSelectionUI>();
 		bas.SetActive(false);
-		EditMode em = EditorScene.Obj("EditMode").AddComponent<EditMode>();
+		EditMode em = EditorFixture.Obj("EditMode").AddComponent<EditMode>();
 		em.EditModeBase = bas;
 		em.Begin(target);
 		Assert.False(S.Cam.gameObject.activeSelf);
 		Assert.True(bas.activeSelf);
-		EditorScene.Near(new Vector3(1, 0, 0), editCam.transform.forward);
-		EditorScene.Press(KeyCode.Escape);
+		EditorFixture.Near(new Vector3(1, 0, 0), editCam.transform.forward);
+		EditorFixture.Press(KeyCode.Escape);
 		Assert.False(bas.activeSelf);
 		Assert.True(S.Cam.gameObject.activeSelf);
 	}
@@ -500,32 +415,32 @@ public class EditorTests : IDisposable
 	[Fact]
 	public void J71_DraggingTheForwardArrow100PixelsMovesThePoint10Forward()
 	{
-		EditorScene.Obj("ForwardArrow").AddComponent<BoxCollider>();
-		GameObject def = EditorScene.Obj("Default");
+		EditorFixture.Obj("ForwardArrow").AddComponent<BoxCollider>();
+		GameObject def = EditorFixture.Obj("Default");
 		def.transform.position = new Vector3(1, 2, 3);
 		def.transform.rotation = Quaternion.Euler(0, 90, 0);
-		LineNodeEditor lne = EditorScene.Obj("LineNode").AddComponent<LineNodeEditor>();
+		LineNodeEditor lne = EditorFixture.Obj("LineNode").AddComponent<LineNodeEditor>();
 		lne.DefaultPoint = def;
-		lne.EditorPoint = EditorScene.Obj("EditorPoint");
-		Vector3 at = EditorScene.Over(0, 0);
+		lne.EditorPoint = EditorFixture.Obj("EditorPoint");
+		Vector3 at = EditorFixture.Over(0, 0);
 		Input.SetMousePosition(at);
 		Input.SetMouseButton(0, true);
 		Frame.Tick();
 		Input.SetMousePosition(at + new Vector3(60, 80, 0));
 		Frame.Tick();
-		EditorScene.Near(new Vector3(11, 2, 3), lne.EditorPoint.transform.position);
+		EditorFixture.Near(new Vector3(11, 2, 3), lne.EditorPoint.transform.position);
 	}
 
 	[Fact]
 	public void J72_TagObjectSwapsTheBoxForAMeshColliderAndEscapeSwapsBack()
 	{
 		GameObject g = S.Asset("Pump", 7, Vector3.zero);
-		ARTagger tagger = EditorScene.Obj("Tagger").AddComponent<ARTagger>();
+		ARTagger tagger = EditorFixture.Obj("Tagger").AddComponent<ARTagger>();
 		tagger.TagObject(g);
 		Frame.Tick();
 		Assert.Null(g.GetComponent<BoxCollider>());
-		Assert.Same(EditorScene.Cube, g.GetComponent<MeshCollider>().sharedMesh);
-		EditorScene.Press(KeyCode.Escape);
+		Assert.Same(EditorFixture.Cube, g.GetComponent<MeshCollider>().sharedMesh);
+		EditorFixture.Press(KeyCode.Escape);
 		Assert.Null(g.GetComponent<MeshCollider>());
 		Assert.Equal(Vector3.one, g.GetComponent<BoxCollider>().size);
 	}

@@ -11,21 +11,14 @@ public class EnvBuildTests : IDisposable
 {
     readonly string Data = Path.Combine(Path.GetTempPath(), "envbuild-" + Guid.NewGuid().ToString("N"));
     readonly WebApiServer Server;
-    GameObject Core, Env;
+    readonly GameObject Env;
 
-    // The host's part: the DataCore with its services pointed at the server, an Environment root and the builder
     public EnvBuildTests()
     {
         Frame.Reset();
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Server = new WebApiServer(Data);
-        int Port = Server.Start(0);
-        Core = new GameObject("DataCore");
-        Core.AddComponent<DataCore>();
-        Core.AddComponent<ARDIServer>().WebServerURL = "127.0.0.1:" + Port;
-        Core.AddComponent<InteractionSystem>();
-        Core.AddComponent<DynamicServerSource>();
-        Env = new GameObject("Environment");
+        Env = EnvironmentScene.Build("127.0.0.1:" + Server.Start(0)).Environment;
     }
 
     public void Dispose()
@@ -34,16 +27,15 @@ public class EnvBuildTests : IDisposable
         Directory.Delete(Data, true);
     }
 
-    void Build()
+    static void Build()
     {
-        new GameObject("Builder").AddComponent<TrainingEnvBuild>().Environment = Env;
         for (int i = 0; i < 30; i++)
             Frame.Tick();
     }
 
-    void Optimise()
+    static void Optimise()
     {
-        new GameObject("Optimiser").AddComponent<OptimisedEnvBuild>().Scene_BuildOptimisedVer();
+        EnvironmentScene.Optimise();
         for (int i = 0; i < 4; i++)
             Frame.Tick();
     }
@@ -101,7 +93,7 @@ public class EnvBuildTests : IDisposable
         Assert.False(Id.Secondary);
         Assert.Equal("1", Pump.GetComponent<ShowDashboard>().ItemID);
         Assert.Equal("Focus", Pump.GetComponent<FocusOn>().Name);
-        DynamicServerSource DSS = Core.GetComponent<DynamicServerSource>();
+        DynamicServerSource DSS = DataCore.GetCore().GetComponent<DynamicServerSource>();
         SharedVariable Flow = Pump.GetComponents<SharedVariable>().Single(V => V.Name == "Flow");
         Assert.Equal("42", Flow.Value);
         Assert.Equal("1:11:flow", DSS.GetAddressForProperty(Flow));
@@ -115,7 +107,7 @@ public class EnvBuildTests : IDisposable
         SharedVariable Opening = Valve.GetComponents<SharedVariable>().Single(V => V.Name == "Opening");
         Assert.Equal("15", Opening.Value);
         Assert.Equal("7:21:opening", DSS.GetAddressForProperty(Opening));
-        Assert.Contains(Opening, Core.GetComponent<InteractionSystem>().Properties);
+        Assert.Contains(Opening, DataCore.GetCore().GetComponent<InteractionSystem>().Properties);
         Assert.Equal(8, Valve.layer);
     }
 

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -26,7 +25,6 @@ public class ModelTweakTests : IDisposable
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Server = new WebApiServer(Dir);
         Port = Server.Start(0);
-        InterScene.Get().ServerURL = string.Empty;
     }
 
     public void Dispose()
@@ -36,102 +34,14 @@ public class ModelTweakTests : IDisposable
         InterScene.Get().ServerURL = string.Empty;
     }
 
-    static GameObject UI(string name, GameObject parent, bool active = true)
-    {
-        GameObject G = new GameObject(name);
-        G.AddComponent<RectTransform>();
-        if (parent != null)
-            G.transform.SetParent(parent.transform, false);
-        G.SetActive(active);
-        return G;
-    }
-
-    static T UI<T>(string name, GameObject parent) where T : Component => UI(name, parent).AddComponent<T>();
-
-    static GameObject Fields(string name, GameObject parent, params string[] names)
-    {
-        GameObject G = UI(name, parent);
-        UI<Text>("Title", G);
-        foreach (string N in names)
-            UI<InputField>(N, G);
-        return G;
-    }
-
-    // a property row template: titles, bind/add buttons, one control; inactive like the scene's
-    GameObject Row(string name, Action<GameObject> control)
-    {
-        GameObject G = UI(name, PropRegion);
-        G.AddComponent<Image>();
-        UI<Text>("AssetTitle", G);
-        UI<Text>("PropertyTitle", G);
-        UI<Button>("DisplayButton", G);
-        UI<Button>("AddButton", G);
-        control(G);
-        G.SetActive(false);
-        return G;
-    }
-
-    // The scene as the host holds it: camera rig, event system, the DataCore carrying the tool and its UI templates
+    // The scene as the host holds it, with the editor's hand-over to asset 1 on the stand-in
     void Build(bool run = true)
     {
         Frame.Reset();
-        GameObject Rig = new GameObject("Rig"), Arm = new GameObject("Arm");
-        Cam = new GameObject("Camera");
-        Arm.transform.SetParent(Rig.transform, false);
-        Cam.transform.SetParent(Arm.transform, false);
-        Cam.AddComponent<Camera>();
-        Cam.tag = "MainCamera";
-        Cam.transform.position = new Vector3(0, 0, -15);
-        new GameObject("EventSystem").AddComponent<EventSystem>();
-        GameObject Core = new GameObject("DataCore");
-        Core.AddComponent<DataCore>();
-        Core.AddComponent<InteractionSystem>();
-        M = Core.AddComponent<ModelTweakClicker>();
-        M.ServerName = "http://127.0.0.1:" + Port;
-        M.BaseID = 1;
-        M.AssetMaterial = new Material();
-        M.HolographicMaterial = new Material();
-
-        GameObject Canvas = UI("Canvas", null), Hidden = UI("Templates", null, false);
-        M.AssetNameDropdown = UI<Dropdown>("AssetName", Canvas);
-        M.AssetNameDropdown.itemText = UI<Text>("Label", M.AssetNameDropdown.gameObject);
-        M.AnimationButton = UI<Button>("AnimationButton", Canvas);
-        M.DeselectButton = UI("DeselectButton", Canvas);
-        M.AssetPanel = UI("AssetPanel", Canvas);
-        M.PropertyList = UI("PropertyList", Canvas);
-        M.ActionList = UI("ActionList", Canvas);
-        M.BPanel_ScriptSelect = UI<Dropdown>("ScriptSelect", Canvas);
-        M.BPanel_ScriptSelect.options.Add(new Dropdown.OptionData("Spin"));
-
-        BRegion = M.BPanel_Region = UI("EffectRegion", Canvas);
-        GameObject Card = M.BPanel_Connection = UI("Card", BRegion);
-        Card.AddComponent<ScriptOptions>();
-        Card.AddComponent<Expandable>().Host = BRegion.AddComponent<ExpandableHost>();
-        UI<Text>("Heading", Card);
-        UI<Text>("Linktext", Card);
-        UI<Button>("DeleteButton", UI("Properties", Card));
-        Card.SetActive(false);
-        M.BPanel_Input = Fields("Input", Hidden, "Value");
-        UI<Button>("Link", M.BPanel_Input);
-        M.BPanel_Bool = UI("Bool", Hidden);
-        UI("Tick", M.BPanel_Bool, false);
-        M.BPanel_Bool.AddComponent<Button>();
-        UI<Text>("Title", M.BPanel_Bool);
-        M.BPanel_Select = Fields("Select", Hidden);
-        M.BPanel_Select.AddComponent<Dropdown>().itemText = UI<Text>("Label", M.BPanel_Select);
-        M.BPanel_Vec3 = Fields("Vec3", Hidden, "X", "Y", "Z");
-        M.BPanel_Colour = Fields("Colour", Hidden, "R", "G", "B", "A");
-
-        PropRegion = M.PropAdjust_Region = UI("PropRegion", Canvas);
-        M.PropAdjust_Analogue = Row("Analogue", G => UI<Slider>("Slider", G));
-        M.PropAdjust_Enum = Row("Enum", G => UI<Dropdown>("Dropdown", G));
-        M.PropAdjust_Digital = Row("Digital", G =>
-        {
-            UI<Text>("ZeroText", G);
-            UI<Text>("OneText", G);
-            UI<Button>("Zero", G).gameObject.AddComponent<Image>();
-            UI<Button>("One", G).gameObject.AddComponent<Image>();
-        });
+        M = ModelScene.Build("127.0.0.1:" + Port, 1);
+        Cam = Camera.main.gameObject;
+        PropRegion = M.PropAdjust_Region;
+        BRegion = M.BPanel_Region;
         if (run)
             Ticks(5);
     }
@@ -189,10 +99,7 @@ public class ModelTweakTests : IDisposable
     public void Start_LoadsModelMetadataAndSavedBindingsFromTheHandOver()
     {
         Build(false);
-        M.ServerName = "http://localhost";
-        M.BaseID = 0;
-        InterScene.Get().ServerURL = "127.0.0.1:" + Port;
-        InterScene.Get().FocusAsset = 1;
+        Assert.Equal("http://localhost", M.ServerName);
         Ticks(5);
 
         Assert.Equal("http://127.0.0.1:" + Port, M.ServerName);

@@ -39,43 +39,12 @@ public class OptionsTutorialKinTests
         return new Resolution { width = w, height = h, refreshRate = hz };
     }
 
-    // The options panel as a scene holds it: the page wired to its controls, the camera rig, the touch pad.
-    static OptionsPage Page()
-    {
-        OrbitalCamera Rig = Make<OrbitalCamera>("Rig");
-        Camera Cam = Make<Camera>("Main Camera", Vector3.zero, Rig.transform);
-        Cam.gameObject.tag = "MainCamera";
-        OptionsPage P = Make<OptionsPage>("Options");
-        P.Cam = Rig;
-        P.LODTweaking = Make<AdvancedLOD>("LOD");
-        P.ResolutionList = Make<Dropdown>("Resolution");
-        P.ReloadList = Make<Dropdown>("Reload");
-        P.ReloadList.AddOptions(new List<string> { "Never", "Hourly", "Daily" });
-        P.Fullscreen = Make<Toggle>("Fullscreen");
-        P.HWCursor = Make<Toggle>("HWCursor");
-        P.InvertY = Make<Toggle>("InvertY");
-        P.NeverDisableAnim = Make<Toggle>("NeverDisable");
-        P.TouchOption = Make<Toggle>("TouchOption");
-        P.DetailSlide = Make<Slider>("Detail");
-        P.TouchPad = new GameObject("TouchPad");
-        return P;
-    }
-
-    static GameObject Core()
-    {
-        GameObject C = DataCore.GetCore();
-        C.AddComponent<SceneReloader>();
-        C.AddComponent<DynamicServerSource>();
-        return C;
-    }
-
     [Fact]
     public void J102_Start_ListsEachSizeOnceWithItsRatio_AndSelectsTheCurrentOrCustom()
     {
-        Core();
         Screen.SetResolutions(new[] { Res(1920, 1080), Res(1920, 1080, 144), Res(1280, 1024), Res(2560, 1080), Res(2048, 1024) });
         Screen.SetResolution(2560, 1080, true);
-        OptionsPage P = Page();
+        OptionsPage P = OptionsScene.Build();
         Frame.Tick();
 
         Assert.Equal(new[] { "1920x1080 (16:9)", "1280x1024 (4:3)", "2560x1080 (21:9)", "2048x1024" }, P.ResolutionList.options.Select(o => o.text));
@@ -89,7 +58,7 @@ public class OptionsTutorialKinTests
 
         // a size the screen does not list gets a "Custom" entry, which has no resolution behind it
         Screen.SetResolution(1600, 900, true);
-        P = Page();
+        P = OptionsScene.Build();
         Frame.Tick();
         Assert.Equal("Custom", P.ResolutionList.options.Last().text);
         Assert.Equal(5, P.ResolutionList.options.Count);
@@ -100,9 +69,9 @@ public class OptionsTutorialKinTests
     [Fact]
     public void J103_J110_EachHandlerChangesItsSetting_AndANewPageReadsThemBack()
     {
-        GameObject C = Core();
         Screen.SetResolutions(new[] { Res(1920, 1080), Res(1280, 1024) });
-        OptionsPage P = Page();
+        OptionsPage P = OptionsScene.Build();
+        GameObject C = DataCore.GetCore();
         Frame.Tick();
 
         P.ChangeResolution(1);
@@ -143,7 +112,7 @@ public class OptionsTutorialKinTests
             if (G != C)
                 UnityEngine.Object.Destroy(G);
         Frame.Tick();
-        P = Page();
+        P = OptionsScene.Build();
         Frame.Tick();
         Assert.Equal(1, P.ResolutionList.value);
         Assert.False(P.Fullscreen.isOn);
@@ -158,15 +127,13 @@ public class OptionsTutorialKinTests
 
     // -- Tutorial checks (J111-J115) --
 
-    static void Begin()
+    static KeyPressCheck[] Begin()
     {
-        Scenario S = Make<Scenario>("Tutorial");
-        S.enabled = false;
-        BeginTutorial B = Make<BeginTutorial>("Start Button");
-        B.Tut = S;
+        BeginTutorial B = OptionsScene.BuildTutorial();
         B.Begin();
-        Assert.True(S.enabled);
-        Assert.Same(S, Scenario.Instance);
+        Assert.True(B.Tut.enabled);
+        Assert.Same(B.Tut, Scenario.Instance);
+        return B.Tut.GetComponentsInChildren<KeyPressCheck>();
     }
 
     [Fact]
@@ -196,17 +163,9 @@ public class OptionsTutorialKinTests
     [Fact]
     public void J113_KeyChecks_ReportOnPressOnReleaseAndAfterHoldTimeAddsUp()
     {
-        Begin();
-        GameObject G = new GameObject("Checks");
-        KeyPressCheck Press = G.AddComponent<KeyPressCheck>(), Release = G.AddComponent<KeyPressCheck>(), Hold = G.AddComponent<KeyPressCheck>();
-        Press.WaitForKey = new List<KeyCode> { KeyCode.L };
-        Press.ActionComplete = "Pressed";
-        Release.WaitForKey = new List<KeyCode> { KeyCode.R };
-        Release.CheckType = KeyPressCheck.KeyPressType.OnRelease;
-        Release.ActionComplete = "Released";
-        Hold.WaitForKey = new List<KeyCode> { KeyCode.KeypadEnter };
-        Hold.CheckType = KeyPressCheck.KeyPressType.Hold;
-        Hold.ActionComplete = "Held";
+        // the tutorial's step waits for L pressed, R released and keypad Enter held
+        KeyPressCheck[] K = Begin();
+        KeyPressCheck Press = K[0], Hold = K[2];
 
         Input.SetKey(KeyCode.L, true);
         Input.SetKey(KeyCode.R, true);

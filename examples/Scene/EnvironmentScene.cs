@@ -1,0 +1,34 @@
+using UnityEngine;
+
+// Builds what a scene holds for the environment builders: the DataCore with its services on the web API,
+// an Environment root and the TrainingEnvBuild that starts the build in its Start
+public static class EnvironmentScene
+{
+    public static TrainingEnvBuild Build(string web)
+    {
+        // another scene's DataCore and services are reused
+        GameObject Core = DataCore.GetCore();
+        ARDIServer Srv = Core.GetComponent<ARDIServer>();
+        if (Srv == null)
+            Srv = Core.AddComponent<ARDIServer>();
+        Srv.WebServerURL = web;
+        if (Core.GetComponent<InteractionSystem>() == null)
+            Core.AddComponent<InteractionSystem>();
+        if (Core.GetComponent<DynamicServerSource>() == null)
+            Core.AddComponent<DynamicServerSource>();
+
+        TrainingEnvBuild Builder = new GameObject("Builder").AddComponent<TrainingEnvBuild>();
+        Builder.Environment = new GameObject("Environment");
+        return Builder;
+    }
+
+    // The optimised pass over the built assets. Nothing in the build calls it: the host does, once the build
+    // has logged "Environment Built". The editor's Builder does it when the editor's scene is there.
+    public static OptimisedEnvBuild Optimise()
+    {
+        EditorMode[] Ed = Object.FindObjectsOfType<EditorMode>();
+        OptimisedEnvBuild O = Ed.Length > 0 && Ed[0].Builder != null ? Ed[0].Builder : new GameObject("Optimiser").AddComponent<OptimisedEnvBuild>();
+        O.Scene_BuildOptimisedVer();
+        return O;
+    }
+}

@@ -1,0 +1,78 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+// Builds what a scene holds for the options page and the tutorial, with the fields wired as the scene would
+public static class OptionsScene
+{
+    // The options panel, its controls, the camera rig it sets up and a LOD controller; the DataCore keeps the services it reads
+    public static OptionsPage Build()
+    {
+        GameObject Core = DataCore.GetCore();
+        if (Core.GetComponent<SceneReloader>() == null)
+            Core.AddComponent<SceneReloader>();
+        if (Core.GetComponent<DynamicServerSource>() == null)
+            Core.AddComponent<DynamicServerSource>();
+
+        if (Camera.main == null)
+        {
+            // the page finds the rig as the main camera's parent
+            GameObject Rig = new GameObject("Camera Rig");
+            Rig.AddComponent<OrbitalCamera>();
+            GameObject Cam = Node("Main Camera", Rig.transform);
+            Cam.tag = "MainCamera";
+            Cam.AddComponent<Camera>();
+        }
+
+        OptionsPage P = new GameObject("Options").AddComponent<OptionsPage>();
+        P.Cam = Camera.main.transform.parent.GetComponent<OrbitalCamera>();
+        P.LODTweaking = new GameObject("LOD").AddComponent<AdvancedLOD>();
+        P.ResolutionList = Node("Resolution", P.transform).AddComponent<Dropdown>();
+        P.ReloadList = Node("Reload", P.transform).AddComponent<Dropdown>();
+        P.ReloadList.AddOptions(new List<string> { "Never", "Hourly", "Daily" });
+        P.Fullscreen = Node("Fullscreen", P.transform).AddComponent<Toggle>();
+        P.HWCursor = Node("HWCursor", P.transform).AddComponent<Toggle>();
+        P.InvertY = Node("InvertY", P.transform).AddComponent<Toggle>();
+        P.NeverDisableAnim = Node("NeverDisable", P.transform).AddComponent<Toggle>();
+        P.TouchOption = Node("TouchOption", P.transform).AddComponent<Toggle>();
+        P.DetailSlide = Node("Detail", P.transform).AddComponent<Slider>();
+        P.DetailSlide.minValue = 1;
+        P.TouchPad = new GameObject("TouchPad");
+
+        // the controls' change events call the page's handlers (the Toggle stand-in keeps state only)
+        P.ResolutionList.onValueChanged.AddListener(P.ChangeResolution);
+        P.ReloadList.onValueChanged.AddListener(i => P.SetReloadInterval());
+        P.DetailSlide.onValueChanged.AddListener(P.ChangeDistance);
+        return P;
+    }
+
+    // The tutorial: its start button, the scenario (enabled by the button) and a key press step of checks
+    public static BeginTutorial BuildTutorial()
+    {
+        Scenario S = new GameObject("Tutorial").AddComponent<Scenario>();
+        S.enabled = false;
+        BeginTutorial B = new GameObject("Start Button").AddComponent<BeginTutorial>();
+        B.Tut = S;
+
+        GameObject Step = Node("Checks", S.transform);
+        Check(Step, KeyCode.L, KeyPressCheck.KeyPressType.OnPress, "Pressed");
+        Check(Step, KeyCode.R, KeyPressCheck.KeyPressType.OnRelease, "Released");
+        Check(Step, KeyCode.KeypadEnter, KeyPressCheck.KeyPressType.Hold, "Held");
+        return B;
+    }
+
+    static void Check(GameObject step, KeyCode key, KeyPressCheck.KeyPressType type, string action)
+    {
+        KeyPressCheck K = step.AddComponent<KeyPressCheck>();
+        K.WaitForKey = new List<KeyCode> { key };
+        K.CheckType = type;
+        K.ActionComplete = action;
+    }
+
+    static GameObject Node(string name, Transform parent)
+    {
+        GameObject G = new GameObject(name);
+        G.transform.SetParent(parent);
+        return G;
+    }
+}
