@@ -153,6 +153,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
             }
             GameObject G = W.text[0] == ';' ? FBXCreator.CreateFromText(W.text, false) : OBJCreator.CreateFromText(W.text, Detail.Name, false);
             G.name = Detail.Name;
+            G.AddComponent<OriginalScaling>().OriginalScale = G.transform.localScale;
             G.transform.SetParent(Environment.transform, false);
             G.transform.localPosition = Location;
             G.transform.localRotation = Facing;

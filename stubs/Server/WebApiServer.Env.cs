@@ -75,7 +75,9 @@ public partial class WebApiServer
         XmlDocument doc = new XmlDocument();
         doc.LoadXml(xml ?? "<asset><id>" + id + "</id><properties /></asset>");
         XmlNode props = doc.GetElementsByTagName("properties")[0];
-        SetProperty(doc, props, "LOCATION", Arg(f, "position") + "|" + Arg(f, "scale") + "|" + quat);
+        // the editor posts (x, site y, height); the location holds the scene's (x, height, site y)
+        string[] p = Arg(f, "position").Split(',');
+        SetProperty(doc, props, "LOCATION", p[0] + "," + p[2] + "," + p[1] + "|" + Arg(f, "scale") + "|" + quat);
         SetProperty(doc, props, "OFFSETS", Arg(f, "offsets"));
         return doc.OuterXml;
     }

@@ -9,6 +9,6 @@ namespace UnityEngine
 
         public static int GetInt(string key) => ints.TryGetValue(key, out int v) ? v : 0;
         public static void SetInt(string key, int value) => ints[key] = value;
-        public static void DeleteAll() => ints.Clear();
+        internal static void DeleteAll() => ints.Clear();
     }
 }

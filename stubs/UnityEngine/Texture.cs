@@ -3,8 +3,6 @@ namespace UnityEngine
 {
     public class Texture : Object
     {
-        internal int width, height;
-
         protected Texture() { }
     }
 
@@ -14,11 +12,5 @@ namespace UnityEngine
 
         // from downloaded image bytes (WWW.texture); the image is not decoded
         internal Texture2D(byte[] data) { this.data = data; }
-
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 }
