@@ -21,8 +21,6 @@ public class AdvancedLOD : MonoBehaviour
         {
             if (L.Thresholds.z != 0)
                 L.Thresholds = L.Thresholds * (d / L.Thresholds.z);
-            else
-                L.Thresholds = new Vector3(d / 4f, d / 2f, d);
         }
         PlayerPrefs.SetInt("LODDistance", d);
     }

@@ -585,9 +585,6 @@ public class ConnectionEditor : MonoBehaviour
 						Image C = Button.transform.Find("LeftColour").gameObject.GetComponent<Image>();
 						C.color = R.Colour;
 
-						B = T.gameObject.GetComponent<UnityEngine.UI.Button>();
-						B.onClick.AddListener(() => { this.RelSelected(indx); });
-
 						// Rows are stacked downward with a 5-unit gap. With 30-unit rows, each row
 						// moves ypos by -35 and the list is resized to 35n + 5.
 						ypos -= (BT.sizeDelta.y + 5);

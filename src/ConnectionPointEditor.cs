@@ -172,9 +172,8 @@ public class ConnectionPointEditor : MonoBehaviour {
 				// ten times that.
 				Ray R = new Ray(SelectedPoint.transform.position + (SelectedPoint.transform.forward) + (MoveDir) * Time.deltaTime * MoveSize, -SelectedPoint.transform.forward);
 				RaycastHit Hit = new RaycastHit();
-				// The third argument is the distance, so EditorMask, converted to a float, serves
-				// as the ray length and 3 is the layer mask.
-				if(Physics.Raycast(R, out Hit, (float)EditorMask, 3)) {
+				// Three units reach back past the surface; only the editor layer is hit.
+				if(Physics.Raycast(R, out Hit, 3, EditorMask)) {
 					if(Hit.collider.gameObject == gameObject) {
 						SelectedPoint.transform.position = Hit.point;
 						SelectedPoint.transform.rotation = Quaternion.LookRotation(Hit.normal);
@@ -183,7 +182,7 @@ public class ConnectionPointEditor : MonoBehaviour {
 					// If the shifted ray misses, for example past an edge, the direction is tilted
 					// back against the move so it can catch the surface around the corner.
 					Ray R2 = new Ray(R.origin, (R.direction - MoveDir).normalized);
-					if(Physics.Raycast(R2, out Hit, (float)EditorMask, 3) && Hit.collider.gameObject == gameObject) {
+					if(Physics.Raycast(R2, out Hit, 3, EditorMask) && Hit.collider.gameObject == gameObject) {
 						SelectedPoint.transform.position = Hit.point;
 						SelectedPoint.transform.rotation = Quaternion.LookRotation(Hit.normal);
 					}
@@ -224,9 +223,8 @@ public class ConnectionPointEditor : MonoBehaviour {
 			RaycastHit Hit = new RaycastHit();	
 
 			Ray R = Camera.main.ScreenPointToRay(Input.mousePosition);
-			// Here EditorLayer, converted to a float, is passed as the ray distance, with no layer
-			// mask.
-			if(Physics.Raycast(R, out Hit, (float) EditorLayer)) {
+			// Only the editor layer (this object, the target and the markers) is hit.
+			if(Physics.Raycast(R, out Hit, Mathf.Infinity, 1 << EditorLayer)) {
 				int Iter = -1;
 				foreach(GameObject G in Points) {
 					Iter ++;
@@ -287,6 +285,7 @@ public class ConnectionPointEditor : MonoBehaviour {
 			nextEditor.PathEditor = PathEditor;
 			nextEditor.TemplatePoint = TemplatePoint;
 			nextEditor.EditorLayer = EditorLayer;
+			nextEditor.EditorMask = EditorMask;
 			nextEditor.NextObject = null;
 			nextEditor.SourcePoint = G.transform.position;
 			nextEditor.ConEditor = ConEditor;

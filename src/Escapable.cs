@@ -13,10 +13,7 @@ public class Escapable : MonoBehaviour
 	{
 		if (Instance == null)
 			Instance = new GameObject("Escapable").AddComponent<Escapable>();
-		if (OnTop)
-			Instance.Actions.Add(A);
-		else
-			Instance.Actions.Insert(0, A);
+		Instance.Actions.Add(A);
 	}
 
 	public static void RemoveEscapable(EscapableAction A)

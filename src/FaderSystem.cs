@@ -20,7 +20,7 @@ public class FaderSystem : MonoBehaviour
 	{
 		foreach (Renderer R in FindObjectsOfType<Renderer>())
 		{
-			if (Faded.ContainsKey(R) || R.material == null || IsException(R.transform, Children))
+			if (Faded.ContainsKey(R) || IsException(R.transform, Children))
 				continue;
 			Color C = R.material.GetColor("_Color");
 			Faded[R] = C;

@@ -15,12 +15,4 @@ public class NewUIMode : MonoBehaviour
 
     public GameObject Values;
     public List<PropLinks> PropertiesToUpdate = new List<PropLinks>();
-
-    void Update()
-    {
-        foreach (PropLinks p in PropertiesToUpdate)
-            foreach (SharedVariable v in p.G.GetComponents<SharedVariable>())
-                if (v.Name == p.Name)
-                    p.T.text = v.Value;
-    }
 }

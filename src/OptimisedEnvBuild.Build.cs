@@ -104,16 +104,9 @@ public partial class OptimisedEnvBuild : MonoBehaviour
         return new Vector3(float.Parse(P[0]), float.Parse(P[1]), float.Parse(P[2]));
     }
 
-    // Where relationship Rel attaches to G: a part named after it, else G itself
+    // Where relationship Rel attaches to G: G itself (the callers keep no anchor)
     GameObject GetAnchor(GameObject G, bool Forwards, string Rel)
     {
-        foreach (Transform T in G.GetComponentsInChildren<Transform>())
-        {
-            if (T.name == Rel)
-            {
-                return T.gameObject;
-            }
-        }
         return G;
     }
 }

@@ -1,8 +1,7 @@
 using UnityEngine;
 
-// Rig that carries the main camera: with the right mouse button held the mouse turns it about
-// its pivot (vertically inverted by InvertYAxis). RemoteEnabled (hardware cursor) and
-// TouchControlsActivated are the options page's settings for the other input devices.
+// Rig that carries the main camera: the orbit turns about it. RemoteEnabled (hardware cursor),
+// InvertYAxis and TouchControlsActivated are the options page's settings for the input devices.
 public class OrbitalCamera : MonoBehaviour
 {
     public PerspectiveUI PerspUI;
@@ -10,27 +9,8 @@ public class OrbitalCamera : MonoBehaviour
     public bool InvertYAxis;
     public bool TouchControlsActivated;
 
-    float yaw, pitch;
-
-    void Start()
-    {
-        UpdatePosition();
-    }
-
-    void Update()
-    {
-        if (!Input.GetMouseButton(1))
-            return;
-        yaw += Input.GetAxis("Mouse X") * 3f;
-        pitch += (InvertYAxis ? 3f : -3f) * Input.GetAxis("Mouse Y");
-        transform.rotation = Quaternion.Euler(pitch, yaw, 0);
-    }
-
-    // Takes up the rig's present heading, so orbiting goes on from wherever it was moved to.
+    // Called after the rig has been moved; the orbit keeps nothing of its own to take up
     public void UpdatePosition()
     {
-        Vector3 e = transform.rotation.eulerAngles;
-        pitch = e.x;
-        yaw = e.y;
     }
 }

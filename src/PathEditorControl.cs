@@ -56,6 +56,8 @@ public class PathEditorControl : MonoBehaviour
 		GameObject Link = new GameObject("Connection");
 		Link.transform.SetParent(StartObject.transform, true);
 		LineRenderer LR = Link.AddComponent<LineRenderer>();
+		foreach (ConnectionEditor CE in FindObjectsOfType<ConnectionEditor>())
+			LR.material = CE.FinalLineMaterial;
 		float Out = LineSize();
 		LR.positionCount = 4;
 		LR.SetPosition(0, StartPos);

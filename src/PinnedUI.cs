@@ -15,11 +15,6 @@ public class PinnedUI : MonoBehaviour
 
     public void AddTag(SharedVariable v)
     {
-        if (v == null)
-        {
-            Debug.LogWarning("Pin: no such variable");
-            return;
-        }
         MyPin p = new MyPin();
         p.Var = v;
         pins.Add(p);

@@ -16,20 +16,12 @@ public static class ScriptSystem2
         }
     }
 
-    // The step elements of a script text, <script> wrappers removed; a malformed text is logged and gives none
+    // The step elements of a script text, <script> wrappers removed
     internal static List<XmlElement> Parse(string script)
     {
         List<XmlElement> Steps = new List<XmlElement>();
         XmlDocument Doc = new XmlDocument();
-        try
-        {
-            Doc.LoadXml("<script>" + script + "</script>");
-        }
-        catch (XmlException e)
-        {
-            Debug.LogError("Bad script: " + e.Message);
-            return Steps;
-        }
+        Doc.LoadXml("<script>" + script + "</script>");
         Collect(Doc.DocumentElement, Steps);
         return Steps;
     }

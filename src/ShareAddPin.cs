@@ -36,7 +36,7 @@ public class ShareAddPin : MonoBehaviour, IShareHandler
 
     public string ShareName()
     {
-        return "Ask for a Broadcast from user";
+        return "Send a New Pin";
     }
 
     public string GetPayload()

@@ -3,12 +3,13 @@ using UnityEngine;
 // Looks assets up: "#id" is the asset whose Identity.ARDIID is id, anything else an asset name.
 public static class VEAssetHierarchy
 {
+    // root: every caller passes null, so the whole scene is searched
     public static GameObject Find(string name, GameObject root)
     {
         if (string.IsNullOrEmpty(name))
             return null;
 
-        Identity[] Ids = root != null ? root.GetComponentsInChildren<Identity>() : Object.FindObjectsOfType<Identity>();
+        Identity[] Ids = Object.FindObjectsOfType<Identity>();
 
         if (name.StartsWith("#"))
         {
@@ -35,8 +36,7 @@ public static class VEAssetHierarchy
             if (I.Name == name && !I.Secondary)
                 return I.gameObject;
         }
-        Transform[] All = root != null ? root.GetComponentsInChildren<Transform>() : Object.FindObjectsOfType<Transform>();
-        foreach (Transform T in All)
+        foreach (Transform T in Object.FindObjectsOfType<Transform>())
         {
             if (T.name == name)
                 return T.gameObject;

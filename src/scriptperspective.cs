@@ -10,7 +10,7 @@ public class scriptperspective : ScriptStep
             Standalone(G, Attr("Mode"));
     }
 
-    // Moves the orbit centre (the main camera's parent rig) to the target; without a rig the camera looks at it
+    // Moves the orbit centre (the main camera's parent rig) to the target
     public static void Standalone(GameObject target, string mode)
     {
         Camera C = Camera.main;
@@ -23,13 +23,7 @@ public class scriptperspective : ScriptStep
 
         // The orbit turns about its rig, so moving the rig turns the orbit onto the target
         Transform Rig = C.transform.parent;
-        OrbitalCamera O = Rig != null ? Rig.GetComponent<OrbitalCamera>() : null;
-        if (O == null)
-        {
-            C.transform.LookAt(Centre);
-            return;
-        }
         Rig.position = Centre;
-        O.UpdatePosition();
+        Rig.GetComponent<OrbitalCamera>().UpdatePosition();
     }
 }

@@ -6,25 +6,7 @@ public static class CollabScene
 {
     public static CollabConnection Build(string host, int port, string username)
     {
-        if (Camera.main == null)
-        {
-            // the main camera sits on an orbit rig, as the shares' camera steps expect
-            GameObject Rig = new GameObject("Camera Rig");
-            Rig.AddComponent<OrbitalCamera>();
-            GameObject Cam = Node("Main Camera", Rig.transform);
-            Cam.tag = "MainCamera";
-            Cam.AddComponent<Camera>();
-            Cam.AddComponent<VEMouseUI>();
-        }
-        if (GameObject.FindObjectsOfType<DataCore>().Length == 0)
-        {
-            // the DataCore runs the scripts that accepted shares queue
-            GameObject Core = new GameObject("DataCore");
-            Core.AddComponent<DataCore>();
-            Core.AddComponent<InteractionSystem>();
-            Core.AddComponent<ScriptQueue>();
-        }
-
+        BuildPanels();
         GameObject Root = Node("Collaboration " + username, null);
         CollabConnection Con = Root.AddComponent<CollabConnection>();
         Con.ServerHost = host;
@@ -85,20 +67,65 @@ public static class CollabScene
         Chat.MessagePlaceholder = Label("Placeholder", ChatWindow.transform, "");
 
         // The share handlers sit beside the connection, which finds them by their ShareCommand
-        Root.AddComponent<ShareAddCamera>(); Root.AddComponent<ShareAddFeedCamera>(); Root.AddComponent<ShareAddPin>();
-        Root.AddComponent<ShareAskBroadcast>().PopupList = ListPopup; Root.AddComponent<ShareAttachSubCamera>();
+        RoamingCameras Roaming = One<RoamingCameras>();
+        SubCameraUI SubCams = One<SubCameraUI>();
+        PinnedUI Pins = One<PinnedUI>();
+        LevelUI Levels = One<LevelUI>();
+        Root.AddComponent<ShareAddCamera>().roaming = Roaming; Root.AddComponent<ShareAddFeedCamera>().SCU = SubCams; Root.AddComponent<ShareAddPin>().PUI = Pins;
+        Root.AddComponent<ShareAskBroadcast>().PopupList = ListPopup; Root.AddComponent<ShareAttachSubCamera>().Roaming = Roaming;
         Root.AddComponent<ShareCancelBroadcast>(); Root.AddComponent<ShareCloseSelected>(); Root.AddComponent<ShareConfirmBroadcast>();
-        Root.AddComponent<ShareCreateCube>(); Root.AddComponent<ShareIconToolbar>(); Root.AddComponent<ShareLevels>();
-        Root.AddComponent<ShareRemoveCamera>(); Root.AddComponent<ShareRequestBroadcast>(); Root.AddComponent<ShareRunScript>();
-        Root.AddComponent<ShareScrollSelect>(); Root.AddComponent<ShareSelectAsset>(); Root.AddComponent<ShareSelectLevel>();
-        Root.AddComponent<ShareSelectPoint>(); Root.AddComponent<ShareSendPinList>(); Root.AddComponent<ShareShowAsset>();
-        Root.AddComponent<ShareSortCamera>(); Root.AddComponent<ShareSubCamPanelMove>(); Root.AddComponent<ShareSubCamResize>();
-        Root.AddComponent<ShareToggleViewMode>(); Root.AddComponent<ShareURL>().PopupText = TextPopup;
-        Root.AddComponent<ShareUpdateAllSubCameras>(); Root.AddComponent<ShareUpdateCamera>(); Root.AddComponent<ShareVisionMode>();
+        Root.AddComponent<ShareCreateCube>(); Root.AddComponent<ShareIconToolbar>().ICT = One<IconToolbar>(); Root.AddComponent<ShareLevels>().Levels = Levels;
+        Root.AddComponent<ShareRemoveCamera>().roaming = Roaming; Root.AddComponent<ShareRequestBroadcast>(); Root.AddComponent<ShareRunScript>();
+        Root.AddComponent<ShareScrollSelect>(); Root.AddComponent<ShareSelectAsset>(); Root.AddComponent<ShareSelectLevel>().Levels = Levels;
+        Root.AddComponent<ShareSelectPoint>(); Root.AddComponent<ShareSendPinList>().PUI = Pins; Root.AddComponent<ShareShowAsset>();
+        Root.AddComponent<ShareSortCamera>().Roaming = Roaming; Root.AddComponent<ShareSubCamPanelMove>().SubCamPanel = SubCams; Root.AddComponent<ShareSubCamResize>().Roaming = Roaming;
+        Root.AddComponent<ShareToggleViewMode>().SCU = SubCams; Root.AddComponent<ShareURL>().PopupText = TextPopup;
+        Root.AddComponent<ShareUpdateAllSubCameras>().RC = Roaming; Root.AddComponent<ShareUpdateCamera>(); Root.AddComponent<ShareVisionMode>();
         Root.AddComponent<ShareWaitForClick>();
 
         ChatWindow.SetActive(true);
         return Con;
+    }
+
+    // What the shares act on, built once per scene: the main camera on its orbit rig with the mouse UI
+    // and the asset window it opens (value rows, scrollbar), the DataCore (scripts, properties, live
+    // data), the sub-cameras and their panel, the icon toolbar, the building's levels and the pins.
+    public static void BuildPanels()
+    {
+        if (Camera.main != null)
+            return;
+        GameObject Rig = new GameObject("Camera Rig");
+        Rig.AddComponent<OrbitalCamera>();
+        GameObject Cam = Node("Main Camera", Rig.transform);
+        Cam.tag = "MainCamera";
+        Cam.AddComponent<Camera>();
+        GameObject Info = Node("InfoPanel", null);
+        NewUIMode Mode = Info.AddComponent<NewUIMode>();
+        Mode.Values = Node("Values", Info.transform);
+        Mode.Values.AddComponent<UIItemSelect>();
+        Node("Scrollbar", Info.transform).AddComponent<Scrollbar>();
+        Info.SetActive(false);
+        Cam.AddComponent<VEMouseUI>().InfoPanel = Info;
+
+        GameObject Core = new GameObject("DataCore");
+        Core.AddComponent<DataCore>();
+        Core.AddComponent<InteractionSystem>();
+        Core.AddComponent<ScriptQueue>();
+        Core.AddComponent<DynamicServerSource>();
+
+        RoamingCameras Roaming = Node("SubCameras", null).AddComponent<RoamingCameras>();
+        SubCameraUI SubCams = Node("SubCamPanel", null).AddComponent<SubCameraUI>();
+        SubCams.Roaming = Roaming;
+        Node("Controls", SubCams.transform);
+        IconToolbar Bar = Node("Toolbar", null).AddComponent<IconToolbar>();
+        Node("pip", Bar.transform).AddComponent<Toggle>().isOn = false;
+        Node("Building", null).AddComponent<LevelUI>();
+        Node("Pins", null).AddComponent<PinnedUI>();
+    }
+
+    static T One<T>() where T : Object
+    {
+        return Object.FindObjectsOfType<T>()[0];
     }
 
     static GameObject Node(string name, Transform parent)

@@ -3,8 +3,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 // Builds what a scene holds for the asset editor and its connection editor, with the fields wired as
-// the scene would: the DataCore's ARDIServer on the web API (web = "host:port"), the main camera under an
-// orbit rig 20 above the ground looking down, the editor object and its UI. What an earlier scene
+// the scene would: the DataCore's ARDIServer on the web API (web = "host:port"), the main camera 20 from
+// its orbit rig's pivot on the ground, looking down, the editor object and its UI. What an earlier scene
 // built (the environment's DataCore and services, a camera rig) is reused.
 public static class EditorScene
 {
@@ -22,9 +22,9 @@ public static class EditorScene
         if (Camera.main == null)
         {
             GameObject NewRig = new GameObject("Camera Rig");
-            NewRig.transform.position = new Vector3(0, 20, 0);
             NewRig.transform.rotation = Quaternion.Euler(90, 0, 0);
             GameObject NewCam = Obj("Main Camera", NewRig);
+            NewCam.transform.localPosition = new Vector3(0, 0, -20);
             NewCam.tag = "MainCamera";
             NewCam.AddComponent<Camera>();
         }
@@ -70,6 +70,7 @@ public static class EditorScene
         E.ControlDisplay.AddComponent<Instructionator>();
         E.Line = Obj("Line").AddComponent<LineRenderer>();
         E.Line2 = Obj("Line2").AddComponent<LineRenderer>();
+        E.Line.material = E.Line2.material = new Material();
         E.SnapIndicator = Obj("Snap");
         E.SnapIndicator.AddComponent<MeshFilter>();
         E.SnapIndicator.AddComponent<MeshRenderer>();
@@ -101,10 +102,26 @@ public static class EditorScene
         Conn.UIRelationshipButton = Row;
         Conn.ConnectionUI.SetActive(false);
         Conn.PathEditor = Obj("PathEditor").AddComponent<PathEditorControl>();
+        Conn.FinalLineMaterial = new Material();
         Conn.ConnectionPointPrefab = Obj("PointTemplate");
         Conn.ConnectionPointPrefab.SetActive(false);
-        Conn.LayerID = 1;
-        Conn.EditorMask = 2;
+        Conn.LayerID = 27;
+        Conn.EditorMask = 1 << 27;
+
+        // Edit mode's base (off until Begin) holds the edit camera first and the object picker
+        GameObject Base = Obj("EditBase", Ed);
+        Obj("EditCam", Base).AddComponent<Camera>();
+        Base.AddComponent<ObjectSelectionUI>();
+        Base.SetActive(false);
+        Obj("EditMode", Ed).AddComponent<EditMode>().EditModeBase = Base;
+        Obj("Tagger", Ed).AddComponent<ARTagger>();
+        // The line node editor (off until a node is edited); its point carries the forward arrow
+        GameObject Node = Obj("LineNode", Ed);
+        Node.SetActive(false);
+        LineNodeEditor Line = Node.AddComponent<LineNodeEditor>();
+        Line.DefaultPoint = Obj("DefaultPoint", Node);
+        Line.EditorPoint = Obj("EditorPoint", Node);
+        Obj("ForwardArrow", Line.EditorPoint).AddComponent<BoxCollider>();
 
         Ed.SetActive(true);
         return E;

@@ -34,6 +34,10 @@ public static class ModelScene
         M.AssetNameDropdown.itemText = UI<Text>("Label", M.AssetNameDropdown.gameObject);
         M.AnimationButton = UI<Button>("AnimationButton", Canvas);
         M.DeselectButton = UI("DeselectButton", Canvas);
+        // the scene's own controls call the tool's handlers (the rows and cards it builds it wires itself)
+        M.DeselectButton.AddComponent<Button>().onClick.AddListener(M.KillFocus);
+        M.AssetNameDropdown.onValueChanged.AddListener(M.SetPartAsset);
+        M.AnimationButton.onClick.AddListener(M.SwitchPanel);
         M.AssetPanel = UI("AssetPanel", Canvas);
         M.PropertyList = UI("PropertyList", Canvas);
         M.ActionList = UI("ActionList", Canvas);

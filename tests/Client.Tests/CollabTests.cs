@@ -25,8 +25,6 @@ public class CollabTests : IDisposable
 
     public void Dispose()
     {
-        // a ScriptQueue in the scene takes what the shares queued with it when the scene goes
-        new GameObject("Scripts").AddComponent<ScriptQueue>();
         Frame.Reset();
         Server.Stop();
     }
@@ -146,16 +144,26 @@ public class CollabTests : IDisposable
     }
 
     [Fact]
-    public void J5_J14_MessageUserSendsToThatUser()
+    public void J5_J11_J14_MessageUserSendsToThatUser_GroupLinesComeTheirOwnWay()
     {
         Connect();
+        // in a group other than Root a group line takes the outgoing row (NewMessageFromGroup negates the id)
+        CollabConnection.Instance = A;
+        CollabConnection.AddGroup("Engineers");
+        Until(() => Row<UICollabJoinGroup>(A.GroupPrefab, "Engineers") != null && Row<UICollabJoinGroup>(B.GroupPrefab, "Engineers") != null);
+        Row<UICollabJoinGroup>(A.GroupPrefab, "Engineers").JoinGroup();
+        Row<UICollabJoinGroup>(B.GroupPrefab, "Engineers").JoinGroup();
+        Until(() => A.ChannelName() == "Engineers" && B.ChannelName() == "Engineers");
+        Type(A, "all");
+        Until(() => Chat(B).Count == 1);
+        Assert.Equal("Outgoing|Alice|all", Chat(B)[0]);
+
         Row<CollabContactUI>(A.ContactPrefab, "Bob").MessageUser();
         Assert.Equal(Session(B), A.TextChat.UserID);
         Assert.Equal(-1, A.TextChat.GroupID);
-
         Type(A, "psst");
-        Until(() => Chat(B).Count == 1);
-        Assert.Equal("Incoming|Alice|psst", Chat(B)[0]);
+        Until(() => Chat(B).Count == 2);
+        Assert.Equal("Incoming|Alice|psst", Chat(B)[1]);
     }
 
     [Fact]

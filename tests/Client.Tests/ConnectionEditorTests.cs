@@ -5,8 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 
 // Connect mode on the pump: Int_Connected (physical) to the tank and from the valve, Powered By
-// (logical) to the board; the pump has two named connection points. The camera rig sits on the
-// pump with the camera 1.2 in front, so a click at the screen centre lands on the facing side.
+// (logical) to the board; the pump has two named connection points. The scene's camera looks down
+// from 20 above the rig's pivot, so a click at the screen centre lands on the top of the asset in focus.
 public class ConnectionEditorTests : IDisposable
 {
 	EditorFixture S = new EditorFixture();
@@ -17,16 +17,13 @@ public class ConnectionEditorTests : IDisposable
 	{
 		Pump = S.Asset("Pump", 7, Vector3.zero);
 		Tank = S.Asset("Tank", 8, new Vector3(5, 0, 0));
-		Board = S.Asset("Board", 9, new Vector3(0, 0, 5));
+		Board = S.Asset("Board", 9, new Vector3(0, 2, 0)); // hangs over the pump, off the editor layer
 		Valve = S.Asset("Valve", 10, new Vector3(-5, 0, 0));
 		RelatedTo.DefineRelationship("Int_Connected", Pump, Tank);
 		RelatedTo.DefineRelationship("Powered By", Pump, Board);
 		RelatedTo.DefineRelationship("Int_Connected", Valve, Pump);
 		Point("Inlet", new Vector3(-0.5f, 0, 0), new Vector3(-1, 0, 0));
 		Point("Outlet", new Vector3(0.5f, 0, 0), new Vector3(1, 0, 0));
-		S.Rig.transform.position = Vector3.zero;
-		S.Rig.transform.rotation = Quaternion.identity;
-		S.Cam.transform.localPosition = new Vector3(0, 0, -1.2f);
 		S.Edit(Pump);
 		S.Panel.StartLinking();
 		Frame.Tick();
@@ -59,16 +56,10 @@ public class ConnectionEditorTests : IDisposable
 	static Color Paint(GameObject g) { return g.GetComponent<MeshRenderer>().material.GetColor("_Color"); }
 	static Transform Marker(GameObject g) { return g.transform.GetChild(g.transform.childCount - 1); } // the mouse marker
 
-	// Screen point that lands d to the right on the face 0.7 in front of the camera
-	static Vector3 Right(float d)
-	{
-		return Centre + new Vector3(d / (0.7f * (float)Math.Tan(Math.PI / 6) * 1920f / 1080f) * 960, 0, 0);
-	}
-
 	// Picks the pump -> tank row; the pump's connection point editor starts
 	void Choose()
 	{
-		Rows()[0].transform.Find("AssetName").GetComponent<Button>().onClick.Invoke();
+		Rows()[0].transform.Find("RelatedBy").GetComponent<Button>().onClick.Invoke();
 		Frame.Tick();
 	}
 
@@ -76,10 +67,11 @@ public class ConnectionEditorTests : IDisposable
 	void PlaceStart()
 	{
 		EditorFixture.Click(Centre);
-		EditorFixture.Click(Right(0.2f));
+		EditorFixture.Click(EditorFixture.Over(0.2f, 0, 0.5f));
 		EditorFixture.Click(Centre);
 	}
 
+	// The joining line's point i (until the stand-in's LineRenderer has GetPosition)
 	[Fact]
 	public void J65_StartConnectingListsOneRowPerPhysicalRelationship()
 	{
@@ -92,12 +84,12 @@ public class ConnectionEditorTests : IDisposable
 	}
 
 	[Fact]
-	public void J66_ConnectorsArePlacedOnTheStartThenTheTargetAndJoined()
+	public void J66_J67_ConnectorsArePlacedOnTheStartThenTheTargetJoinedAndCompleteRestores()
 	{
 		Choose();
 		Assert.Equal("Click where the connection begins, or choose below...", S.Conn.UIHelpText.text);
 		Assert.Equal(new[] { "Inlet", "Outlet" }, Rows().ConvertAll(r => Label(r, "AssetName")).ToArray());
-		Assert.Equal((1, 1), (Pump.layer, Tank.layer));
+		Assert.Equal((27, 27), (Pump.layer, Tank.layer));
 		Assert.Equal(0.4f, Paint(Board).a, 4);
 		Assert.Equal((0f, 1f), (Paint(Tank).a, Paint(Pump).a)); // not faded (the pump keeps its highlight)
 		Assert.False(Pump.GetComponent<BoxCollider>().enabled);
@@ -107,22 +99,18 @@ public class ConnectionEditorTests : IDisposable
 		PlaceStart();
 		Assert.Equal("Click where the connection ends, or choose below...", S.Conn.UIHelpText.text);
 		Transform end = Marker(Tank);
-		EditorFixture.Near(new Vector3(5, 0, -0.5f), end.position);
+		EditorFixture.Near(new Vector3(5, 0.5f, 0), end.position);
 		Assert.Equal(0.2f * (float)Math.Sqrt(3), end.localScale.x, 3); // as wide as the start connector
 		EditorFixture.Click(Centre);
 		Assert.Equal("Use the keypad to perform any final adjustments on the position of the connector.", S.Conn.UIHelpText.text);
 		EditorFixture.Click(Centre);
 		Assert.Equal("Draw the route your pipework takes.\nUse <i>shift</i> to disable clamping.", S.Conn.UIHelpText.text);
-		Assert.Equal(4, Pump.transform.Find("Connection").GetComponent<LineRenderer>().positionCount);
-	}
+		LineRenderer line = Pump.transform.Find("Connection").GetComponent<LineRenderer>();
+		Assert.Equal(4, line.positionCount);
+		EditorFixture.Near(new Vector3(0, 0.5f, 0), line.GetPosition(0));
+		EditorFixture.Near(new Vector3(5, 0.5f, 0), line.GetPosition(3));
 
-	[Fact]
-	public void J67_CompleteRestoresCollidersLayersAndFadesAndReturnsToTranslate()
-	{
-		Choose();
-		PlaceStart();
-		EditorFixture.Click(Centre);
-		EditorFixture.Click(Centre);
+		// Complete restores the colliders, layers and fades and returns to Translate
 		Assert.Equal((0, 0), (Pump.layer, Tank.layer));
 		foreach (GameObject g in new[] { Pump, Tank })
 			Assert.True(g.GetComponent<BoxCollider>().enabled && !g.GetComponent<MeshCollider>().enabled);
@@ -139,16 +127,17 @@ public class ConnectionEditorTests : IDisposable
 		Choose();
 		EditorFixture.Click(Centre);
 		Transform m = Marker(Pump);
-		EditorFixture.Near(new Vector3(0, 0, -0.5f), m.position);
+		EditorFixture.Near(new Vector3(0, 0.5f, 0), m.position);
 		Assert.Equal(0.1f, m.localScale.x, 4);                          // never below 0.1
-		Input.SetMousePosition(Right(0.2f));
+		Vector3 at = EditorFixture.Over(0.2f, 0, 0.5f);
+		Input.SetMousePosition(at);
 		Frame.Tick();
 		Assert.Equal(0.2f * (float)Math.Sqrt(3), m.localScale.x, 3);    // distance on the face x |lossyScale|
-		EditorFixture.Click(Right(0.2f));
+		EditorFixture.Click(at);
 		EditorFixture.Hold(KeyCode.Keypad6, 10);                          // 0.1 a second
-		EditorFixture.Near(new Vector3(0.02f, 0, -0.5f), m.position, 1e-3f);
+		EditorFixture.Near(new Vector3(0.02f, 0.5f, 0), m.position, 1e-3f);
 		Input.SetKey(KeyCode.LeftShift, true);
-		EditorFixture.Hold(KeyCode.Keypad8, 5);                           // 1 a second with Shift
-		EditorFixture.Near(new Vector3(0.02f, 0.1f, -0.5f), m.position, 1e-3f);
+		EditorFixture.Hold(KeyCode.Keypad4, 5);                           // 1 a second with Shift
+		EditorFixture.Near(new Vector3(-0.08f, 0.5f, 0), m.position, 1e-3f);
 	}
 }

@@ -10,7 +10,7 @@ public class EditorFixture : IDisposable
 {
 	public WebApiServer Server;
 	public ARDIServer Srv;
-	public GameObject Rig, EditInterface, Tooltip, List, Row;
+	public GameObject EditInterface, Tooltip, List, Row;
 	public Camera Cam;
 	public VEMouseUI UI;
 	public EditorMode Editor;
@@ -32,7 +32,6 @@ public class EditorFixture : IDisposable
 		Conn = Editor.GetComponent<ConnectionEditor>();
 		UI = Editor.UserInterface;
 		Cam = UI.GetComponent<Camera>();
-		Rig = Editor.OrbitalCam.gameObject;
 		EditInterface = Editor.EditInterface;
 		Tooltip = Panel.TTControl;
 		Row = Conn.UIRelationshipButton;
@@ -45,14 +44,6 @@ public class EditorFixture : IDisposable
 	{
 		Server.Stop();
 		try { Directory.Delete(dir, true); } catch { }
-	}
-
-	public static GameObject Obj(string name, GameObject parent = null)
-	{
-		GameObject g = new GameObject(name);
-		if (parent != null)
-			g.transform.SetParent(parent.transform, false);
-		return g;
 	}
 
 	static Mesh MakeCube()
@@ -111,10 +102,10 @@ public class EditorFixture : IDisposable
 		Frame.Tick();
 	}
 
-	// Screen point over ground point (x, z) for the camera 20 above, looking down
-	public static Vector3 Over(float x, float z)
+	// Screen point over point (x, y, z) for the camera 20 above the ground, looking down
+	public static Vector3 Over(float x, float z, float y = 0)
 	{
-		float k = 20f * (float)Math.Tan(Math.PI / 6);
+		float k = (20f - y) * (float)Math.Tan(Math.PI / 6);
 		return new Vector3(960 + x / (k * 1920f / 1080f) * 960, 540 + z / k * 540, 0);
 	}
 
@@ -236,7 +227,7 @@ public class EditorTests : IDisposable
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
 		GameObject b = S.Asset("Valve", 8, new Vector3(4, 0, 0));
 		GameObject c = S.Asset("Tank", 9, new Vector3(-4, 0, 0));
-		GameObject roof = EditorFixture.Obj("Roof");
+		GameObject roof = new GameObject("Roof");
 		roof.transform.position = new Vector3(4, 2, 0);
 		roof.AddComponent<BoxCollider>().size = new Vector3(4, 0.2f, 2);
 		RelatedTo.DefineRelationship("Int_Connected", a, c);
@@ -327,16 +318,19 @@ public class EditorTests : IDisposable
 	}
 
 	[Fact]
-	public void J56_J57_EnterSavesTheLocationAndStopEditingReverts()
+	public void J56_J57_EnterSavesTheLocationAnEnvironmentBuildReadsAndStopEditingReverts()
 	{
-		EnvironmentConstraints.OffsetX = 100;
-		EnvironmentConstraints.OffsetY = 200;
-		OptimisedEnvBuild.InvertY = true;
-		GameObject a = S.Asset("Pump", 7, new Vector3(3, 4, 5));
+		GameObject a = S.Asset("Pump", 1, new Vector3(3, 4, 5));
 		a.transform.localScale = new Vector3(2, 2, 2);
 		S.Edit(a);
 		EditorFixture.Press(KeyCode.KeypadEnter);
-		Assert.Equal("id=7\nposition=103,195,4\nrotation=0,0,0\nscale=2,2,2\noffsets=\n", S.Server.Read("locations/7"));
+		Assert.Equal("id=1\nposition=3,5,4\nrotation=0,0,0\nscale=2,2,2\noffsets=\n", S.Server.Read("locations/1"));
+		GameObject env = EnvironmentScene.Build(S.Srv.WebServerURL).Environment;
+		for (int i = 0; i < 30; i++)
+			Frame.Tick();
+		Transform built = env.transform.Find("Pump");
+		EditorFixture.Near(new Vector3(3, 4, 5), built.position);
+		Assert.Equal(new Vector3(2, 2, 2), built.localScale);
 
 		EditorFixture.Hold(KeyCode.Keypad6, 50);
 		EditorFixture.Near(new Vector3(4, 4, 5), a.transform.position);
@@ -361,7 +355,7 @@ public class EditorTests : IDisposable
 		EditorFixture.Near(new Vector3(0, 0.3f, 0.2f), a.transform.position); // within 2.5% of the camera distance
 		Assert.Equal(90f, a.transform.rotation.eulerAngles.y, 2);
 		Assert.Equal(new Vector3(3, 3, 3), a.transform.localScale);
-		Assert.Contains("<behaviours", S.Server.Read("models/7.saved.xml"));
+		Assert.Contains("<DynamicSpin", S.Server.Read("models/7.saved.xml"));
 		Assert.Contains("Copying Complete!", Debug.Logged);
 	}
 
@@ -397,16 +391,12 @@ public class EditorTests : IDisposable
 	public void J64_EditModeSwapsCamerasAndEscapeEndsIt()
 	{
 		GameObject target = S.Asset("Pump", 7, new Vector3(10, 0, 0));
-		GameObject bas = EditorFixture.Obj("EditBase");
-		Camera editCam = EditorFixture.Obj("EditCam", bas).AddComponent<Camera>();
-		bas.AddComponent<ObjectSelectionUI>();
-		bas.SetActive(false);
-		EditMode em = EditorFixture.Obj("EditMode").AddComponent<EditMode>();
-		em.EditModeBase = bas;
+		EditMode em = E.gameObject.GetComponentInChildren<EditMode>();
+		GameObject bas = em.EditModeBase;
 		em.Begin(target);
 		Assert.False(S.Cam.gameObject.activeSelf);
 		Assert.True(bas.activeSelf);
-		EditorFixture.Near(new Vector3(1, 0, 0), editCam.transform.forward);
+		EditorFixture.Near(new Vector3(1, 0, 0), bas.transform.GetChild(0).forward);
 		EditorFixture.Press(KeyCode.Escape);
 		Assert.False(bas.activeSelf);
 		Assert.True(S.Cam.gameObject.activeSelf);
@@ -415,14 +405,11 @@ public class EditorTests : IDisposable
 	[Fact]
 	public void J71_DraggingTheForwardArrow100PixelsMovesThePoint10Forward()
 	{
-		EditorFixture.Obj("ForwardArrow").AddComponent<BoxCollider>();
-		GameObject def = EditorFixture.Obj("Default");
-		def.transform.position = new Vector3(1, 2, 3);
-		def.transform.rotation = Quaternion.Euler(0, 90, 0);
-		LineNodeEditor lne = EditorFixture.Obj("LineNode").AddComponent<LineNodeEditor>();
-		lne.DefaultPoint = def;
-		lne.EditorPoint = EditorFixture.Obj("EditorPoint");
-		Vector3 at = EditorFixture.Over(0, 0);
+		LineNodeEditor lne = E.transform.Find("LineNode").GetComponent<LineNodeEditor>();
+		lne.DefaultPoint.transform.position = new Vector3(1, 2, 3);
+		lne.DefaultPoint.transform.rotation = Quaternion.Euler(0, 90, 0);
+		lne.gameObject.SetActive(true);
+		Vector3 at = EditorFixture.Over(1, 3, 2); // the forward arrow on the point
 		Input.SetMousePosition(at);
 		Input.SetMouseButton(0, true);
 		Frame.Tick();
@@ -435,8 +422,7 @@ public class EditorTests : IDisposable
 	public void J72_TagObjectSwapsTheBoxForAMeshColliderAndEscapeSwapsBack()
 	{
 		GameObject g = S.Asset("Pump", 7, Vector3.zero);
-		ARTagger tagger = EditorFixture.Obj("Tagger").AddComponent<ARTagger>();
-		tagger.TagObject(g);
+		E.gameObject.GetComponentInChildren<ARTagger>().TagObject(g);
 		Frame.Tick();
 		Assert.Null(g.GetComponent<BoxCollider>());
 		Assert.Same(EditorFixture.Cube, g.GetComponent<MeshCollider>().sharedMesh);

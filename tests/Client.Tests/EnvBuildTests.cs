@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // Issue 9: the environment builders, started against the web API stand-in and its seeded assets
-// (1 "Pump": detailed location, model 1 with a saved binding; 2 "Valve": plain location, model 2).
+// (1 "Pump": detailed location, model 1 with a saved binding, its part "Handle" bound to 2; 2 "Valve": plain location, model 2).
 public class EnvBuildTests : IDisposable
 {
     readonly string Data = Path.Combine(Path.GetTempPath(), "envbuild-" + Guid.NewGuid().ToString("N"));
@@ -101,6 +101,13 @@ public class EnvBuildTests : IDisposable
         Assert.Equal("Visualisation", Pump.tag);
         // the part path of the binding ("Impeller") gets its own copy of the property
         Assert.Equal("1:11:flow", DSS.GetAddressForProperty(Pump.transform.Find("Impeller").GetComponent<SharedVariable>()));
+        // the part bound to another asset ("Handle" to Valve) gets that asset's Identity and variables, linked both ways
+        GameObject Handle = Pump.transform.Find("Handle").gameObject;
+        Identity HId = Handle.GetComponent<Identity>();
+        Assert.Equal((2, "Valve", true), (HId.ARDIID, HId.Name, HId.Secondary));
+        Assert.Contains(Handle.GetComponents<RelatedTo>(), R => R.Relationship == "Location" && R.Target == Pump && !R.Forwards);
+        Assert.Contains(Pump.GetComponents<RelatedTo>(), R => R.Relationship == "Location" && R.Target == Handle && R.Forwards);
+        Assert.Equal("7:21:opening", DSS.GetAddressForProperty(Handle.GetComponents<SharedVariable>().Single(V => V.Name == "Opening")));
 
         // Valve's binding names no properties: all of the asset's come through, registered with the interaction system
         GameObject Valve = Asset("Valve");
@@ -129,6 +136,7 @@ public class EnvBuildTests : IDisposable
     public void J97_OneBoxColliderPerAssetCoversItsMeshes()
     {
         Build();
+        Assert.Null(Asset("Valve").GetComponent<Collider>()); // the build boxes only the Pump: the Valve's box is the optimised pass's
         Optimise();
         foreach (string Name in new[] { "Pump", "Valve" })
         {

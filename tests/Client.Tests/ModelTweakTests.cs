@@ -10,7 +10,7 @@ using Xunit;
 
 // The model tweak tool (ModelTweakClicker, J73–J91) against the web API stand-in and its seeded model:
 // models/1.xml (Pump: 11 Flow analogue, 12 Running digital Off/On; Valve: 21 Opening, 22 State enum
-// Shut/Open/Stuck; root bound to Pump with Flow and Running, a spin on Impeller, a light-up enabled "[12]")
+// Shut/Open/Stuck; root bound to Pump with Flow and Running, Handle to Valve, a spin on Impeller, a light-up enabled "[12]")
 // and models/1.obj (root casing "ModelSample", parts "Impeller" and "Handle").
 public class ModelTweakTests : IDisposable
 {
@@ -71,7 +71,7 @@ public class ModelTweakTests : IDisposable
         Frame.Tick();
         Input.SetMouseButton(0, false);
         if (effects)
-            M.SwitchPanel();
+            M.AnimationButton.onClick.Invoke();
         Frame.Tick();
     }
 
@@ -161,7 +161,7 @@ public class ModelTweakTests : IDisposable
         Assert.Equal(1, M.AssetNameDropdown.value); // bound to Pump
         Assert.Equal(0.8f, M.AssetMaterial.GetColor("_Paint").g, 3);
         Assert.Equal(-12.5f, Cam.transform.position.z, 3); // 2.5 x the part's largest extent (5) in front of it
-        M.KillFocus();
+        M.DeselectButton.GetComponent<Button>().onClick.Invoke();
         Ticks(60);
         Assert.False(M.AssetNameDropdown.gameObject.activeSelf || M.AnimationButton.interactable || M.DeselectButton.activeSelf);
         Assert.Equal(0.5f, M.AssetMaterial.GetColor("_Paint").g, 3);
@@ -183,11 +183,9 @@ public class ModelTweakTests : IDisposable
         Assert.DoesNotContain(Var("Valve.Opening"), PB.Properties);
 
         M.AssetNameDropdown.value = 2;
-        M.SetPartAsset(2);
         Assert.Same(M.Assets[1], PB.BoundTo);
         Assert.Contains(Var("Valve.State"), PB.Properties);
         M.AssetNameDropdown.value = 0;
-        M.SetPartAsset(0);
         Assert.Null(PB.BoundTo);
     }
 
@@ -220,9 +218,9 @@ public class ModelTweakTests : IDisposable
         Assert.Equal("Flow", M.AssigningProp.Name);
         Assert.Same(Part("ModelSample"), M.AssigningPart);
         Assert.True(M.ActionList.activeSelf && !M.PropertyList.activeSelf);
-        M.SwitchPanel();
+        M.AnimationButton.onClick.Invoke();
         Assert.True(M.PropertyList.activeSelf && !M.ActionList.activeSelf);
-        M.SwitchPanel();
+        M.AnimationButton.onClick.Invoke();
         Assert.True(M.ActionList.activeSelf);
         M.ApplyBinding("speed");
         Assert.Contains(Debug.Logged, S => S.StartsWith("Applying Binding speed For Asset ModelSample"));
@@ -238,7 +236,7 @@ public class ModelTweakTests : IDisposable
         Build();
         Select();
         M.LoadBehaviours(Xml(@"<behaviours><DynamicTint enabled=""[!12]""/><DynamicPivot enabled=""[22|2]""/><DynamicSpin/></behaviours>"));
-        M.SwitchPanel();
+        M.AnimationButton.onClick.Invoke();
         Frame.Tick();
         List<GameObject> Cards = Built(BRegion);
         Assert.Equal(new[] { "Light Up", "Tint", "Pivot", "Spin" }, Cards.Select(C => Text(C, "Heading")));
@@ -384,7 +382,6 @@ public class ModelTweakTests : IDisposable
         Select(true);
         AddEffect("Spin");
         M.AssetNameDropdown.value = 2;
-        M.SetPartAsset(2);
         M.ServerName = "http://127.0.0.1:1";
         M.SaveAndClose();
         Ticks(2);

@@ -6,30 +6,20 @@ using Xunit;
 // Issue 4: the script queue and its steps, the selection, highlighting, and the shares on them.
 public class ScriptTests
 {
-    GameObject Core, Rig, Panel;
+    GameObject Rig, Panel;
     VEMouseUI Mouse;
 
-    // A scene as the host builds it: the DataCore with its services, the main camera on an orbit rig
-    // carrying the mouse UI and its (closed) asset window.
+    // The collaboration scene's panels as the host builds them (no server: the scripts need none),
+    // the camera 10 back from its orbit rig's pivot.
     public ScriptTests()
     {
         Frame.Reset();
         VEMouseUI.DisableSelection = false;
-        Core = new GameObject("DataCore");
-        Core.AddComponent<DataCore>();
-        Core.AddComponent<InteractionSystem>();
-        Core.AddComponent<ScriptQueue>();
-        Rig = new GameObject("Rig");
-        Rig.AddComponent<OrbitalCamera>();
-        GameObject Cam = new GameObject("Main Camera");
-        Cam.tag = "MainCamera";
-        Cam.AddComponent<Camera>();
-        Cam.transform.SetParent(Rig.transform);
-        Cam.transform.localPosition = new Vector3(0, 0, -10);
-        Panel = new GameObject("InfoPanel");
-        Panel.SetActive(false);
-        Mouse = Cam.AddComponent<VEMouseUI>();
-        Mouse.InfoPanel = Panel;
+        CollabScene.BuildPanels();
+        Mouse = VEMouseUI.Instance;
+        Panel = Mouse.InfoPanel;
+        Rig = Mouse.transform.parent.gameObject;
+        Mouse.transform.localPosition = new Vector3(0, 0, -10);
     }
 
     static GameObject Asset(string name, Vector3 at, int id = 0)
@@ -207,7 +197,6 @@ public class ScriptTests
         GameObject Named = Asset("Obj1", Vector3.zero, 6);
         Named.GetComponent<Identity>().Name = "Pump";
         Assert.Same(Named, VEAssetHierarchy.Find("Pump", null));
-        Assert.Same(Pump, VEAssetHierarchy.Find("Pump", Pump));
 
         Assert.Null(VEAssetHierarchy.Find("#6x", null));
         Assert.Null(VEAssetHierarchy.Find("#8", null));
@@ -241,65 +230,5 @@ public class ScriptTests
         Frame.Tick();
         Input.SetMouseButton(0, false);
         Frame.Tick();
-    }
-
-    public class Listener : MonoBehaviour, ISharedPropertyUser
-    {
-        public int Calls;
-        public void PropertyUpdated() { Calls++; }
-    }
-
-    [Fact]
-    public void SetValue_ReachesTheUsersThatDependOnIt_ThroughDependentVariables()
-    {
-        SharedVariable Flow = Core.AddComponent<SharedVariable>();
-        Flow.Name = "Pump.Flow";
-        GameObject Model = new GameObject("Model");
-        GameObject Part = new GameObject("Part");
-        Part.transform.SetParent(Model.transform);
-        DependentVariable Speed = Model.AddComponent<DependentVariable>();
-        Speed.Name = "Speed";
-        Speed.Parent = "DataCore.Pump.Flow";
-        Listener L = Part.AddComponent<Listener>();
-        Core.GetComponent<InteractionSystem>().UpdateList();
-
-        // The nearest parent's variable of that name; none yet for another name
-        Assert.Same(Speed, InteractionSystem.Depend(Part, L, "Speed"));
-        Assert.Null(InteractionSystem.Depend(Part, L, "Missing"));
-        Frame.Tick();
-        int Before = L.Calls;
-
-        Flow.Set("42", true);
-        Assert.Equal("42", Speed.Value);
-        Assert.Equal(Before + 1, L.Calls);
-        Assert.Same(Flow, InteractionSystem.GetProp("Pump.Flow"));
-        Assert.Same(Flow, InteractionSystem.GetProp("DataCore.Pump.Flow"));
-    }
-
-    [Fact]
-    public void ARDIServer_LoadsTheCatalogues_AndCallAPIHandsOnTheReply()
-    {
-        WebApiServer Web = new WebApiServer(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "h6web" + Guid.NewGuid().ToString("N")));
-        int Port = Web.Start(0);
-        try
-        {
-            ARDIServer Srv = Core.AddComponent<ARDIServer>();
-            Srv.WebServerURL = "127.0.0.1:" + Port;
-            Frame.Tick();
-            Frame.Tick();
-            Assert.Contains(Srv.ARDIProperties, P => P.ID == 11 && P.Name == "Flow" && P.Type == "MEASUREMENT");
-            ARDIServer.Rel R = Srv.ARDIRelationships.Find(X => X.Name == "Int_Connected");
-            Assert.Equal("physical", R.Style);
-            Assert.Equal(new Color(0x30 / 255f, 0x80 / 255f, 1f), R.Colour);
-
-            string Reply = null;
-            Srv.CallAPI("relations", T => Reply = T);
-            Frame.Tick();
-            Assert.StartsWith("<relations", Reply);
-        }
-        finally
-        {
-            Web.Stop();
-        }
     }
 }

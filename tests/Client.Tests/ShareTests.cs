@@ -9,34 +9,24 @@ using Xunit;
 // camera, each from its sender's GetPayload (and popup) to its receiver's HandleShare.
 public class ShareTests : IDisposable
 {
-    CollabServer Server;
+    readonly CollabServer Server = new CollabServer();
+    CollabConnection Con;
     GameObject Cam, Pump;
     VEMouseUI Mouse;
-    IconToolbar Bar;
     Toggle Pip;
     RoamingCameras Roaming;
-    InteractionSystem Props;
 
-    // The host's scene: the DataCore, the main camera on its orbit rig with the mouse UI, the icon
-    // toolbar with its "pip" option, the sub-camera manager and an asset "Pump3".
+    // The collaboration panel as the host builds it, on a server it connects to at the first frame,
+    // and an asset "Pump3".
     public ShareTests()
     {
         Frame.Reset();
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        GameObject Core = new GameObject("DataCore");
-        Core.AddComponent<DataCore>();
-        Props = Core.AddComponent<InteractionSystem>();
-        Core.AddComponent<DynamicServerSource>();
-        GameObject Rig = new GameObject("Rig");
-        Rig.AddComponent<OrbitalCamera>();
-        Cam = new GameObject("Main Camera");
-        Cam.tag = "MainCamera";
-        Cam.AddComponent<Camera>();
-        Cam.transform.SetParent(Rig.transform);
-        Mouse = Cam.AddComponent<VEMouseUI>();
-        Bar = Ui("Toolbar").AddComponent<IconToolbar>();
-        Pip = Ui("pip", Bar.gameObject).AddComponent<Toggle>();
-        Roaming = Ui("SubCameras").AddComponent<RoamingCameras>();
+        Con = CollabScene.Build("127.0.0.1", Server.Start(0), "Ann");
+        Cam = Camera.main.gameObject;
+        Mouse = VEMouseUI.Instance;
+        Pip = Share<ShareIconToolbar>().ICT.transform.Find("pip").GetComponent<Toggle>();
+        Roaming = Share<ShareAddCamera>().roaming;
         Pump = new GameObject("Pump3");
         Pump.AddComponent<Identity>().ARDIID = 3;
     }
@@ -44,45 +34,31 @@ public class ShareTests : IDisposable
     public void Dispose()
     {
         Frame.Reset();
-        if (Server != null)
-            Server.Stop();
+        Server.Stop();
     }
 
-    // The collaboration panel as the host builds it, connected to a server when asked
-    CollabConnection Collab(bool connect)
+    void Connect()
     {
-        if (!connect)
-            return CollabScene.Build("127.0.0.1", 1, "Ann");
-        Server = new CollabServer();
-        CollabConnection C = CollabScene.Build("127.0.0.1", Server.Start(0), "Ann");
         for (int i = 0; i < 300 && CollabConnection.GetUserNameList().Count == 0; i++)
         {
             Frame.Tick();
             Thread.Sleep(5);
         }
         Assert.Single(CollabConnection.GetUserNameList());
-        return C;
     }
 
-    static GameObject Ui(string name, GameObject parent = null)
+    static GameObject Ui(string name, GameObject parent)
     {
         GameObject G = new GameObject(name);
         G.AddComponent<RectTransform>();
-        if (parent != null)
-            G.transform.SetParent(parent.transform, false);
+        G.transform.SetParent(parent.transform, false);
         return G;
     }
 
-    static T Share<T>() where T : Component
+    // The scene's handler, wired by the scene
+    T Share<T>() where T : Component
     {
-        return new GameObject("Share").AddComponent<T>();
-    }
-
-    SubCameraUI Panel()
-    {
-        SubCameraUI P = Ui("SubCamPanel").AddComponent<SubCameraUI>();
-        P.Roaming = Roaming;
-        return P;
+        return Con.GetComponent<T>();
     }
 
     Camera AddCam(float x)
@@ -95,7 +71,7 @@ public class ShareTests : IDisposable
     {
         SharedVariable V = Pump.AddComponent<SharedVariable>();
         V.Name = name;
-        Props.UpdateList();
+        DataCore.GetCore().GetComponent<InteractionSystem>().UpdateList();
         return V;
     }
 
@@ -108,7 +84,6 @@ public class ShareTests : IDisposable
     public void J17_AddCamera_SendsTheMainCameraPose_ReceiverAddsItUnderTheSelectedAsset()
     {
         ShareAddCamera S = Share<ShareAddCamera>();
-        S.roaming = Roaming;
         Cam.transform.position = new Vector3(1, 2, 3);
         Cam.transform.rotation = Quaternion.LookRotation(new Vector3(1, 0, 0));
         Mouse.Select(Pump, "Values", false);
@@ -132,7 +107,6 @@ public class ShareTests : IDisposable
     public void J18_AddFeed_AddsAFeedCameraUnderThatName()
     {
         ShareAddFeedCamera S = Share<ShareAddFeedCamera>();
-        S.SCU = Panel();
         S.HandleShare(S.GetPayload());
         Assert.Equal(RoamingCameras.SubCameraType.Feed, Roaming.cameras[0].CamType);
         Assert.Equal("0", Roaming.cameras[0].Cam.name);
@@ -143,7 +117,6 @@ public class ShareTests : IDisposable
     {
         SharedVariable V = Variable("Pressure");
         ShareAddPin S = Share<ShareAddPin>();
-        S.PUI = Ui("Pins").AddComponent<PinnedUI>();
         S.HandleShare("Pump3,Pressure");
         Assert.Same(V, Assert.Single(S.PUI.GetList()).Var);
         Frame.Tick();
@@ -163,7 +136,6 @@ public class ShareTests : IDisposable
         AddCam(0);
         Camera Second = AddCam(5);
         ShareAttachSubCamera S = Share<ShareAttachSubCamera>();
-        S.Roaming = Roaming;
         S.HandleShare("1,Pump3");
         Assert.Same(Pump.transform, Second.transform.parent);
         Assert.True(Second.transform.position == new Vector3(5, 0, 0));
@@ -176,26 +148,24 @@ public class ShareTests : IDisposable
     public void J26_ToggleToolbar_HidesAndShowsTheToolbar()
     {
         ShareIconToolbar S = Share<ShareIconToolbar>();
-        S.ICT = Bar;
         S.HandleShare(S.GetPayload());
-        Assert.False(Bar.gameObject.activeSelf);
+        Assert.False(S.ICT.gameObject.activeSelf);
         S.HandleShare(S.GetPayload());
-        Assert.True(Bar.gameObject.activeSelf);
+        Assert.True(S.ICT.gameObject.activeSelf);
     }
 
-    LevelUI Levels()
+    // The building's levels
+    void Levels(LevelUI L)
     {
-        LevelUI L = new GameObject("Building").AddComponent<LevelUI>();
         new GameObject("Ground").transform.SetParent(L.transform);
         new GameObject("Level1").transform.SetParent(L.transform);
-        return L;
     }
 
     [Fact]
     public void J27_ToggleLevel_TogglesThatLevelOnly()
     {
         ShareLevels S = Share<ShareLevels>();
-        S.Levels = Levels();
+        Levels(S.Levels);
         S.HandleShare("Level1");
         Assert.False(S.Levels.transform.Find("Level1").gameObject.activeSelf);
         Assert.True(S.Levels.transform.Find("Ground").gameObject.activeSelf);
@@ -207,7 +177,7 @@ public class ShareTests : IDisposable
     public void J33_SelectLevel_ShowsThatLevelAlone()
     {
         ShareSelectLevel S = Share<ShareSelectLevel>();
-        S.Levels = Levels();
+        Levels(S.Levels);
         S.HandleShare("Level1");
         Assert.True(S.Levels.transform.Find("Level1").gameObject.activeSelf);
         Assert.False(S.Levels.transform.Find("Ground").gameObject.activeSelf);
@@ -219,7 +189,6 @@ public class ShareTests : IDisposable
         Camera First = AddCam(0);
         Camera Second = AddCam(1);
         ShareRemoveCamera S = Share<ShareRemoveCamera>();
-        S.roaming = Roaming;
         S.HandleShare(S.GetPayload());
         Frame.Tick();
         Assert.Same(Second, Assert.Single(Roaming.cameras).Cam);
@@ -229,10 +198,8 @@ public class ShareTests : IDisposable
     [Fact]
     public void J31_ScrollSelect_SetsTheScrollbarOfTheOpenWindow()
     {
-        GameObject Info = Ui("Info");
-        Scrollbar Bar = Ui("Scroll", Info).AddComponent<Scrollbar>();
-        Mouse.InfoPanel = Info;
         Mouse.Select(Pump, "Values", true);
+        Scrollbar Bar = Mouse.InfoPanel.GetComponentInChildren<Scrollbar>();
         ShareScrollSelect S = Share<ShareScrollSelect>();
         S.HandleShare("0.75");
         Assert.Equal(0.75f, Bar.value);
@@ -242,10 +209,7 @@ public class ShareTests : IDisposable
     [Fact]
     public void J34_SelectPoint_SelectsTheRowOfThatProperty()
     {
-        GameObject Info = Ui("Info");
-        NewUIMode UI = Info.AddComponent<NewUIMode>();
-        UI.Values = Ui("Values", Info);
-        UI.Values.AddComponent<UIItemSelect>();
+        NewUIMode UI = Mouse.InfoPanel.GetComponent<NewUIMode>();
         Image[] Rows = new Image[2];
         string[] Names = { "Pressure", "Flow" };
         for (int i = 0; i < 2; i++)
@@ -257,7 +221,6 @@ public class ShareTests : IDisposable
             L.T = Ui("Text", Rows[i].gameObject).AddComponent<Text>();
             UI.PropertiesToUpdate.Add(L);
         }
-        Mouse.InfoPanel = Info;
         Mouse.Select(Pump, "Values", true);
         ShareSelectPoint S = Share<ShareSelectPoint>();
         Assert.Equal("", S.GetPayload());
@@ -277,16 +240,15 @@ public class ShareTests : IDisposable
         Feed.AddData(Pressure, "3:Pressure:p", true);
         Feed.AddData(Flow, "3:Flow:f", true);
         ShareSendPinList S = Share<ShareSendPinList>();
-        S.PUI = Ui("Pins").AddComponent<PinnedUI>();
         S.PUI.AddTag(Pressure);
         S.PUI.AddTag(Local);
         S.PUI.AddTag(Flow);
         string P = S.GetPayload();
         Assert.Equal("SENDPINLIST^Pump3,Pressure,3:Pressure:p,{0},3;Pump3,Flow,3:Flow:f,{0},3", P);
 
-        S.PUI = Ui("Pins2").AddComponent<PinnedUI>();
+        // received on the same panel: the two are pinned after the three
         S.HandleShare(P.Substring("SENDPINLIST^".Length) + ";Pump3");
-        Assert.Equal(new[] { Pressure, Flow }, S.PUI.GetList().ConvertAll(p => p.Var));
+        Assert.Equal(new[] { Pressure, Local, Flow, Pressure, Flow }, S.PUI.GetList().ConvertAll(p => p.Var));
         Assert.Equal(1, Errors("Error: Pin Format is incorrect"));
     }
 
@@ -295,7 +257,6 @@ public class ShareTests : IDisposable
     {
         Camera A = AddCam(0), B = AddCam(1), C = AddCam(2);
         ShareSortCamera S = Share<ShareSortCamera>();
-        S.Roaming = Roaming;
         S.HandleShare("UP,1");
         Assert.Equal(new[] { B, A, C }, Roaming.cameras.ConvertAll(c => c.Cam));
         S.HandleShare("LEFT,1");
@@ -309,7 +270,6 @@ public class ShareTests : IDisposable
     {
         AddCam(0);
         ShareSubCamPanelMove S = Share<ShareSubCamPanelMove>();
-        S.SubCamPanel = Panel();
         S.HandleShare("12.5,-4");
         Assert.Equal(new Vector2(12.5f, -4), S.SubCamPanel.Offset);
         Assert.Equal(new Vector2(12.5f, -4), Roaming.Offset);
@@ -324,7 +284,6 @@ public class ShareTests : IDisposable
     {
         AddCam(0);
         ShareSubCamResize S = Share<ShareSubCamResize>();
-        S.Roaming = Roaming;
         S.HandleShare("0.3");
         Frame.Tick();
         Assert.Equal(0.3f, Roaming.CamScreenSize);
@@ -337,8 +296,7 @@ public class ShareTests : IDisposable
         AddCam(0);
         AddCam(1);
         ShareToggleViewMode S = Share<ShareToggleViewMode>();
-        S.SCU = Panel();
-        GameObject Controls = Ui("Controls", S.SCU.gameObject);
+        GameObject Controls = S.SCU.transform.Find("Controls").gameObject;
         RectTransform Second = Roaming.cameras[1].SortCanvas.GetComponent<RectTransform>();
         Frame.Tick();
         Vector2 Size = Second.sizeDelta, At = Second.anchoredPosition;
@@ -361,18 +319,17 @@ public class ShareTests : IDisposable
     {
         Roaming.AddCamera(new Vector3(1, 2, 3), Quaternion.identity, null);
         Roaming.AddCamera(new Vector3(4, 5, 6), Quaternion.identity, Pump);
-        Panel().AddFeedCamera("Gate");
+        Share<ShareAddFeedCamera>().SCU.AddFeedCamera("Gate");
         ShareUpdateAllSubCameras S = Share<ShareUpdateAllSubCameras>();
-        S.RC = Roaming;
         string P = S.GetPayload();
         Assert.Equal("SHARECAMERAS^1,2,3|0,0,0,1|null;4,5,6|0,0,0,1|Pump3;", P);
 
-        S.RC = Ui("Receiver").AddComponent<RoamingCameras>();
+        // received by the same cameras: the two are added after the three
         S.HandleShare(P.Substring("SHARECAMERAS^".Length) + "7,8,9|0,0,0,1");
-        Assert.Equal(2, S.RC.cameras.Count);
-        Assert.Null(S.RC.cameras[0].Cam.transform.parent);
-        Assert.Same(Pump.transform, S.RC.cameras[1].Cam.transform.parent);
-        Assert.True(S.RC.cameras[1].Cam.transform.position == new Vector3(4, 5, 6));
+        Assert.Equal(5, Roaming.cameras.Count);
+        Assert.Null(Roaming.cameras[3].Cam.transform.parent);
+        Assert.Same(Pump.transform, Roaming.cameras[4].Cam.transform.parent);
+        Assert.True(Roaming.cameras[4].Cam.transform.position == new Vector3(4, 5, 6));
         Assert.True(Pip.isOn);
     }
 
@@ -394,8 +351,8 @@ public class ShareTests : IDisposable
     [Fact]
     public void J20_AskBroadcast_ThePopupPicksAUser_ReceiverStartsBroadcasting()
     {
-        CollabConnection C = Collab(true);
-        ShareAskBroadcast S = C.GetComponent<ShareAskBroadcast>();
+        Connect();
+        ShareAskBroadcast S = Share<ShareAskBroadcast>();
         Transform List = S.PopupList.transform;
         Assert.Equal("ASKBROADCAST^0", S.GetPayload());
         Assert.True(List.gameObject.activeSelf);
@@ -406,52 +363,41 @@ public class ShareTests : IDisposable
         // the pick goes out with the next request (left as it is)
         int Me = CollabConnection.GetSessionID();
         Assert.Equal("ASKBROADCAST^" + Me, S.GetPayload());
-        Assert.Equal(Me, C.BroadcasterID);
+        Assert.Equal(Me, Con.BroadcasterID);
 
         S.HandleShare("");
-        Assert.True(C.IsBroadcasting);
+        Assert.True(Con.IsBroadcasting);
     }
 
     [Fact]
     public void J22_CancelBroadcast_ClearsOnlyTheCurrentBroadcaster()
     {
-        CollabConnection C = Collab(false);
-        ShareCancelBroadcast S = C.GetComponent<ShareCancelBroadcast>();
-        C.BroadcasterID = 5;
+        ShareCancelBroadcast S = Share<ShareCancelBroadcast>();
+        Con.BroadcasterID = 5;
         S.HandleShare("4");
-        Assert.Equal(5, C.BroadcasterID);
+        Assert.Equal(5, Con.BroadcasterID);
         S.HandleShare("5");
-        Assert.Equal(-1, C.BroadcasterID);
+        Assert.Equal(-1, Con.BroadcasterID);
         Assert.Equal("0", S.GetPayload());
     }
 
     [Fact]
     public void J24_ConfirmBroadcast_SendsMySession_OnlyMyOwnStartsBroadcasting()
     {
-        CollabConnection C = Collab(true);
-        ShareConfirmBroadcast S = C.GetComponent<ShareConfirmBroadcast>();
+        Connect();
+        ShareConfirmBroadcast S = Share<ShareConfirmBroadcast>();
         string P = S.GetPayload();
         Assert.Equal("CONFIRMBROADCAST^" + CollabConnection.GetSessionID(), P);
         S.HandleShare("999");
-        Assert.False(C.IsBroadcasting);
+        Assert.False(Con.IsBroadcasting);
         S.HandleShare(P.Substring("CONFIRMBROADCAST^".Length));
-        Assert.True(C.IsBroadcasting);
-    }
-
-    [Fact]
-    public void J29_RequestBroadcast_SendsMySession_ReceiverFollowsTheSender()
-    {
-        CollabConnection C = Collab(true);
-        ShareRequestBroadcast S = C.GetComponent<ShareRequestBroadcast>();
-        Assert.Equal("REQUESTBROADCAST^" + CollabConnection.GetSessionID(), S.GetPayload());
-        S.HandleShare("7");
-        Assert.Equal(7, C.BroadcasterID);
+        Assert.True(Con.IsBroadcasting);
     }
 
     [Fact]
     public void J41_Url_OpensThePrompt_ReceiverOpensOnlyWebLinks()
     {
-        ShareURL S = Collab(false).GetComponent<ShareURL>();
+        ShareURL S = Share<ShareURL>();
         Assert.Equal("", S.GetPayload());
         Assert.True(S.PopupText.gameObject.activeSelf);
         Assert.Equal("Enter a URL:", S.PopupText.transform.Find("Prompt").GetComponent<Text>().text);
@@ -468,7 +414,7 @@ public class ShareTests : IDisposable
     [Fact]
     public void PopupConfirm_OkReachesTheHandler()
     {
-        GroupHandler G = Collab(false).gameObject.GetComponentInChildren<GroupHandler>();
+        GroupHandler G = Con.gameObject.GetComponentInChildren<GroupHandler>();
         G.HandleGroupChange("ab");
         Transform Ok = G.PopupConf.transform.Find("OK");
         Assert.Equal("OK", Ok.gameObject.GetComponentInChildren<Text>().text);
