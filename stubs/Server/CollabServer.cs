@@ -64,9 +64,10 @@ public class CollabServer
 
     private void Serve(TcpClient tcp)
     {
-        Peer P = new Peer { Tcp = tcp, S = tcp.GetStream() };
+        Peer P = new Peer { Tcp = tcp };
         try
         {
+            P.S = tcp.GetStream();
             byte[] Type = new byte[2];
             while (true)
             {

@@ -104,7 +104,8 @@ public partial class WebApiServer
                     throw;
                 continue;
             }
-            loop = new Thread(Serve) { IsBackground = true };
+            HttpListener started = listener;
+            loop = new Thread(() => Serve(started)) { IsBackground = true };
             loop.Start();
             return p;
         }
@@ -118,9 +119,8 @@ public partial class WebApiServer
         listener = null;
     }
 
-    void Serve()
+    void Serve(HttpListener l)
     {
-        HttpListener l = listener;
         while (l.IsListening)
         {
             HttpListenerContext ctx;

@@ -34,7 +34,7 @@ public class CollabTests : IDisposable
     {
         A = CollabScene.Build("127.0.0.1", Port, "Alice");
         B = CollabScene.Build("127.0.0.1", Port, "Bob");
-        Until(() => As(A, () => CollabConnection.GetUserNameList().Count) == 2 && As(B, () => CollabConnection.GetUserNameList().Count) == 2);
+        Until(() => As(A, () => CollabConnection.GetUserNameList().Count) == 2 && As(B, () => CollabConnection.GetUserNameList().Count) == 2 && Session(A) >= 0 && Session(B) >= 0);
     }
 
     // The static members act on Instance: the test plays the client it acts for

@@ -39,7 +39,7 @@ public class ShareTests : IDisposable
 
     void Connect()
     {
-        for (int i = 0; i < 300 && CollabConnection.GetUserNameList().Count == 0; i++)
+        for (int i = 0; i < 300 && (CollabConnection.GetUserNameList().Count == 0 || CollabConnection.GetSessionID() < 0); i++)
         {
             Frame.Tick();
             Thread.Sleep(5);
