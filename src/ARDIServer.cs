@@ -60,23 +60,16 @@ public class ARDIServer : MonoBehaviour
         foreach (XmlElement E in Catalogue(xml, "relationship"))
         {
             string C = E.GetAttribute("colour").TrimStart('#');
-            Color Colour = new Color(1, 1, 1);
-            if (C.Length == 6)
-                Colour = new Color(Hex(C, 0), Hex(C, 2), Hex(C, 4));
+            Color Colour = C.Length == 6 ? TrainingEnvBuild.HexToRGB(C) : new Color(1, 1, 1);
             ARDIRelationships.Add(new Rel { Name = E.GetAttribute("name"), Style = E.GetAttribute("style"), Upstream = E.GetAttribute("upstream"), Downstream = E.GetAttribute("downstream"), Colour = Colour });
         }
     }
 
-    static XmlNodeList Catalogue(string xml, string item)
+    internal static XmlNodeList Catalogue(string xml, string item)
     {
         XmlDocument Doc = new XmlDocument();
         Doc.LoadXml(xml);
         return Doc.GetElementsByTagName(item);
-    }
-
-    static float Hex(string s, int at)
-    {
-        return Convert.ToInt32(s.Substring(at, 2), 16) / 255f;
     }
 
     // Calls http://host/api/<call> and hands the reply text to callback

@@ -12,10 +12,9 @@ public class DependentVariable : SharedVariable, ISharedPropertyUser
         // The parent may not exist yet, so the lookup is retried every frame
         if (Source == null && Parent != null)
         {
-            Source = InteractionSystem.GetProp(Parent) as SharedVariable;
+            Source = InteractionSystem.Depend(null, this, Parent);
             if (Source != null)
             {
-                Source.Users.Add(this);
                 PropertyUpdated();
             }
         }

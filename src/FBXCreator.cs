@@ -56,7 +56,7 @@ public class FBXCreator
                     {
                         continue;
                     }
-                    Vector3 V = new Vector3(F(P.Values[4]), F(P.Values[5]), F(P.Values[6]));
+                    Vector3 V = new Vector3(OBJCreator.F(P.Values[4]), OBJCreator.F(P.Values[5]), OBJCreator.F(P.Values[6]));
                     if (P.Values[0] == "Lcl Translation") G.transform.localPosition = V;
                     if (P.Values[0] == "Lcl Rotation") G.transform.localRotation = Quaternion.Euler(V);
                     if (P.Values[0] == "Lcl Scaling") G.transform.localScale = V;
@@ -104,7 +104,7 @@ public class FBXCreator
         List<string> V = (Geo.Child("Vertices") ?? new Node()).Array();
         for (int i = 0; i + 2 < V.Count; i += 3)
         {
-            Verts.Add(new Vector3(F(V[i]), F(V[i + 1]), F(V[i + 2])));
+            Verts.Add(new Vector3(OBJCreator.F(V[i]), OBJCreator.F(V[i + 1]), OBJCreator.F(V[i + 2])));
         }
         List<int> Tris = new List<int>();
         List<int> Poly = new List<int>();
@@ -124,11 +124,6 @@ public class FBXCreator
             }
         }
         OBJCreator.AddMesh(G, Verts, Tris, AddColliders);
-    }
-
-    static float F(string S)
-    {
-        return float.Parse(S, NumberStyles.Float, CultureInfo.InvariantCulture);
     }
 
     // Keys ("Name:"), quoted strings, bare values and braces; ';' comments and commas dropped

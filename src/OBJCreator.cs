@@ -49,7 +49,7 @@ public class OBJCreator
         return Root;
     }
 
-    static float F(string S)
+    internal static float F(string S)
     {
         return float.Parse(S, NumberStyles.Float, CultureInfo.InvariantCulture);
     }

@@ -56,7 +56,7 @@ public partial class OptimisedEnvBuild : MonoBehaviour
         Srv.CallAPI("relationships", delegate (string Types)
         {
             Relationships.Clear();
-            foreach (XmlElement E in Doc(Types).GetElementsByTagName("relationship"))
+            foreach (XmlElement E in ARDIServer.Catalogue(Types, "relationship"))
             {
                 RelationInfo RI = new RelationInfo();
                 RI.ID = int.Parse(E.GetAttribute("id"));
@@ -65,7 +65,7 @@ public partial class OptimisedEnvBuild : MonoBehaviour
             }
             Srv.CallAPI("relations", delegate (string Links)
             {
-                foreach (XmlElement E in Doc(Links).GetElementsByTagName("relation"))
+                foreach (XmlElement E in ARDIServer.Catalogue(Links, "relation"))
                 {
                     RelInfo R = new RelInfo();
                     R.from = int.Parse(E.GetAttribute("from"));
@@ -90,18 +90,10 @@ public partial class OptimisedEnvBuild : MonoBehaviour
         Debug.Log("Optimised " + Created.Count + " Assets");
     }
 
-    static XmlDocument Doc(string S)
-    {
-        XmlDocument D = new XmlDocument();
-        D.LoadXml(S);
-        return D;
-    }
-
     // "x,y,z" to a vector
     public static Vector3 StrToVector(string S)
     {
-        string[] P = S.Split(',');
-        return new Vector3(float.Parse(P[0]), float.Parse(P[1]), float.Parse(P[2]));
+        return ScriptStep.ParseVector3(S);
     }
 
     // Where relationship Rel attaches to G: G itself (the callers keep no anchor)

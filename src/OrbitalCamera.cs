@@ -9,7 +9,7 @@ public class OrbitalCamera : MonoBehaviour
     public bool InvertYAxis;
     public bool TouchControlsActivated;
 
-    // Called after the rig has been moved; the orbit keeps nothing of its own to take up
+    // The orbit keeps no state of its own apart from the rig's pose, so there is nothing to bring up to date
     public void UpdatePosition()
     {
     }

@@ -13,8 +13,11 @@ public class PinnedUI : MonoBehaviour
     List<MyPin> pins = new List<MyPin>();
     List<Text> rows = new List<Text>();
 
+    // A property that is not a SharedVariable arrives as null and is not pinned
     public void AddTag(SharedVariable v)
     {
+        if (v == null)
+            return;
         MyPin p = new MyPin();
         p.Var = v;
         pins.Add(p);

@@ -71,7 +71,7 @@ public class ScriptQueue : MonoBehaviour
                 {
                     foreach (XmlElement E in ScriptSystem2.Parse(X))
                     {
-                        ScriptStep S = ScriptStep.Create(E, gameObject);
+                        ScriptStep S = ScriptStep.Create(E);
                         if (S != null)
                             Pending.Add(S);
                     }

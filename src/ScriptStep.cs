@@ -7,7 +7,6 @@ using UnityEngine;
 public class ScriptStep
 {
     public XmlElement Node;
-    public GameObject Core;
 
     // Runs the step
     public virtual void Begin()
@@ -53,7 +52,7 @@ public class ScriptStep
         return float.Parse(s.Trim(), CultureInfo.InvariantCulture);
     }
 
-    internal static ScriptStep Create(XmlElement e, GameObject core)
+    internal static ScriptStep Create(XmlElement e)
     {
         Type T = Type.GetType("script" + e.Name.ToLowerInvariant());
         if (T == null || !typeof(ScriptStep).IsAssignableFrom(T))
@@ -63,7 +62,6 @@ public class ScriptStep
         }
         ScriptStep S = (ScriptStep)Activator.CreateInstance(T);
         S.Node = e;
-        S.Core = core;
         return S;
     }
 }

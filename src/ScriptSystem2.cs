@@ -10,7 +10,7 @@ public static class ScriptSystem2
     {
         foreach (XmlElement E in Parse(script))
         {
-            ScriptStep S = ScriptStep.Create(E, core);
+            ScriptStep S = ScriptStep.Create(E);
             if (S != null)
                 S.Begin();
         }

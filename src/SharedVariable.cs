@@ -25,8 +25,7 @@ public class SharedVariable : SharedProperty, IAttribute
         foreach (ISharedPropertyUser U in Users.ToArray())
         {
             // A user that was destroyed is dropped
-            Object O = U as Object;
-            if (U == null || (O is Object && O == null))
+            if (U is Object O && O == null)
             {
                 Users.Remove(U);
                 continue;

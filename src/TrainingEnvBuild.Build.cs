@@ -85,18 +85,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
         }
         string Api = "http://" + Srv.WebURL + "/api/";
 
-        WWW W = new WWW(Api + "properties");
-        yield return W;
-        foreach (XmlElement E in Doc(W.text).GetElementsByTagName("property"))
-        {
-            PropertyInfo P = new PropertyInfo();
-            P.ID = int.Parse(E.GetAttribute("id"));
-            P.Name = E.GetAttribute("name");
-            P.TypeName = E.GetAttribute("type");
-            PropertyList.Add(P);
-        }
-
-        W = new WWW(Api + "assets");
+        WWW W = new WWW(Api + "assets");
         yield return W;
         foreach (string S in W.text.Split('\n'))
         {
@@ -136,7 +125,8 @@ public partial class TrainingEnvBuild : MonoBehaviour
                 Debug.LogWarning("No Model For Object " + ID + ": " + W.error);
                 continue;
             }
-            XmlDocument Model = Doc(W.text);
+            XmlDocument Model = new XmlDocument();
+            Model.LoadXml(W.text);
             ReadBinding(ID, Model, Bindings);
 
             XmlNodeList Geometry = Model.GetElementsByTagName("geometry");
@@ -165,18 +155,16 @@ public partial class TrainingEnvBuild : MonoBehaviour
             Created.Add(new ObjectIndex(ID, G));
         }
 
+        // the property catalogue the data core loaded
+        foreach (ARDIServer.Prop AP in Srv.ARDIProperties)
+        {
+            PropertyList.Add(new PropertyInfo { ID = AP.ID, Name = AP.Name, TypeName = AP.Type });
+        }
         foreach (BindingInstructions BI in Bindings)
         {
             ApplyBinding(BI);
         }
         Debug.Log("Environment Built: " + Created.Count + " Objects");
-    }
-
-    static XmlDocument Doc(string S)
-    {
-        XmlDocument D = new XmlDocument();
-        D.LoadXml(S);
-        return D;
     }
 
     // The asset's name, ERN and the properties that carry an id (type, format, min, max; the text is the value)
@@ -264,7 +252,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
     }
 
     // "RRGGBB" to a colour
-    Color HexToRGB(string hex)
+    internal static Color HexToRGB(string hex)
     {
         return new Color(System.Convert.ToInt32(hex.Substring(0, 2), 16) / 255f, System.Convert.ToInt32(hex.Substring(2, 2), 16) / 255f, System.Convert.ToInt32(hex.Substring(4, 2), 16) / 255f);
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 
 // <highlight Target="name or #id" Color="r,g,b" />: tints the target's materials (0-255, yellow by default).
@@ -16,8 +15,8 @@ public class scripthighlight : ScriptStep
         Color Tint = Color.yellow;
         if (Attr("Color") != string.Empty)
         {
-            string[] P = Attr("Color").Split(',');
-            Tint = new Color(Byte(P[0]), Byte(P[1]), Byte(P[2]));
+            Vector3 C = ParseVector3(Attr("Color")) * (1f / 255f);
+            Tint = new Color(C.x, C.y, C.z);
         }
         foreach (Renderer R in G.GetComponentsInChildren<Renderer>())
         foreach (Material M in R.materials)
@@ -28,10 +27,5 @@ public class scripthighlight : ScriptStep
                 Original[M] = M.GetColor("_Color");
             M.SetColor("_Color", Tint);
         }
-    }
-
-    static float Byte(string s)
-    {
-        return float.Parse(s.Trim(), CultureInfo.InvariantCulture) / 255f;
     }
 }

@@ -5,9 +5,7 @@ public class scriptperspective : ScriptStep
 {
     public override void Begin()
     {
-        GameObject G = Target();
-        if (G != null)
-            Standalone(G, Attr("Mode"));
+        Standalone(Target(), Attr("Mode"));
     }
 
     // Moves the orbit centre (the main camera's parent rig) to the target
