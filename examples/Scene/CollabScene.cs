@@ -107,8 +107,7 @@ public static class CollabScene
         Info.SetActive(false);
         Cam.AddComponent<VEMouseUI>().InfoPanel = Info;
 
-        GameObject Core = new GameObject("DataCore");
-        Core.AddComponent<DataCore>();
+        GameObject Core = DataCore.GetCore();
         Core.AddComponent<InteractionSystem>();
         Core.AddComponent<ScriptQueue>();
         Core.AddComponent<DynamicServerSource>();

@@ -128,7 +128,7 @@ public static class EditorScene
     }
 
     // The component on g, added if g has none
-    static T Need<T>(GameObject g) where T : Component
+    public static T Need<T>(GameObject g) where T : Component
     {
         T C = g.GetComponent<T>();
         return C != null ? C : g.AddComponent<T>();

@@ -8,14 +8,9 @@ public static class EnvironmentScene
     {
         // another scene's DataCore and services are reused
         GameObject Core = DataCore.GetCore();
-        ARDIServer Srv = Core.GetComponent<ARDIServer>();
-        if (Srv == null)
-            Srv = Core.AddComponent<ARDIServer>();
-        Srv.WebServerURL = web;
-        if (Core.GetComponent<InteractionSystem>() == null)
-            Core.AddComponent<InteractionSystem>();
-        if (Core.GetComponent<DynamicServerSource>() == null)
-            Core.AddComponent<DynamicServerSource>();
+        EditorScene.Need<ARDIServer>(Core).WebServerURL = web;
+        EditorScene.Need<InteractionSystem>(Core);
+        EditorScene.Need<DynamicServerSource>(Core);
 
         TrainingEnvBuild Builder = new GameObject("Builder").AddComponent<TrainingEnvBuild>();
         Builder.Environment = new GameObject("Environment");

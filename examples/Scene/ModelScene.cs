@@ -23,8 +23,7 @@ public static class ModelScene
         new GameObject("EventSystem").AddComponent<EventSystem>();
 
         GameObject Core = DataCore.GetCore();
-        if (Core.GetComponent<InteractionSystem>() == null)
-            Core.AddComponent<InteractionSystem>();
+        EditorScene.Need<InteractionSystem>(Core);
         ModelTweakClicker M = Core.AddComponent<ModelTweakClicker>();
         M.AssetMaterial = new Material();
         M.HolographicMaterial = new Material();

@@ -9,10 +9,8 @@ public static class OptionsScene
     public static OptionsPage Build()
     {
         GameObject Core = DataCore.GetCore();
-        if (Core.GetComponent<SceneReloader>() == null)
-            Core.AddComponent<SceneReloader>();
-        if (Core.GetComponent<DynamicServerSource>() == null)
-            Core.AddComponent<DynamicServerSource>();
+        EditorScene.Need<SceneReloader>(Core);
+        EditorScene.Need<DynamicServerSource>(Core);
 
         if (Camera.main == null)
         {

@@ -143,8 +143,7 @@ public partial class WebApiServer
     Reply CopyBehaviours(Request r)
     {
         string from = Arg(r.Query, "from"), to = Arg(r.Query, "to");
-        string src = Read("models/" + from + ".saved.xml") ?? Read("models/" + from + ".xml") ?? string.Empty;
-        string dst = Read("models/" + to + ".saved.xml") ?? Read("models/" + to + ".xml") ?? string.Empty;
+        string src = ModelDetails(from) ?? string.Empty, dst = ModelDetails(to) ?? string.Empty;
         string binding = Element(dst, "binding") ?? "<binding></binding>";
         string behaviours = Element(src, "behaviours") ?? "<behaviours></behaviours>";
         Write("models/" + to + ".saved.xml", binding + "\r\n" + behaviours);

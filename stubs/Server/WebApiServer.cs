@@ -27,12 +27,11 @@ public partial class WebApiServer
         }
     }
 
-    // "GET /api/x" -> handler; guarded by a lock on itself (handlers may add routes)
+    // "GET /api/x" -> handler; Read, Write and the handlers run under a lock on it
     public Dictionary<string, Func<Request, Reply>> Routes = new Dictionary<string, Func<Request, Reply>>();
 
     readonly string dataDir;
     HttpListener listener;
-    Thread loop;
 
     public WebApiServer(string dataDir)
     {
@@ -105,8 +104,7 @@ public partial class WebApiServer
                 continue;
             }
             HttpListener started = listener;
-            loop = new Thread(() => Serve(started)) { IsBackground = true };
-            loop.Start();
+            new Thread(() => Serve(started)) { IsBackground = true }.Start();
             return p;
         }
     }
@@ -168,13 +166,7 @@ public partial class WebApiServer
         lock (Routes)
         {
             Func<Request, Reply> h;
-            if (!Routes.TryGetValue(req.Method + " " + req.Path, out h))
-            {
-                Reply nf = Reply.Text("Not Found");
-                nf.Status = 404;
-                return nf;
-            }
-            return h(req);
+            return Routes.TryGetValue(req.Method + " " + req.Path, out h) ? h(req) : Found(null);
         }
     }
 

@@ -11,8 +11,6 @@ namespace UnityEngine
 
     public sealed class AnimationState
     {
-        internal bool playing;
-
         public float speed { get; set; } = 1f;
         public float normalizedTime { get; set; }
 
@@ -35,19 +33,10 @@ namespace UnityEngine
             }
         }
 
-        public bool Play(string animation)
-        {
-            Stop();
-            this[animation].playing = true;
-            return true;
-        }
-
-        public void Stop()
-        {
-            foreach (AnimationState s in m_States.Values) s.playing = false;
-        }
-
-        public void Stop(string name) => this[name].playing = false;
+        // nothing plays: the states keep what is set on them
+        public bool Play(string animation) => true;
+        public void Stop() { }
+        public void Stop(string name) { }
 
         public IEnumerator GetEnumerator() => m_States.Values.GetEnumerator();
     }

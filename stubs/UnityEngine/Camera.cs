@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
+        const float FieldOfView = 60f;
         public float nearClipPlane { get; set; } = 0.3f;
         public bool orthographic { get; set; }
         public float orthographicSize { get; set; } = 5f;
@@ -38,7 +38,7 @@ namespace UnityEngine
                 Vector3 local = new Vector3(nx * orthographicSize * aspect, ny * orthographicSize, nearClipPlane);
                 return new Ray(t.position + t.rotation * local, t.forward);
             }
-            float tan = (float)Math.Tan(fieldOfView * Math.PI / 360.0);
+            float tan = (float)Math.Tan(FieldOfView * Math.PI / 360.0);
             Vector3 dir = t.rotation * new Vector3(nx * tan * aspect, ny * tan, 1f);
             return new Ray(t.position + dir * nearClipPlane, dir);
         }

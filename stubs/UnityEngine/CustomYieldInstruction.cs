@@ -1,14 +1,7 @@
-// Part of the stand-in for the Unity engine: a yield that waits while keepWaiting is true.
-using System.Collections;
-
+// Part of the stand-in for the Unity engine: base of WWW, which a coroutine yields.
 namespace UnityEngine
 {
-    public abstract class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
-        public abstract bool keepWaiting { get; }
-
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
     }
 }

@@ -107,42 +107,30 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var co = new Coroutine { owner = owner };
-            co.stack.Push(routine);
+            var co = new Coroutine { owner = owner, routine = routine };
             Step(co);
             if (!co.done) coroutines.Add(co);
             return co;
         }
 
-        // a yielded iterator (WWW included when it is one) is stepped from the next frame; anything else waits one frame
+        // whatever is yielded (a WWW is done already) waits one frame
         static void Step(Coroutine co)
         {
             co.frame = frameCount;
-            co.waitFor = null;
-            while (co.stack.Count > 0)
+            try { co.done = !co.routine.MoveNext(); }
+            catch (Exception ex)
             {
-                IEnumerator top = co.stack.Peek();
-                bool more;
-                try { more = top.MoveNext(); }
-                catch (Exception ex)
-                {
-                    Debug.LogError(ex.ToString());
-                    break;
-                }
-                if (!more) { co.stack.Pop(); continue; }
-                object y = top.Current;
-                if (y is Coroutine c) co.waitFor = c;
-                else if (y is IEnumerator inner) co.stack.Push(inner);
-                return;
+                Debug.LogError(ex.ToString());
+                co.done = true;
             }
-            co.done = true;
         }
 
         internal static void ResumeCoroutines()
         {
             foreach (Coroutine co in coroutines.ToArray())
             {
-                if (co.done || co.frame >= frameCount || (co.waitFor != null && !co.waitFor.done)) continue;
+                if (co.done || co.frame >= frameCount) continue;
+                // a coroutine ends with its object
                 if (co.owner.destroyed || !co.owner.gameObject.activeInHierarchy) co.done = true;
                 else Step(co);
             }

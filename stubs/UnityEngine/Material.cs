@@ -6,7 +6,6 @@ namespace UnityEngine
     public class Material : Object
     {
         readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-        readonly Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 
         // stand-in only: Unity builds materials from shaders
         public Material() { }
@@ -14,6 +13,6 @@ namespace UnityEngine
         // a property never set reads as black with zero alpha
         public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color c) ? c : default;
         public void SetColor(string name, Color value) => m_Colors[name] = value;
-        public void SetTexture(string name, Texture value) => m_Textures[name] = value;
+        public void SetTexture(string name, Texture value) { }
     }
 }

@@ -6,9 +6,7 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         Vector3[] m_Vertices = new Vector3[0];
-        Vector2[] m_Uv = new Vector2[0];
-        Color[] m_Colors = new Color[0];
-        int[][] m_Triangles = { new int[0] };
+        int[] m_Triangles = new int[0];
         Bounds m_Bounds;
 
         public Mesh() { }
@@ -17,31 +15,23 @@ namespace UnityEngine
 
         // copies in and out, as Unity does
         public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set => m_Vertices = (Vector3[])value.Clone(); }
-        public Vector2[] uv { get => (Vector2[])m_Uv.Clone(); set => m_Uv = (Vector2[])value.Clone(); }
+        public Vector2[] uv { get; set; }
 
-        public int[] GetTriangles(int submesh) => submesh < m_Triangles.Length ? (int[])m_Triangles[submesh].Clone() : new int[0];
+        // one submesh: the code only uses 0
+        public int[] GetTriangles(int submesh) => (int[])m_Triangles.Clone();
 
         // recalculates the bounds, as Unity does by default
         public void SetTriangles(int[] triangles, int submesh)
         {
-            if (submesh >= m_Triangles.Length)
-            {
-                int old = m_Triangles.Length;
-                System.Array.Resize(ref m_Triangles, submesh + 1);
-                for (int i = old; i <= submesh; i++) m_Triangles[i] = new int[0];
-            }
-            m_Triangles[submesh] = (int[])triangles.Clone();
+            m_Triangles = (int[])triangles.Clone();
             RecalculateBounds();
         }
 
         public void SetTriangles(List<int> triangles, int submesh) => SetTriangles(triangles.ToArray(), submesh);
         public void SetVertices(List<Vector3> inVertices) => m_Vertices = inVertices.ToArray();
-        public void SetColors(List<Color> inColors) => m_Colors = inColors.ToArray();
+        public void SetColors(List<Color> inColors) { }
 
-        public void SetUVs(int channel, List<Vector2> uvs)
-        {
-            if (channel == 0) m_Uv = uvs.ToArray();
-        }
+        public void SetUVs(int channel, List<Vector2> uvs) => uv = uvs.ToArray();
 
         public void RecalculateBounds()
         {

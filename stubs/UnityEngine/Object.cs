@@ -52,24 +52,15 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object
         {
-            if (original is GameObject go) return (T)(Object)Cloner.Clone(go, null);
-            if (original is Component c)
-            {
-                var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-                Cloner.Clone(c.gameObject, map);
-                return (T)map[c];
-            }
-            var copy = (T)original.MemberwiseClone();
-            copy.m_Name = original.m_Name + "(Clone)";
-            return copy;
+            return (T)(Object)Cloner.Clone((GameObject)(Object)original);
         }
 
         // deep clone of a GameObject tree: components and their fields, with references inside the tree re-pointed
         static class Cloner
         {
-            internal static GameObject Clone(GameObject src, Dictionary<object, object> map)
+            internal static GameObject Clone(GameObject src)
             {
-                map = map ?? new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+                var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
                 GameObject root = Shell(src, null, map);
                 root.m_Name = src.m_Name + "(Clone)";
                 foreach (var pair in new List<KeyValuePair<object, object>>(map))
@@ -110,7 +101,7 @@ namespace UnityEngine
             {
                 for (; t != null && t != typeof(object); t = t.BaseType)
                 {
-                    // engine plumbing of Object/Component/Behaviour is not copied (enabled is)
+                    // engine plumbing of Object/Component/MonoBehaviour is not copied (Behaviour's enabled is)
                     if (engineBase && (t == typeof(Object) || t == typeof(Component) || t == typeof(MonoBehaviour))) continue;
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                         yield return f;

@@ -9,7 +9,5 @@ namespace UnityEngine
 
         public Vector3 origin { get => m_Origin; set => m_Origin = value; }
         public Vector3 direction { get => m_Direction; set => m_Direction = value.normalized; }
-
-        internal Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
     }
 }

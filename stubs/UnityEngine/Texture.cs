@@ -8,9 +8,7 @@ namespace UnityEngine
 
     public sealed class Texture2D : Texture
     {
-        internal byte[] data;
-
-        // from downloaded image bytes (WWW.texture); the image is not decoded
-        internal Texture2D(byte[] data) { this.data = data; }
+        // from downloaded image bytes (WWW.texture); the image is not kept
+        internal Texture2D() { }
     }
 }

@@ -33,7 +33,6 @@ namespace UnityEngine
 
         public bool isDone { get; private set; }
         public string error { get; private set; }
-        public override bool keepWaiting => !isDone;
 
         public string text
         {
@@ -45,7 +44,7 @@ namespace UnityEngine
         }
 
         // a new texture holding the downloaded image bytes (state only)
-        public Texture2D texture => new Texture2D(bytes);
+        public Texture2D texture => new Texture2D();
 
         public void Dispose() { }
     }
