@@ -44,7 +44,8 @@ public static class OptionsScene
         return P;
     }
 
-    // The tutorial: its start button, the scenario (enabled by the button) and a key press step of checks
+    // The tutorial: its start button, the scenario (enabled by the button), a key press step of checks,
+    // a valve to look at from the eye (turned away at first), a wheel to turn past 30 degrees and a monitored panel
     public static BeginTutorial BuildTutorial()
     {
         Scenario S = new GameObject("Tutorial").AddComponent<Scenario>();
@@ -56,6 +57,23 @@ public static class OptionsScene
         Check(Step, KeyCode.L, KeyPressCheck.KeyPressType.OnPress, "Pressed");
         Check(Step, KeyCode.R, KeyPressCheck.KeyPressType.OnRelease, "Released");
         Check(Step, KeyCode.KeypadEnter, KeyPressCheck.KeyPressType.Hold, "Held");
+
+        // the look check counts hits on the valve's layer
+        GameObject Valve = Node("Valve", S.transform);
+        Valve.layer = 8;
+        Valve.transform.position = new Vector3(0, 0, 5);
+        Valve.AddComponent<MeshFilter>().sharedMesh = MechanismScene.Cube();
+        CheckRaycast Look = Valve.AddComponent<CheckRaycast>();
+        Look.ActionComplete = "LookAtValve";
+        Look.Origin = Node("Eye", S.transform);
+        Look.Origin.transform.rotation = Quaternion.Euler(0, 180, 0);
+
+        RotateCheck R = Node("Wheel", S.transform).AddComponent<RotateCheck>();
+        R.RotateObject = R.gameObject;
+        R.MaxRotate = 30;
+        R.BeginRotation = Quaternion.identity;
+        R.ActionComplete = "Turned";
+        Node("Panel", S.transform).AddComponent<EnableMonitor>();
         return B;
     }
 

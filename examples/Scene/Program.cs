@@ -1,5 +1,5 @@
 // The start: plays the host for one of the client's scenes against the server stand-ins.
-//   dotnet run --project examples/Scene -- [--scene collab|editor|environment|model|options|tutorial]
+//   dotnet run --project examples/Scene -- [--scene collab|editor|environment|model|options|tutorial|mechanisms]
 //     [--host 127.0.0.1] [--port 6502] [--name Alice] [--say hello] [--web 127.0.0.1:6580] [--asset 1] [--frames 500]
 using System;
 using System.Threading;
@@ -35,6 +35,7 @@ public static class Program
             case "model": ModelScene.Build(Web, Asset); break;
             case "options": OptionsScene.Build(); break;
             case "tutorial": OptionsScene.BuildTutorial(); break;
+            case "mechanisms": MechanismScene.Build(); break;
             default: Console.WriteLine("Unknown scene " + Scene); return;
         }
 

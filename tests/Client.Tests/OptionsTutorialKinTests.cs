@@ -13,15 +13,6 @@ public class OptionsTutorialKinTests
         Frame.Reset();
     }
 
-    static T Make<T>(string name, Vector3 at = default(Vector3), Transform parent = null) where T : Component
-    {
-        GameObject G = new GameObject(name);
-        if (parent != null)
-            G.transform.SetParent(parent);
-        G.transform.position = at;
-        return G.AddComponent<T>();
-    }
-
     static void Near(Vector3 expected, Vector3 actual)
     {
         Assert.True((expected - actual).magnitude < 1e-3f, "expected " + expected + " got " + actual);
@@ -127,27 +118,21 @@ public class OptionsTutorialKinTests
 
     // -- Tutorial checks (J111-J115) --
 
-    static KeyPressCheck[] Begin()
+    static BeginTutorial Begin()
     {
         BeginTutorial B = OptionsScene.BuildTutorial();
         B.Begin();
         Assert.True(B.Tut.enabled);
         Assert.Same(B.Tut, Scenario.Instance);
-        return B.Tut.GetComponentsInChildren<KeyPressCheck>();
+        return B;
     }
 
     [Fact]
     public void J111_J112_Begin_ThenARayFromOriginHittingTheObject_ReportsOnceAndRemovesTheCheck()
     {
-        Begin();
-        GameObject Valve = new GameObject("Valve");
-        Valve.layer = 8;
-        Valve.transform.position = new Vector3(0, 0, 5);
-        Valve.AddComponent<MeshFilter>().sharedMesh = SlicerLinksTests.Cube();
-        CheckRaycast Check = Valve.AddComponent<CheckRaycast>();
-        Check.ActionComplete = "LookAtValve";
-        Check.Origin = new GameObject("Eye");
-        Check.Origin.transform.rotation = Quaternion.Euler(0, 180, 0);
+        // the eye starts turned away from the valve
+        CheckRaycast Check = Begin().Tut.gameObject.GetComponentInChildren<CheckRaycast>();
+        GameObject Valve = Check.gameObject;
         Frame.Tick();
         Assert.Equal(0, Reported("LookAtValve"));
         Assert.NotNull(Valve.GetComponent<MeshCollider>());
@@ -164,7 +149,7 @@ public class OptionsTutorialKinTests
     public void J113_KeyChecks_ReportOnPressOnReleaseAndAfterHoldTimeAddsUp()
     {
         // the tutorial's step waits for L pressed, R released and keypad Enter held
-        KeyPressCheck[] K = Begin();
+        KeyPressCheck[] K = Begin().Tut.GetComponentsInChildren<KeyPressCheck>();
         KeyPressCheck Press = K[0], Hold = K[2];
 
         Input.SetKey(KeyCode.L, true);
@@ -192,21 +177,17 @@ public class OptionsTutorialKinTests
     [Fact]
     public void J114_J115_RotateCheck_ReportsPastMaxRotate_EvenWithoutAScenario_AndEnableMonitorLogs()
     {
-        RotateCheck R = Make<RotateCheck>("Wheel");
-        R.RotateObject = R.gameObject;
-        R.MaxRotate = 30;
-        R.BeginRotation = Quaternion.identity;
+        // the wheel turns 45 before the tutorial begins, then 20 and 45 after
+        BeginTutorial B = OptionsScene.BuildTutorial();
+        RotateCheck R = B.Tut.gameObject.GetComponentInChildren<RotateCheck>();
         R.transform.rotation = Quaternion.Euler(0, 45, 0);
         Frame.Tick();
         Assert.False(R.enabled);
+        Assert.Equal(0, Reported("Turned"));
         Assert.DoesNotContain(Debug.Logged, s => s.Contains("Exception"));
 
-        Begin();
-        R = Make<RotateCheck>("Wheel");
-        R.RotateObject = R.gameObject;
-        R.MaxRotate = 30;
-        R.BeginRotation = Quaternion.identity;
-        R.ActionComplete = "Turned";
+        B.Begin();
+        R.enabled = true;
         R.transform.rotation = Quaternion.Euler(0, 20, 0);
         Frame.Tick();
         Assert.Equal(20, R.CurrentRotation, 2);
@@ -216,36 +197,23 @@ public class OptionsTutorialKinTests
         Assert.Equal(1, Reported("Turned"));
         Assert.False(R.enabled);
 
-        EnableMonitor M = Make<EnableMonitor>("Panel");
-        M.gameObject.SetActive(false);
-        Assert.Equal(new[] { "Panel has been enabled", "Panel has been disabled" }, Debug.Logged.Skip(Debug.Logged.Count - 2));
+        Assert.Contains("Panel has been enabled", Debug.Logged);
+        B.Tut.gameObject.GetComponentInChildren<EnableMonitor>().gameObject.SetActive(false);
+        Assert.Equal("Panel has been disabled", Debug.Logged.Last());
     }
 
     // -- Kinematics (J116-J124) --
 
-    static SharedVariable Var(GameObject G, string name, string value, float max = 100)
-    {
-        SharedVariable V = G.AddComponent<SharedVariable>();
-        V.Name = name;
-        V.Value = value;
-        V.Maximum = max;
-        return V;
-    }
-
     [Fact]
     public void J116_AnimationSplitter_FindsItsPropertiesLate_SwitchesClipOverThreshold_AndSetsTimeFromRange()
     {
-        GameObject G = new GameObject("Door");
-        Animation A = G.AddComponent<Animation>();
-        ConditionalAnimationSplitter S = G.AddComponent<ConditionalAnimationSplitter>();
-        S.AnimOne = new AnimationClip { name = "Swing" };
-        S.AnimTwo = new AnimationClip { name = "Slide" };
-        S.ConditionProperty = "Mode";
-        S.AnimateProperty = "Open";
+        ConditionalAnimationSplitter S = MechanismScene.Door();
+        GameObject G = S.gameObject;
+        Animation A = G.GetComponent<Animation>();
         Frame.Tick();
 
-        SharedVariable Mode = Var(G, "Mode", "100");
-        SharedVariable Open = Var(G, "Open", "50", 200);
+        SharedVariable Mode = MechanismScene.Var(G, "Mode", "100");
+        SharedVariable Open = MechanismScene.Var(G, "Open", "50", 200);
         Frame.Tick();
         Assert.Equal(0.25f, A["Swing"].normalizedTime);
         Assert.Equal(0, A["Swing"].speed);
@@ -264,8 +232,7 @@ public class OptionsTutorialKinTests
     [Fact]
     public void J117_HoldAbsoluteAngle_TiltsForwardAxisToAmount_WhenAmountChanges()
     {
-        Transform Arm = new GameObject("Arm").transform;
-        HoldAbsoluteAngle H = Make<HoldAbsoluteAngle>("Bucket", Vector3.zero, Arm);
+        HoldAbsoluteAngle H = MechanismScene.Arm().HingedObject.parent.Find("Bucket").GetComponent<HoldAbsoluteAngle>();
         H.Amount = 30;
         Frame.Tick();
         // the code's sign: a positive angle holds the forward (y) axis below the horizontal
@@ -281,17 +248,8 @@ public class OptionsTutorialKinTests
     [Fact]
     public void J118_KinAngleSolver_TurnsToTheCircleIntersection_AndHandsTheHingeAngleOn()
     {
-        // the local hinge 5 from the solver and 3.9 from the remote one (reach 3.9 + 0.1):
         // circles of radius 5 about the solver and 4 about the remote hinge meet at (y 4, z 3)
-        KinAngleSolver K = Make<KinAngleSolver>("Boom");
-        Transform Remote = new GameObject("Remote").transform;
-        Remote.position = new Vector3(0, 0, 3);
-        float z = (25 - 3.9f * 3.9f + 9) / 6;
-        K.HingePointLocal = new GameObject("Local").transform;
-        K.HingePointLocal.position = new Vector3(0, Mathf.Sqrt(25 - z * z), z);
-        K.HingePointRemote = Remote;
-        K.HingedObject = Make<HoldAbsoluteAngle>("Stick", Vector3.zero, new GameObject("Base").transform).transform;
-        K.DebugSphere = new GameObject("Debug").transform;
+        KinAngleSolver K = MechanismScene.Arm();
         Frame.Tick();
 
         Near(new Vector3(0, 4, 3), K.DebugSphere.position);
@@ -308,15 +266,8 @@ public class OptionsTutorialKinTests
     [Fact]
     public void J119_ElbowSolver_TurnsTheOtherObjectTowardTheHingeCircle_UnlessHingesMeet()
     {
-        KinElbowSolver E = Make<KinElbowSolver>("Elbow");
-        E.HingePointLocal = new GameObject("Local").transform;
-        E.HingePointLocal.position = new Vector3(0, 0, 2);
-        E.HingePointOther = new GameObject("Other").transform;
-        E.HingePointOther.position = new Vector3(0, 3, 4);
-        // the hinge point on the radius-2 circle is (0, 1.2, 1.6); from the other object it lies 60 degrees off z
-        E.OtherObject = new GameObject("Forearm").transform;
-        E.OtherObject.position = new Vector3(0, 1.2f - Mathf.Sqrt(3) / 2, 1.1f);
-        E.OtherObject.rotation = Quaternion.Euler(0, 90, 0);
+        // the forearm starts at 90 about y; the hinge point lies 60 degrees off z from it
+        KinElbowSolver E = MechanismScene.Elbow();
         Frame.Tick();
         Assert.True(E.OtherObject.rotation == Quaternion.Euler(0, 30, 0), E.OtherObject.rotation.eulerAngles.ToString());
 
@@ -329,16 +280,7 @@ public class OptionsTutorialKinTests
     public void J120_JointSolver2_TurnsItselfAndLinkSideOnToTheCircleIntersection()
     {
         // radius 3 about the solver, radius 4 about the crank at x 5: they meet at (1.8, 0, 2.4)
-        KinJointSolver2 J = Make<KinJointSolver2>("Rod");
-        J.LocalPoint = new GameObject("Pin").transform;
-        J.LocalPoint.SetParent(J.transform);
-        J.LocalPoint.localPosition = new Vector3(3, 0, 0);
-        Transform Crank = new GameObject("Crank").transform;
-        Crank.position = new Vector3(5, 0, 0);
-        J.RotatingPoint = new GameObject("CrankPin").transform;
-        J.RotatingPoint.SetParent(Crank);
-        J.RotatingPoint.localPosition = new Vector3(0, 0, 4);
-        J.Link = new GameObject("Link");
+        KinJointSolver2 J = MechanismScene.Crank();
         Frame.Tick();
         Frame.Tick();
 
@@ -349,8 +291,8 @@ public class OptionsTutorialKinTests
     [Fact]
     public void J121_KinLevelOut_TurnsAboutYByTheMeasuredDifference_WhenTheParentTurns()
     {
-        Transform Arm = new GameObject("Arm").transform;
-        KinLevelOut L = Make<KinLevelOut>("Platform", Vector3.zero, Arm);
+        Transform Arm = MechanismScene.Arm().HingedObject.parent;
+        KinLevelOut L = Arm.Find("Platform").GetComponent<KinLevelOut>();
         L.Amount = 10;
         Frame.Tick();
         Assert.True(L.transform.localRotation == Quaternion.identity);
@@ -365,15 +307,9 @@ public class OptionsTutorialKinTests
     [Fact]
     public void J122_J123_PointTowards_FacesTarget_AndStretchTowards_ScalesWithDistance()
     {
-        KinPointTowards P = Make<KinPointTowards>("Pointer");
-        P.Target = new GameObject("Goal");
-        P.Target.transform.position = new Vector3(0, 0, 4);
-        P.Offset = new Vector3(0, 90, 0);
-        KinStretchTowards S = Make<KinStretchTowards>("Spring");
-        S.transform.localScale = new Vector3(1, 2, 1);
-        S.Axis = KinStretchTowards.StretchAxis.YAxis;
-        S.Target = new GameObject("Anchor");
-        S.Target.transform.position = new Vector3(0, 4, 0);
+        // the goal 4 ahead, the anchor 4 above the spring of length 2
+        KinPointTowards P = MechanismScene.Pointer();
+        KinStretchTowards S = MechanismScene.Spring();
         Frame.Tick();
         Near(new Vector3(1, 0, 0), P.transform.forward);
         Near(new Vector3(1, 2, 1), S.transform.localScale);
@@ -388,13 +324,9 @@ public class OptionsTutorialKinTests
     [Fact]
     public void J124_KinStroke_MovesTargetAgainstWorldDirectionByValueTimesScale()
     {
-        KinStroke K = Make<KinStroke>("Cylinder");
-        K.transform.rotation = Quaternion.Euler(0, 90, 0);
-        K.PropName = "Stroke";
-        K.Target = new GameObject("Rod");
-        K.Target.transform.SetParent(K.transform);
-        K.Target.transform.localPosition = new Vector3(0, 0, 1);
-        SharedVariable V = Var(K.gameObject, "Stroke", "500", 1000);
+        // the cylinder turned 90 about y, its rod 1 out along local z, Stroke 500 of 1000
+        KinStroke K = MechanismScene.Stroke();
+        SharedVariable V = K.GetComponent<SharedVariable>();
         Frame.Tick();
         // local +x is world -z, so the rod moves 0.5 along +z
         Near(new Vector3(1, 0, 0.5f), K.Target.transform.position);

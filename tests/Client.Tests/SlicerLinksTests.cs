@@ -11,30 +11,6 @@ public class SlicerLinksTests
         Frame.Reset();
     }
 
-    // A unit cube on the origin with four vertices per face, faces listed +y, +z, -z, +x, -x, -y.
-    internal static Mesh Cube()
-    {
-        var V = new List<Vector3>();
-        var T = new List<int>();
-        foreach (var (k, side) in new[] { (1, 0.5f), (2, 0.5f), (2, -0.5f), (0, 0.5f), (0, -0.5f), (1, -0.5f) })
-        {
-            int b = V.Count;
-            foreach (var (a, c) in new[] { (-1, -1), (-1, 1), (1, 1), (1, -1) })
-            {
-                float[] p = new float[3];
-                p[k] = side;
-                p[(k + 1) % 3] = a * 0.5f;
-                p[(k + 2) % 3] = c * 0.5f;
-                V.Add(new Vector3(p[0], p[1], p[2]));
-            }
-            T.AddRange(new[] { b, b + 1, b + 2, b, b + 2, b + 3 });
-        }
-        Mesh M = new Mesh();
-        M.SetVertices(V);
-        M.SetTriangles(T, 0);
-        return M;
-    }
-
     static float Area(Vector3 a, Vector3 b, Vector3 c)
     {
         Vector3 u = b - a, v = c - a;
@@ -59,11 +35,9 @@ public class SlicerLinksTests
     [Fact]
     public void J125_Slicer_CutsAwayTheBackHalf_CapsTheWholeCut_AndRestoresTheBaseMesh()
     {
-        GameObject G = new GameObject("Tank");
-        Mesh Base = Cube();
-        MeshFilter F = G.AddComponent<MeshFilter>();
-        F.sharedMesh = Base;
-        AOESlicer S = G.AddComponent<AOESlicer>();
+        AOESlicer S = MechanismScene.Slicer();
+        MeshFilter F = S.GetComponent<MeshFilter>();
+        Mesh Base = F.sharedMesh;
         Frame.Tick();
 
         Mesh M = F.sharedMesh;
@@ -92,10 +66,7 @@ public class SlicerLinksTests
     [Fact]
     public void J126_CosmeticLinks_BuildsSixVertexRingsThroughThePoints_ShortenedAtTheBend()
     {
-        CosmeticLinks L = new GameObject("Pipe").AddComponent<CosmeticLinks>();
-        L.transform.position = new Vector3(0, 1, 0);
-        L.Points = new List<Vector3> { new Vector3(0, 1, 0), new Vector3(0, 1, 4), new Vector3(4, 1, 4) };
-        L.MaterialToUse = new Material();
+        CosmeticLinks L = MechanismScene.Links(new Vector3(0, 1, 0), new Vector3(0, 1, 4), new Vector3(4, 1, 4));
         Frame.Tick();
 
         Mesh M = L.GetComponent<MeshFilter>().sharedMesh;
@@ -116,15 +87,8 @@ public class SlicerLinksTests
     [Fact]
     public void J127_MouseLight_FadesInOverASecondWhileTheMouseHits_AndOutAfter()
     {
-        Camera C = new GameObject("Main Camera").AddComponent<Camera>();
-        C.gameObject.tag = "MainCamera";
-        GameObject Wall = new GameObject("Wall");
-        Wall.transform.position = new Vector3(0, 0, 10);
-        Wall.AddComponent<BoxCollider>().size = new Vector3(4, 4, 2);
-        Light Lamp = new GameObject("Lamp").AddComponent<Light>();
-        MouseLight ML = new GameObject("Pointer").AddComponent<MouseLight>();
-        ML.Target = Lamp;
-        ML.Layers = 1;
+        // the wall 10 ahead of the camera, hit 2 short of its centre
+        Light Lamp = MechanismScene.Light().Target;
         Input.SetMousePosition(new Vector3(960, 540, 0));
 
         var Seen = new List<float>();
@@ -144,9 +108,8 @@ public class SlicerLinksTests
     [Fact]
     public void J128_HoldMouse_KeepsTheHeldObjectAtTheWorldOffset()
     {
-        HoldMouse H = new GameObject("Hand").AddComponent<HoldMouse>();
-        H.HoldInHand = new GameObject("Torch");
-        H.Offset = new Vector3(0, 1, 0);
+        // the torch held 1 above the hand
+        HoldMouse H = MechanismScene.Hold();
         H.transform.position = new Vector3(1, 2, 3);
         H.transform.rotation = Quaternion.Euler(0, 90, 0);
         Frame.Tick();
