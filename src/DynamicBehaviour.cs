@@ -101,6 +101,16 @@ public class DynamicBehaviour
             return new Color(C[0], C[1], C[2], C[3]);
         }
 
+        // Sets a colour property of the part's material
+        protected void SetMaterialColour(string Name, Color C)
+        {
+            Renderer R = GetComponent<Renderer>();
+            if (R != null && R.material != null)
+            {
+                R.material.SetColor(Name, C);
+            }
+        }
+
         static float[] Floats(string S, float Last)
         {
             string[] P = (S ?? string.Empty).Split(',');

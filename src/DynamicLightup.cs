@@ -30,11 +30,7 @@ public class DynamicLightup : DynamicBehaviour
 
         void Glow(Color C)
         {
-            Renderer R = GetComponent<Renderer>();
-            if (R != null && R.material != null)
-            {
-                R.material.SetColor("_EmissionColor", C);
-            }
+            SetMaterialColour("_EmissionColor", C);
         }
     }
 }

@@ -36,11 +36,7 @@ public class DynamicTint : DynamicBehaviour
 
         void Tint(Color C)
         {
-            Renderer R = GetComponent<Renderer>();
-            if (R != null && R.material != null)
-            {
-                R.material.SetColor("_Tint", C);
-            }
+            SetMaterialColour("_Tint", C);
         }
     }
 }
