@@ -36,7 +36,7 @@ public class ShareAddPin : MonoBehaviour, IShareHandler
 
     public string ShareName()
     {
-        return "Send a New Pin";
+        return "Ask for a Broadcast from user";
     }
 
     public string GetPayload()

@@ -25,7 +25,7 @@ public class SharedVariable : SharedProperty, IAttribute
         foreach (ISharedPropertyUser U in Users.ToArray())
         {
             // A user that was destroyed is dropped
-            if (U is Object O && O == null)
+            if (U is Object && (Object)U == null)
             {
                 Users.Remove(U);
                 continue;

@@ -31,69 +31,76 @@ namespace ColabClient
             object P;
             while (Cx.Incoming.TryDequeue(out P))
             {
-                switch (P)
+                Channel C;
+                User U;
+                if (P is ServerSync)
                 {
-                    case ServerSync S:
-                        Connected((int)S.Session);
-                        // the user list is complete once the server has synced
-                        UsersChanged();
-                        break;
-                    case ChannelState CS:
-                        Channel C;
-                        if (Channels.TryGetValue(CS.ChannelId.Value, out C))
-                        {
-                            C.Name = CS.Name;
-                            ChannelsChanged();
-                        }
-                        else
-                        {
-                            C = new Channel();
-                            C.ID = CS.ChannelId.Value;
-                            C.Name = CS.Name;
-                            Channels[C.ID] = C;
-                            ChannelAdded(C);
-                        }
-                        break;
-                    case ChannelRemove CR:
-                        if (Channels.TryGetValue(CR.ChannelId, out C))
-                        {
-                            Channels.Remove(CR.ChannelId);
-                            ChannelRemoved(C);
-                        }
-                        break;
-                    case UserState US:
-                        User U;
-                        if (Users.TryGetValue(US.Session.Value, out U))
-                        {
-                            if (US.ChannelId.HasValue)
-                                U.ChannelId = US.ChannelId.Value;
-                            UserStateChanged(U);
-                        }
-                        else
-                        {
-                            U = new User();
-                            U.Session = US.Session.Value;
-                            U.Name = US.Name;
-                            U.ChannelId = US.ChannelId ?? 0;
-                            Users[U.Session] = U;
-                            UserAdded(U);
-                        }
-                        break;
-                    case UserRemove UR:
-                        if (Users.TryGetValue(UR.Session, out U))
-                        {
-                            Users.Remove(UR.Session);
-                            UserRemoved(U);
-                        }
-                        break;
-                    case TextMessage TM:
-                        TextToChannel = TM.ChannelId.Count > 0;
-                        NewTextMessage(TM.Message, TM.Actor);
-                        break;
-                    case UDPTunnel UT:
-                        VoicePacket(UT.Packet);
-                        break;
+                    Connected((int)((ServerSync)P).Session);
+                    // the user list is complete once the server has synced
+                    UsersChanged();
                 }
+                else if (P is ChannelState)
+                {
+                    ChannelState CS = (ChannelState)P;
+                    if (Channels.TryGetValue(CS.ChannelId.Value, out C))
+                    {
+                        C.Name = CS.Name;
+                        ChannelsChanged();
+                    }
+                    else
+                    {
+                        C = new Channel();
+                        C.ID = CS.ChannelId.Value;
+                        C.Name = CS.Name;
+                        Channels[C.ID] = C;
+                        ChannelAdded(C);
+                    }
+                }
+                else if (P is ChannelRemove)
+                {
+                    ChannelRemove CR = (ChannelRemove)P;
+                    if (Channels.TryGetValue(CR.ChannelId, out C))
+                    {
+                        Channels.Remove(CR.ChannelId);
+                        ChannelRemoved(C);
+                    }
+                }
+                else if (P is UserState)
+                {
+                    UserState US = (UserState)P;
+                    if (Users.TryGetValue(US.Session.Value, out U))
+                    {
+                        if (US.ChannelId.HasValue)
+                            U.ChannelId = US.ChannelId.Value;
+                        UserStateChanged(U);
+                    }
+                    else
+                    {
+                        U = new User();
+                        U.Session = US.Session.Value;
+                        U.Name = US.Name;
+                        U.ChannelId = US.ChannelId ?? 0;
+                        Users[U.Session] = U;
+                        UserAdded(U);
+                    }
+                }
+                else if (P is UserRemove)
+                {
+                    UserRemove UR = (UserRemove)P;
+                    if (Users.TryGetValue(UR.Session, out U))
+                    {
+                        Users.Remove(UR.Session);
+                        UserRemoved(U);
+                    }
+                }
+                else if (P is TextMessage)
+                {
+                    TextMessage TM = (TextMessage)P;
+                    TextToChannel = TM.ChannelId.Count > 0;
+                    NewTextMessage(TM.Message, TM.Actor);
+                }
+                else if (P is UDPTunnel)
+                    VoicePacket(((UDPTunnel)P).Packet);
             }
         }
 

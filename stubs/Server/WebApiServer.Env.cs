@@ -18,7 +18,6 @@ public partial class WebApiServer
         Routes["GET /api/properties"] = r => Found(Read("properties.xml"));
         Routes["GET /api/relationships"] = r => Found(Read("relationships.xml"));
         Routes["GET /api/relations"] = r => Found(Read("relations.xml") ?? "<relations />");
-        Routes["POST /api/saveconnection"] = SaveConnection;
         Routes["GET /api/asset/copybehaviours"] = CopyBehaviours;
     }
 
@@ -106,37 +105,6 @@ public partial class WebApiServer
             sb.Append(k + "=" + Arg(r.Form, k) + "\n");
         Write("locations/" + id, sb.ToString());
         return Reply.Text("Saved " + id);
-    }
-
-    // Keeps the connection as a relation (from, to, type, points); replies one "n=anchor|x,y,z" line per point
-    Reply SaveConnection(Request r)
-    {
-        XmlDocument doc = new XmlDocument();
-        doc.LoadXml(Read("relations.xml") ?? "<relations />");
-        string from = Arg(r.Form, "fromid"), to = Arg(r.Form, "toid"), rel = Arg(r.Form, "rel");
-        if (rel == string.Empty)
-            rel = "0";
-        foreach (XmlElement old in doc.DocumentElement.SelectNodes("relation").Cast<XmlElement>().ToList())
-            if (old.GetAttribute("from") == from && old.GetAttribute("to") == to && old.GetAttribute("type") == rel)
-                doc.DocumentElement.RemoveChild(old);
-        XmlElement e = doc.CreateElement("relation");
-        e.SetAttribute("from", from);
-        e.SetAttribute("to", to);
-        e.SetAttribute("type", rel);
-        foreach (string k in new[] { "points", "spoint", "epoint" })
-            if (r.Form.ContainsKey(k))
-                e.SetAttribute(k, r.Form[k]);
-        doc.DocumentElement.AppendChild(e);
-        Write("relations.xml", doc.OuterXml);
-
-        StringBuilder sb = new StringBuilder();
-        string[] points = Arg(r.Form, "points").Split('|');
-        for (int i = 0; i < points.Length; i++)
-        {
-            int c = points[i].IndexOf(':');
-            sb.Append((i + 1) + "=" + (c < 0 ? "|" + points[i] : points[i].Substring(0, c) + "|" + points[i].Substring(c + 1)) + "\n");
-        }
-        return Reply.Text(sb.ToString());
     }
 
     // Behaviours live in the model details the model tweak tool saves (models/<id>.saved.xml, else the seed models/<id>.xml)

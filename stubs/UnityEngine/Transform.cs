@@ -136,8 +136,6 @@ namespace UnityEngine
         // local +Z towards the target
         public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
 
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             Vector3 d = worldPosition - position;

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
         byte[] bytes = new byte[0];
@@ -45,7 +45,5 @@ namespace UnityEngine
 
         // a new texture holding the downloaded image bytes (state only)
         public Texture2D texture => new Texture2D();
-
-        public void Dispose() { }
     }
 }

@@ -194,6 +194,8 @@ public class CollabTests : IDisposable
         PopupEnter(A, "Eng");
         Assert.Equal("Error: The group name you have entered is invalid.", Groups.PopupConf.transform.Find("Message").GetComponent<Text>().text);
         Assert.False(Groups.PopupConf.transform.Find("Cancel").gameObject.activeSelf);
+        Groups.PopupConf.transform.Find("OK").GetComponent<Button>().onClick.Invoke();
+        Assert.Equal("Yes", Groups.PopupConf.transform.Find("OK/Text").GetComponent<Text>().text);
 
         Groups.OnClick();
         PopupEnter(A, "Engineers");

@@ -71,7 +71,6 @@ public class ConnectionEditorTests : IDisposable
 		EditorFixture.Click(Centre);
 	}
 
-	// The joining line's point i (until the stand-in's LineRenderer has GetPosition)
 	[Fact]
 	public void J65_StartConnectingListsOneRowPerPhysicalRelationship()
 	{

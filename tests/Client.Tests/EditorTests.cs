@@ -129,6 +129,7 @@ public class EditorTests : IDisposable
 	public void J46_KeypadDivideOpensEditModeForEditorsOnly()
 	{
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
+		Color Before = Paint(a);
 		S.Srv.IsEditor = false;
 		S.Edit(a);
 		Assert.Contains("Your user is not signed in as an editor - please login and try again.", Debug.Logged);
@@ -145,6 +146,7 @@ public class EditorTests : IDisposable
 		S.UI.Select(null, "", false);
 		EditorFixture.Press(KeyCode.KeypadDivide);
 		Assert.False(S.EditInterface.activeSelf);
+		Assert.Equal(Before, Paint(a));
 	}
 
 	[Fact]

@@ -403,11 +403,10 @@ public class ModelTweakTests : IDisposable
         Assert.Equal(new[] { "0" }, Application.LoadedLevels);
     }
 
-    [Fact] // FBXCreator: the ';'-commented ASCII FBX form
-    public void FbxTextBuildsTheModelTree()
+    [Fact] // J73: a geometry file in the ';'-commented ASCII FBX form
+    public void Start_BuildsAnFbxModelTree()
     {
-        Frame.Reset();
-        GameObject G = FBXCreator.CreateFromText(@"; FBX 7.3.0 project file
+        File.WriteAllText(Path.Combine(Dir, "models", "1.obj"), @"; FBX 7.3.0 project file
 Objects:  {
     Geometry: 10, ""Geometry::Box"", ""Mesh"" {
         Vertices: *12 {
@@ -430,7 +429,9 @@ Connections:  {
     C: ""OO"",20,0
     C: ""OO"",30,20
     C: ""OO"",10,20
-}", false);
+}");
+        Build();
+        GameObject G = Root;
         Assert.Equal("Body", G.name);
         Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, G.GetComponent<MeshFilter>().sharedMesh.GetTriangles(0));
         Transform Lid = G.transform.GetChild(0);

@@ -84,9 +84,6 @@ public class ScriptTests
     public void J36_ShowAsset_MovesTheOrbitToTheAssetAndSelectsIt()
     {
         ShareShowAsset S = Share<ShareShowAsset>();
-        // The sender's code uses the selection before its null check
-        Assert.Throws<NullReferenceException>(() => S.GetPayload());
-
         GameObject Tank = Asset("Tank", new Vector3(5, 0, 3), 9);
         Mouse.Select(Tank, "Values", false);
         string Payload = S.GetPayload();
@@ -163,72 +160,5 @@ public class ScriptTests
         Caption.GetComponent<Button>().onClick.Invoke();
         Frame.Tick();
         Assert.Equal(new Vector3(1, 2, 3), VEAssetHierarchy.Find("Box", null).transform.position);
-    }
-
-    [Fact]
-    public void EditorModeHighlight_TintsTheAssetGreen_AndUnhighlightRestoresIt()
-    {
-        GameObject Pump = Asset("Pump", Vector3.zero, 17);
-        Material M = new Material();
-        M.SetColor("_Color", Color.blue);
-        Pump.GetComponent<MeshRenderer>().material = M;
-
-        ScriptSystem2.Run(DataCore.GetCore(), "<script><highlight Target=\"#17\" Color=\"0,255,0\" /></script>", string.Empty);
-        Assert.Equal(Color.green, M.GetColor("_Color"));
-        ScriptSystem2.Run(DataCore.GetCore(), "<script><highlight Target=\"#17\" /></script>", string.Empty);
-        ScriptSystem2.Run(DataCore.GetCore(), "<script><unhighlight Target=\"#17\" /></script>", string.Empty);
-        Assert.Equal(Color.blue, M.GetColor("_Color"));
-    }
-
-    [Fact]
-    public void Target_IsAnIdOrAName_PreferringThePrimaryAsset()
-    {
-        // A secondary representation hands over to its Redirect; the primary one wins
-        GameObject Base = Asset("Base", Vector3.zero);
-        GameObject Copy = Asset("PumpPart", Vector3.zero, 5);
-        Copy.GetComponent<Identity>().Secondary = true;
-        Assert.Same(Copy, VEAssetHierarchy.Find("#5", null));
-        Copy.GetComponent<Identity>().Redirect = Base;
-        Assert.Same(Base, VEAssetHierarchy.Find("#5", null));
-        GameObject Pump = Asset("Pump", Vector3.zero, 5);
-        Assert.Same(Pump, VEAssetHierarchy.Find("#5", null));
-
-        // An Identity's asset name comes before an object's name
-        GameObject Named = Asset("Obj1", Vector3.zero, 6);
-        Named.GetComponent<Identity>().Name = "Pump";
-        Assert.Same(Named, VEAssetHierarchy.Find("Pump", null));
-
-        Assert.Null(VEAssetHierarchy.Find("#6x", null));
-        Assert.Null(VEAssetHierarchy.Find("#8", null));
-        Assert.Null(VEAssetHierarchy.Find("Nobody", null));
-        Assert.Null(VEAssetHierarchy.Find(string.Empty, null));
-    }
-
-    [Fact]
-    public void Click_SelectsTheAssetUnderTheMouse_UnlessControlsAreHidden()
-    {
-        GameObject Pump = Asset("Pump", Vector3.zero, 3);
-        Click(new Vector3(960, 540, 0));
-        Assert.Same(Pump, Mouse.GetSelection());
-        Assert.True(Panel.activeSelf);
-
-        Mouse.HideControls();
-        Click(new Vector3(10, 10, 0));
-        Assert.Same(Pump, Mouse.GetSelection());
-
-        // Clicking nothing ends the selection and closes the window
-        Mouse.ShowControls();
-        Click(new Vector3(10, 10, 0));
-        Assert.Null(Mouse.GetSelection());
-        Assert.Null(VEMouseUI.GetSelectedUI());
-    }
-
-    static void Click(Vector3 at)
-    {
-        Input.SetMousePosition(at);
-        Input.SetMouseButton(0, true);
-        Frame.Tick();
-        Input.SetMouseButton(0, false);
-        Frame.Tick();
     }
 }

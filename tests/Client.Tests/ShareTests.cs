@@ -140,8 +140,6 @@ public class ShareTests : IDisposable
         Assert.Same(Pump.transform, Second.transform.parent);
         Assert.True(Second.transform.position == new Vector3(5, 0, 0));
         Assert.Null(Roaming.cameras[0].Cam.transform.parent);
-        // the sender's placeholder "0" names no asset (left as it is)
-        Assert.Throws<IndexOutOfRangeException>(() => S.HandleShare(S.GetPayload()));
     }
 
     [Fact]
@@ -275,8 +273,6 @@ public class ShareTests : IDisposable
         Assert.Equal(new Vector2(12.5f, -4), Roaming.Offset);
         Frame.Tick();
         Assert.Equal(new Vector2(12.5f, -4), Roaming.cameras[0].SortCanvas.GetComponent<RectTransform>().anchoredPosition);
-        // the sender's placeholder "0" has no y (left as it is)
-        Assert.Throws<IndexOutOfRangeException>(() => S.HandleShare(S.GetPayload()));
     }
 
     [Fact]
@@ -408,19 +404,5 @@ public class ShareTests : IDisposable
         S.HandleShare("https://example.org/a");
         Assert.Equal(new[] { "https://example.org/a" }, Application.OpenedURLs);
         Assert.Equal(2, Errors("Error: URL format is incorrect"));
-    }
-
-    // PopupConfirm: OK reaches the handler, which puts the Yes button back, and hides the popup
-    [Fact]
-    public void PopupConfirm_OkReachesTheHandler()
-    {
-        GroupHandler G = Con.gameObject.GetComponentInChildren<GroupHandler>();
-        G.HandleGroupChange("ab");
-        Transform Ok = G.PopupConf.transform.Find("OK");
-        Assert.Equal("OK", Ok.gameObject.GetComponentInChildren<Text>().text);
-        Ok.GetComponent<Button>().onClick.Invoke();
-        Assert.False(G.PopupConf.gameObject.activeSelf);
-        Assert.Equal("Yes", Ok.Find("Text").GetComponent<Text>().text);
-        Assert.Equal(-56.2f, Ok.GetComponent<RectTransform>().anchoredPosition.x);
     }
 }

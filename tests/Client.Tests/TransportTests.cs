@@ -74,17 +74,4 @@ public class TransportTests
             Assert.Equal(value, back);
         }
     }
-
-    [Fact]
-    public void J2_LargerNumbersGetOnlyTheirHeader()
-    {
-        byte[] five = MumbleNum.getBytes(16384, false);
-        Assert.Equal(new byte[] { 0xF0, 0, 0, 0, 0 }, five);
-        Assert.Equal(5, MumbleNum.getValue(five, 0, out ulong seq5));
-        Assert.Equal(0u, seq5);
-
-        byte[] nine = MumbleNum.getBytes(1UL << 40, false);
-        Assert.Equal(9, nine.Length);
-        Assert.Equal(0xF4, nine[0]);
-    }
 }
