@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using static Nodes;
 
 // Builds what a scene holds for the collaboration panel, with the fields wired as the scene would
 public static class CollabScene
@@ -7,64 +8,74 @@ public static class CollabScene
     public static CollabConnection Build(string host, int port, string username)
     {
         BuildPanels();
-        GameObject Root = Node("Collaboration " + username, null);
+        GameObject Root = Node("Collaboration " + username);
+        Root.AddComponent<RectTransform>();
         CollabConnection Con = Root.AddComponent<CollabConnection>();
         Con.ServerHost = host;
         Con.ServerPort = port;
         Con.Username = username;
-        Con.Overlays = new GameObject[] { Node("Overlay", Root.transform) };
+        Con.Overlays = new GameObject[] { Node("Overlay", Root) };
 
-        Con.GroupPrefab = Template("GroupRow", Node("Groups", Root.transform).transform);
-        Con.GroupPrefab.AddComponent<UICollabJoinGroup>();
-        Con.ContactPrefab = Template("ContactRow", Node("Contacts", Root.transform).transform);
-        Con.ContactPrefab.AddComponent<CollabContactUI>();
-        Con.SharePanel = Node("SharePanel", Root.transform);
-        Con.ShareButtonPrefab = Template("ShareButton", Con.SharePanel.transform);
+        // The rows' buttons call the row's own component, as a prefab's bound events do in its copies
+        Con.GroupPrefab = Template("GroupRow", Node("Groups", Root));
+        Con.GroupPrefab.AddComponent<Button>().onClick.AddListener(Con.GroupPrefab.AddComponent<UICollabJoinGroup>().JoinGroup);
+        Con.ContactPrefab = Template("ContactRow", Node("Contacts", Root));
+        CollabContactUI Contact = Con.ContactPrefab.AddComponent<CollabContactUI>();
+        Button("Message", Con.ContactPrefab, "Message", Contact.MessageUser);
+        Button("Share", Con.ContactPrefab, "Share", Contact.ShareWithUser);
+        Con.SharePanel = Node("SharePanel", Root);
+        Con.ShareButtonPrefab = Template("ShareButton", Con.SharePanel);
         Con.ShareButtonPrefab.AddComponent<Button>();
         Con.ShareButtonPrefab.AddComponent<UIShareAction>();
         Con.SharePanel.SetActive(false);
 
         // Popups, each with the children it looks up by name
-        PopupTextEntry TextPopup = Node("TextPopup", Root.transform).AddComponent<PopupTextEntry>();
-        Label("Prompt", TextPopup.transform, "");
-        Node("Input", TextPopup.transform).AddComponent<InputField>();
-        Label("Text", Node("OK", TextPopup.transform).AddComponent<Button>().transform, "OK");
-        PopupConfirm Confirm = Node("ConfirmPopup", Root.transform).AddComponent<PopupConfirm>();
-        Label("Message", Confirm.transform, "");
-        Label("Text", Node("OK", Confirm.transform).AddComponent<Button>().transform, "Yes");
-        Label("Text", Node("Cancel", Confirm.transform).AddComponent<Button>().transform, "Cancel");
-        PopupListMenu ListPopup = Node("ListPopup", Root.transform).AddComponent<PopupListMenu>();
-        Label("Title", ListPopup.transform, "");
+        PopupTextEntry TextPopup = Node<PopupTextEntry>("TextPopup", Root);
+        Label("Prompt", TextPopup.gameObject, "");
+        Node<InputField>("Input", TextPopup.gameObject);
+        Label("Text", Node<Button>("OK", TextPopup.gameObject).gameObject, "OK");
+        PopupConfirm Confirm = Node<PopupConfirm>("ConfirmPopup", Root);
+        Label("Message", Confirm.gameObject, "");
+        Label("Text", Node<Button>("OK", Confirm.gameObject).gameObject, "Yes");
+        Label("Text", Node<Button>("Cancel", Confirm.gameObject).gameObject, "Cancel");
+        PopupListMenu ListPopup = Node<PopupListMenu>("ListPopup", Root);
+        Label("Title", ListPopup.gameObject, "");
         TextPopup.gameObject.SetActive(false);
         Confirm.gameObject.SetActive(false);
         ListPopup.gameObject.SetActive(false);
 
-        GroupHandler Groups = Node("NewGroup", Root.transform).AddComponent<GroupHandler>();
+        GroupHandler Groups = Node<GroupHandler>("NewGroup", Root);
         Groups.CollabUI = Con;
         Groups.PopupText = TextPopup;
         Groups.PopupConf = Confirm;
+        Button("NewGroupButton", Groups.gameObject, "New Group", Groups.OnClick);
 
         // The chat window is wired while inactive: its OnEnable reads the fields
-        GameObject ChatWindow = Node("Chat", Root.transform);
-        ChatWindow.SetActive(false);
+        GameObject ChatWindow = Node("Chat", Root, false);
         TextChatSession Chat = ChatWindow.AddComponent<TextChatSession>();
         ChatWindow.AddComponent<OverlayDisabler>();
         Con.TextChat = Chat;
         Chat.Connection = Con;
         Chat.GroupID = 0;
-        Chat.LogList = Node("Log", ChatWindow.transform);
+        Chat.LogList = Node("Log", ChatWindow);
         Chat.LogList.AddComponent<ScrollRect>();
-        Transform Content = Node("Content", Chat.LogList.transform).transform;
+        GameObject Content = Node("Content", Chat.LogList);
         Chat.IncomingPrefab = ChatRow("Incoming", Content, "Message");
         Chat.OutgoingPrefab = ChatRow("Outgoing", Content, "Message");
         Chat.IncomingSharePrefab = ChatRow("IncomingShare", Content, "Action");
-        Label("Confirm", Chat.IncomingSharePrefab.transform, "Left click to accept, right click to dismiss");
+        Label("Confirm", Chat.IncomingSharePrefab, "Left click to accept, right click to dismiss");
         MessageShareData Share = Chat.IncomingSharePrefab.AddComponent<MessageShareData>();
         Share.CollabUI = Con;
         Share.TextChatUI = Chat;
-        Chat.Field = Node("Field", ChatWindow.transform).AddComponent<InputField>();
-        Chat.UsernameText = Label("Username", ChatWindow.transform, "");
-        Chat.MessagePlaceholder = Label("Placeholder", ChatWindow.transform, "");
+        Hover(Chat.IncomingSharePrefab, Share.OnMouseEnterUI, Share.OnMouseExitUI);
+        Chat.Field = Node<InputField>("Field", ChatWindow);
+        Chat.Field.onEndEdit.AddListener(text => Chat.SendTextMessage());
+        Button("Send", ChatWindow, "Send", Chat.SendTextMessage);
+        Chat.UsernameText = Label("Username", ChatWindow, "");
+        Chat.MessagePlaceholder = Label("Placeholder", ChatWindow, "");
+        // the sounds are blank placeholders
+        Chat.MessageSent = AudioClip.Create("MessageSent", 1, 1, 44100, false);
+        Chat.MessageNotification = AudioClip.Create("MessageNotification", 1, 1, 44100, false);
 
         // The share handlers sit beside the connection, which finds them by their ShareCommand
         RoamingCameras Roaming = One<RoamingCameras>();
@@ -94,17 +105,17 @@ public static class CollabScene
     {
         if (Camera.main != null)
             return;
-        GameObject Rig = new GameObject("Camera Rig");
+        GameObject Rig = Node("Camera Rig");
         Rig.AddComponent<OrbitalCamera>();
-        GameObject Cam = Node("Main Camera", Rig.transform);
+        GameObject Cam = Node("Main Camera", Rig);
         Cam.tag = "MainCamera";
         Cam.AddComponent<Camera>();
-        GameObject Info = Node("InfoPanel", null);
+        GameObject Info = Node("InfoPanel", null, false);
+        Info.AddComponent<RectTransform>();
         NewUIMode Mode = Info.AddComponent<NewUIMode>();
-        Mode.Values = Node("Values", Info.transform);
+        Mode.Values = Node("Values", Info);
         Mode.Values.AddComponent<UIItemSelect>();
-        Node("Scrollbar", Info.transform).AddComponent<Scrollbar>();
-        Info.SetActive(false);
+        Node<Scrollbar>("Scrollbar", Info);
         Cam.AddComponent<VEMouseUI>().InfoPanel = Info;
 
         GameObject Core = DataCore.GetCore();
@@ -112,14 +123,15 @@ public static class CollabScene
         Core.AddComponent<ScriptQueue>();
         Core.AddComponent<DynamicServerSource>();
 
-        RoamingCameras Roaming = Node("SubCameras", null).AddComponent<RoamingCameras>();
-        SubCameraUI SubCams = Node("SubCamPanel", null).AddComponent<SubCameraUI>();
+        RoamingCameras Roaming = Node<RoamingCameras>("SubCameras");
+        SubCameraUI SubCams = Node<SubCameraUI>("SubCamPanel");
+        SubCams.gameObject.AddComponent<RectTransform>();
         SubCams.Roaming = Roaming;
-        Node("Controls", SubCams.transform);
-        IconToolbar Bar = Node("Toolbar", null).AddComponent<IconToolbar>();
-        Node("pip", Bar.transform).AddComponent<Toggle>().isOn = false;
-        Node("Building", null).AddComponent<LevelUI>();
-        Node("Pins", null).AddComponent<PinnedUI>();
+        Node("Controls", SubCams.gameObject);
+        IconToolbar Bar = Node<IconToolbar>("Toolbar");
+        Node<Toggle>("pip", Bar.gameObject).isOn = false;
+        Node<LevelUI>("Building");
+        Node<PinnedUI>("Pins");
     }
 
     static T One<T>() where T : Object
@@ -127,37 +139,21 @@ public static class CollabScene
         return Object.FindObjectsOfType<T>()[0];
     }
 
-    static GameObject Node(string name, Transform parent)
-    {
-        GameObject G = new GameObject(name);
-        G.AddComponent<RectTransform>();
-        if (parent != null)
-            G.transform.SetParent(parent, false);
-        return G;
-    }
-
-    static Text Label(string name, Transform parent, string text)
-    {
-        Text T = Node(name, parent).AddComponent<Text>();
-        T.text = text;
-        return T;
-    }
-
     // An inactive row that the code clones
-    static GameObject Template(string name, Transform parent)
+    static GameObject Template(string name, GameObject parent)
     {
         GameObject Row = Node(name, parent);
-        Label("Label", Row.transform, "");
+        Label("Label", Row, "");
         Row.SetActive(false);
         return Row;
     }
 
-    static GameObject ChatRow(string name, Transform parent, string body)
+    static GameObject ChatRow(string name, GameObject parent, string body)
     {
         GameObject Row = Template(name, parent);
         Row.transform.GetChild(0).name = "Name";
-        Label("Time", Row.transform, "");
-        Label(body, Row.transform, "");
+        Label("Time", Row, "");
+        Label(body, Row, "");
         return Row;
     }
 }

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using static Nodes;
 
 // Builds what a scene holds for the options page and the tutorial, with the fields wired as the scene would
 public static class OptionsScene
@@ -17,7 +18,7 @@ public static class OptionsScene
             // the page finds the rig as the main camera's parent
             GameObject Rig = new GameObject("Camera Rig");
             Rig.AddComponent<OrbitalCamera>();
-            GameObject Cam = Node("Main Camera", Rig.transform);
+            GameObject Cam = Node("Main Camera", Rig);
             Cam.tag = "MainCamera";
             Cam.AddComponent<Camera>();
         }
@@ -25,22 +26,27 @@ public static class OptionsScene
         OptionsPage P = new GameObject("Options").AddComponent<OptionsPage>();
         P.Cam = Camera.main.transform.parent.GetComponent<OrbitalCamera>();
         P.LODTweaking = new GameObject("LOD").AddComponent<AdvancedLOD>();
-        P.ResolutionList = Node("Resolution", P.transform).AddComponent<Dropdown>();
-        P.ReloadList = Node("Reload", P.transform).AddComponent<Dropdown>();
+        P.ResolutionList = Node<Dropdown>("Resolution", P.gameObject);
+        P.ReloadList = Node<Dropdown>("Reload", P.gameObject);
         P.ReloadList.AddOptions(new List<string> { "Never", "Hourly", "Daily" });
-        P.Fullscreen = Node("Fullscreen", P.transform).AddComponent<Toggle>();
-        P.HWCursor = Node("HWCursor", P.transform).AddComponent<Toggle>();
-        P.InvertY = Node("InvertY", P.transform).AddComponent<Toggle>();
-        P.NeverDisableAnim = Node("NeverDisable", P.transform).AddComponent<Toggle>();
-        P.TouchOption = Node("TouchOption", P.transform).AddComponent<Toggle>();
-        P.DetailSlide = Node("Detail", P.transform).AddComponent<Slider>();
+        P.Fullscreen = Node<Toggle>("Fullscreen", P.gameObject);
+        P.HWCursor = Node<Toggle>("HWCursor", P.gameObject);
+        P.InvertY = Node<Toggle>("InvertY", P.gameObject);
+        P.NeverDisableAnim = Node<Toggle>("NeverDisable", P.gameObject);
+        P.TouchOption = Node<Toggle>("TouchOption", P.gameObject);
+        P.DetailSlide = Node<Slider>("Detail", P.gameObject);
         P.DetailSlide.minValue = 1;
         P.TouchPad = new GameObject("TouchPad");
 
-        // the controls' change events call the page's handlers (the Toggle stand-in keeps state only)
+        // the controls' change events call the page's handlers
         P.ResolutionList.onValueChanged.AddListener(P.ChangeResolution);
         P.ReloadList.onValueChanged.AddListener(i => P.SetReloadInterval());
         P.DetailSlide.onValueChanged.AddListener(P.ChangeDistance);
+        P.Fullscreen.onValueChanged.AddListener(P.ChangeMode);
+        P.HWCursor.onValueChanged.AddListener(P.ChangeHWCursor);
+        P.NeverDisableAnim.onValueChanged.AddListener(P.NeverDisable);
+        P.TouchOption.onValueChanged.AddListener(b => P.ToggleTouchControls());
+        P.InvertY.onValueChanged.AddListener(P.ChangeYAxis);
         return P;
     }
 
@@ -50,30 +56,32 @@ public static class OptionsScene
     {
         Scenario S = new GameObject("Tutorial").AddComponent<Scenario>();
         S.enabled = false;
-        BeginTutorial B = new GameObject("Start Button").AddComponent<BeginTutorial>();
+        BeginTutorial B = Node<BeginTutorial>("Start Button");
         B.Tut = S;
+        Label("Text", B.gameObject, "Start");
+        B.gameObject.AddComponent<Button>().onClick.AddListener(B.Begin);
 
-        GameObject Step = Node("Checks", S.transform);
+        GameObject Step = Node("Checks", S.gameObject);
         Check(Step, KeyCode.L, KeyPressCheck.KeyPressType.OnPress, "Pressed");
         Check(Step, KeyCode.R, KeyPressCheck.KeyPressType.OnRelease, "Released");
         Check(Step, KeyCode.KeypadEnter, KeyPressCheck.KeyPressType.Hold, "Held");
 
         // the look check counts hits on the valve's layer
-        GameObject Valve = Node("Valve", S.transform);
+        GameObject Valve = Node("Valve", S.gameObject);
         Valve.layer = 8;
         Valve.transform.position = new Vector3(0, 0, 5);
         Valve.AddComponent<MeshFilter>().sharedMesh = MechanismScene.Cube();
         CheckRaycast Look = Valve.AddComponent<CheckRaycast>();
         Look.ActionComplete = "LookAtValve";
-        Look.Origin = Node("Eye", S.transform);
+        Look.Origin = Node("Eye", S.gameObject);
         Look.Origin.transform.rotation = Quaternion.Euler(0, 180, 0);
 
-        RotateCheck R = Node("Wheel", S.transform).AddComponent<RotateCheck>();
+        RotateCheck R = Node<RotateCheck>("Wheel", S.gameObject);
         R.RotateObject = R.gameObject;
         R.MaxRotate = 30;
         R.BeginRotation = Quaternion.identity;
         R.ActionComplete = "Turned";
-        Node("Panel", S.transform).AddComponent<EnableMonitor>();
+        Node<EnableMonitor>("Panel", S.gameObject);
         return B;
     }
 
@@ -83,12 +91,5 @@ public static class OptionsScene
         K.WaitForKey = new List<KeyCode> { key };
         K.CheckType = type;
         K.ActionComplete = action;
-    }
-
-    static GameObject Node(string name, Transform parent)
-    {
-        GameObject G = new GameObject(name);
-        G.transform.SetParent(parent);
-        return G;
     }
 }

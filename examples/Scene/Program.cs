@@ -65,11 +65,11 @@ public static class Program
                         Line += " " + T.text;
                 Console.WriteLine(Line);
             }
-            // the group message is typed once the server has synced
+            // the group message is typed, and ended with Enter, once the server has synced
             if (Say != null && CollabConnection.GetSessionID() >= 0)
             {
                 Con.TextChat.Field.text = Say;
-                Con.TextChat.SendTextMessage();
+                Con.TextChat.Field.onEndEdit.Invoke(Say);
                 Say = null;
             }
             Thread.Sleep(20);

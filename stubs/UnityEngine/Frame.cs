@@ -43,6 +43,7 @@ namespace UnityEngine
             Screen.ResetState();
             Application.ResetState();
             PlayerPrefs.DeleteAll();
+            EventSystems.EventSystem.ResetState();
         }
     }
 

@@ -118,16 +118,40 @@ namespace UnityEngine
             }
 
             // what Unity serialises: values, engine objects, lists/arrays, [Serializable] and engine data classes, delegates
+            // (an event's listener on a component inside the tree calls that component's copy, as a prefab's bound event does)
             static bool Copyable(Type t) =>
                 t.IsValueType || t == typeof(string) || typeof(Delegate).IsAssignableFrom(t) || t.IsArray ||
                 (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) ||
                 (t.IsClass && (t.IsSerializable && !(t.Namespace ?? "").StartsWith("System") || (t.Namespace ?? "").StartsWith("UnityEngine")));
 
+            // a listener on a component of the tree, or a lambda over one, is bound to its copy
+            static Delegate Rebind(Delegate d, Dictionary<object, object> map)
+            {
+                object target = d.Target, copy = null;
+                if (target is Object o) map.TryGetValue(o, out copy);
+                else if (target != null && target.GetType().IsDefined(typeof(CompilerGeneratedAttribute), false))
+                {
+                    object closure = RuntimeHelpers.GetUninitializedObject(target.GetType());
+                    bool moved = false;
+                    foreach (FieldInfo f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        object v = f.GetValue(target), m = v;
+                        if (v is Object fo && map.TryGetValue(fo, out object mo)) m = mo;
+                        else if (v is Delegate fd) m = Rebind(fd, map);
+                        moved |= !ReferenceEquals(m, v);
+                        f.SetValue(closure, m);
+                    }
+                    if (moved) copy = closure;
+                }
+                return copy == null ? d : Delegate.CreateDelegate(d.GetType(), copy, d.Method);
+            }
+
             static object CloneValue(object v, Dictionary<object, object> map)
             {
                 if (v == null) return null;
                 Type t = v.GetType();
-                if (t.IsValueType || v is string || v is Delegate) return v;
+                if (t.IsValueType || v is string) return v;
+                if (v is Delegate d) return Rebind(d, map);
                 if (v is Object o) return map.TryGetValue(o, out object m) ? m : o;
                 if (map.TryGetValue(v, out object done)) return done;
                 if (v is Array a)

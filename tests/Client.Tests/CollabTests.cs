@@ -78,10 +78,20 @@ public class CollabTests : IDisposable
 
     static List<string> Chat(CollabConnection c) => Rows(c.TextChat.IncomingPrefab);
 
+    // typed into the chat's field, ended with Enter
     static void Type(CollabConnection c, string text)
     {
         c.TextChat.Field.text = text;
-        As(c, () => { c.TextChat.SendTextMessage(); return 0; });
+        As(c, () => { c.TextChat.Field.onEndEdit.Invoke(text); return 0; });
+    }
+
+    // a button on the row with that label
+    static void Press(GameObject template, string label, string button = null)
+    {
+        Transform Rows = template.transform.parent;
+        for (int i = 0; i < Rows.childCount; i++)
+            if (Rows.GetChild(i).gameObject.activeSelf && Rows.GetChild(i).gameObject.GetComponentInChildren<Text>().text == label)
+                (button == null ? Rows.GetChild(i) : Rows.GetChild(i).Find(button)).GetComponent<Button>().onClick.Invoke();
     }
 
     static T Row<T>(GameObject template, string label) where T : Component
@@ -102,12 +112,12 @@ public class CollabTests : IDisposable
     {
         MessageShareData[] Shares = c.TextChat.IncomingPrefab.transform.parent.GetComponentsInChildren<MessageShareData>();
         MessageShareData Share = Shares[Shares.Length - 1];
-        Share.OnMouseEnterUI();
+        UnityEngine.EventSystems.EventSystem.SetPointerOver(Share.gameObject);
         Input.SetMouseButton(button, true);
         Frame.Tick();
         Input.SetMouseButton(button, false);
         Frame.Tick();
-        Share.OnMouseExitUI();
+        UnityEngine.EventSystems.EventSystem.SetPointerOver(null);
     }
 
     static void PopupEnter(CollabConnection c, string text)
@@ -121,7 +131,7 @@ public class CollabTests : IDisposable
     public void J3_ContactListFollowsUsersJoiningAndLeaving()
     {
         Connect();
-        Assert.Equal(new[] { "ContactRow|Bob" }, Rows(A.ContactPrefab));
+        Assert.Equal(new[] { "ContactRow|Bob|Message|Share" }, Rows(A.ContactPrefab));
         Assert.Equal(Session(B), Row<CollabContactUI>(A.ContactPrefab, "Bob").SessionID);
         Assert.Equal(new[] { "GroupRow|Root" }, Rows(A.GroupPrefab));
         Assert.Contains("The channel list has changed!", Debug.Logged);
@@ -151,14 +161,14 @@ public class CollabTests : IDisposable
         CollabConnection.Instance = A;
         CollabConnection.AddGroup("Engineers");
         Until(() => Row<UICollabJoinGroup>(A.GroupPrefab, "Engineers") != null && Row<UICollabJoinGroup>(B.GroupPrefab, "Engineers") != null);
-        Row<UICollabJoinGroup>(A.GroupPrefab, "Engineers").JoinGroup();
-        Row<UICollabJoinGroup>(B.GroupPrefab, "Engineers").JoinGroup();
+        Press(A.GroupPrefab, "Engineers");
+        Press(B.GroupPrefab, "Engineers");
         Until(() => A.ChannelName() == "Engineers" && B.ChannelName() == "Engineers");
         Type(A, "all");
         Until(() => Chat(B).Count == 1);
         Assert.Equal("Outgoing|Alice|all", Chat(B)[0]);
 
-        Row<CollabContactUI>(A.ContactPrefab, "Bob").MessageUser();
+        Press(A.ContactPrefab, "Bob", "Message");
         Assert.Equal(Session(B), A.TextChat.UserID);
         Assert.Equal(-1, A.TextChat.GroupID);
         Type(A, "psst");
@@ -174,7 +184,8 @@ public class CollabTests : IDisposable
         Assert.Empty(Chat(A));
         Assert.Equal("   ", A.TextChat.Field.text);
 
-        Type(A, "hello");
+        A.TextChat.Field.text = "hello";
+        A.TextChat.transform.Find("Send").GetComponent<Button>().onClick.Invoke();
         Assert.Equal("", A.TextChat.Field.text);
         Assert.Equal(new[] { "Outgoing|You|hello" }, Chat(A));
         Assert.Equal("Message To Root...", A.TextChat.MessagePlaceholder.text);
@@ -190,19 +201,19 @@ public class CollabTests : IDisposable
         Connect();
         GroupHandler Groups = A.gameObject.GetComponentInChildren<GroupHandler>();
         CollabConnection.Instance = A;
-        Groups.OnClick();
+        Groups.transform.Find("NewGroupButton").GetComponent<Button>().onClick.Invoke();
         PopupEnter(A, "Eng");
         Assert.Equal("Error: The group name you have entered is invalid.", Groups.PopupConf.transform.Find("Message").GetComponent<Text>().text);
         Assert.False(Groups.PopupConf.transform.Find("Cancel").gameObject.activeSelf);
         Groups.PopupConf.transform.Find("OK").GetComponent<Button>().onClick.Invoke();
         Assert.Equal("Yes", Groups.PopupConf.transform.Find("OK/Text").GetComponent<Text>().text);
 
-        Groups.OnClick();
+        Groups.transform.Find("NewGroupButton").GetComponent<Button>().onClick.Invoke();
         PopupEnter(A, "Engineers");
         Until(() => Rows(A.GroupPrefab).Contains("GroupRow|Engineers") && Rows(B.GroupPrefab).Contains("GroupRow|Engineers"));
         Assert.Equal(2, Rows(A.GroupPrefab).Count);
 
-        Row<UICollabJoinGroup>(B.GroupPrefab, "Engineers").JoinGroup();
+        Press(B.GroupPrefab, "Engineers");
         Until(() => B.ChannelName() == "Engineers");
         Assert.Equal("Message To Engineers...", B.TextChat.MessagePlaceholder.text);
         Assert.Equal("Root", A.ChannelName());
@@ -255,7 +266,7 @@ public class CollabTests : IDisposable
     {
         Connect();
         int Alice = Session(A);
-        As(A, () => { Row<CollabContactUI>(A.ContactPrefab, "Bob").ShareWithUser(); return 0; });
+        As(A, () => { Press(A.ContactPrefab, "Bob", "Share"); return 0; });
         ClickShare<ShareRequestBroadcast>(A);
         Until(() => Chat(B).Count == 1);
         Assert.Equal("IncomingShare|Alice|Alice is requesting to broadcast to you", Chat(B)[0]);

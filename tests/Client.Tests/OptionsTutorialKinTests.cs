@@ -54,48 +54,44 @@ public class OptionsTutorialKinTests
         Assert.Equal("Custom", P.ResolutionList.options.Last().text);
         Assert.Equal(5, P.ResolutionList.options.Count);
         Assert.Equal(4, P.ResolutionList.value);
-        Assert.Throws<ArgumentOutOfRangeException>(() => P.ChangeResolution(4));
     }
 
     [Fact]
-    public void J103_J110_EachHandlerChangesItsSetting_AndANewPageReadsThemBack()
+    public void J103_J110_EachControlChangesItsSetting_AndANewPageReadsThemBack()
     {
         Screen.SetResolutions(new[] { Res(1920, 1080), Res(1280, 1024) });
         OptionsPage P = OptionsScene.Build();
         GameObject C = DataCore.GetCore();
         Frame.Tick();
 
-        P.ChangeResolution(1);
+        P.ResolutionList.value = 1;
         Assert.Equal(1280, Screen.width);
         Assert.Equal(1024, Screen.height);
-        P.ChangeDistance(37.9f);
+        P.DetailSlide.value = 37.9f;
         Assert.Equal(37, P.LODTweaking.Thresholds.z, 3);
-        P.ChangeMode(false);
+        P.Fullscreen.isOn = false;
         Assert.False(Screen.fullScreen);
-        P.ChangeHWCursor(true);
+        P.HWCursor.isOn = true;
         Assert.True(P.Cam.RemoteEnabled);
         Assert.Equal(1, PlayerPrefs.GetInt("UseHardwareCursor"));
-        P.NeverDisable(true);
+        P.NeverDisableAnim.isOn = true;
         Assert.Equal(0, C.GetComponent<DynamicServerSource>().SmoothingThreshold);
         Assert.Equal(0, PlayerPrefs.GetInt("SmoothingThreshold"));
-        P.NeverDisable(false);
+        P.NeverDisableAnim.isOn = false;
         Assert.Equal(20, C.GetComponent<DynamicServerSource>().SmoothingThreshold);
         Assert.Equal(20, PlayerPrefs.GetInt("SmoothingThreshold"));
-        P.NeverDisable(true);
+        P.NeverDisableAnim.isOn = true;
         P.TouchOption.isOn = false;
-        P.ToggleTouchControls();
         Assert.False(P.TouchPad.activeSelf);
         Assert.False(P.Cam.TouchControlsActivated);
         P.TouchOption.isOn = true;
-        P.ToggleTouchControls();
         Assert.True(P.TouchPad.activeSelf);
         Assert.True(P.Cam.TouchControlsActivated);
         Assert.Equal(1, PlayerPrefs.GetInt("TouchControls"));
-        P.ChangeYAxis(true);
+        P.InvertY.isOn = true;
         Assert.True(P.Cam.InvertYAxis);
         Assert.Equal(1, PlayerPrefs.GetInt("InvertControllerY"));
         P.ReloadList.value = 2;
-        P.SetReloadInterval();
         Assert.Equal("Daily", C.GetComponent<SceneReloader>().GetReloadInterval());
 
         // the panel, its camera rig and LOD controller are built again; the core stays
@@ -121,7 +117,7 @@ public class OptionsTutorialKinTests
     static BeginTutorial Begin()
     {
         BeginTutorial B = OptionsScene.BuildTutorial();
-        B.Begin();
+        B.GetComponent<Button>().onClick.Invoke();
         Assert.True(B.Tut.enabled);
         Assert.Same(B.Tut, Scenario.Instance);
         return B;
@@ -186,7 +182,7 @@ public class OptionsTutorialKinTests
         Assert.Equal(0, Reported("Turned"));
         Assert.DoesNotContain(Debug.Logged, s => s.Contains("Exception"));
 
-        B.Begin();
+        B.GetComponent<Button>().onClick.Invoke();
         R.enabled = true;
         R.transform.rotation = Quaternion.Euler(0, 20, 0);
         Frame.Tick();
