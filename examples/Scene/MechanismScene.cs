@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using static Nodes;
 
 // Builds the model parts a scene carries for the kinematic solvers, the mesh slicer, the tube links,
 // the mouse light and the held object, with the fields wired as the scene would
@@ -179,14 +180,5 @@ public static class MechanismScene
         M.SetVertices(V);
         M.SetTriangles(T, 0);
         return M;
-    }
-
-    static Transform Node(string name, Vector3 local, Transform parent = null)
-    {
-        Transform T = new GameObject(name).transform;
-        if (parent != null)
-            T.SetParent(parent, false);
-        T.localPosition = local;
-        return T;
     }
 }

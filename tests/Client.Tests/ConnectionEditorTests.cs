@@ -25,7 +25,7 @@ public class ConnectionEditorTests : IDisposable
 		Point("Inlet", new Vector3(-0.5f, 0, 0), new Vector3(-1, 0, 0));
 		Point("Outlet", new Vector3(0.5f, 0, 0), new Vector3(1, 0, 0));
 		S.Edit(Pump);
-		S.Panel.StartLinking();
+		S.Push("Link");
 		Frame.Tick();
 	}
 

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -75,6 +76,21 @@ public class EditorFixture : IDisposable
 	{
 		UI.Select(g, "Values", false);
 		Press(KeyCode.KeypadDivide);
+	}
+
+	// Presses the edit menu's button of that name
+	public void Push(string button)
+	{
+		foreach (Button B in Editor.EditInterface.GetComponentsInChildren<Button>())
+			if (B.name == button)
+				B.onClick.Invoke();
+	}
+
+	// Types into a field and ends the edit
+	public static void Enter(InputField f, string text)
+	{
+		f.text = text;
+		f.onEndEdit.Invoke(text);
 	}
 
 	public static void Press(KeyCode k)
@@ -153,19 +169,16 @@ public class EditorTests : IDisposable
 	public void J47_EachEditPanelButtonSetsItsModeAndTintsItsButton()
 	{
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
-		S.UI.Select(a, "Values", false);
-		var steps = new (Action Click, GameObject Button)[] {
-			(S.Panel.StartScaling, E.ScaleButton), (S.Panel.StartRotating, E.RotButton), (S.Panel.StartMoving, E.MoveButton),
-			(S.Panel.StartCopying, E.CopyButton), (S.Panel.StartLinking, E.LinkButton), (S.Panel.StartRelocating, E.RelocButton) };
-		foreach (var step in steps)
+		S.Edit(a);
+		foreach (GameObject Tool in new[] { E.ScaleButton, E.RotButton, E.MoveButton, E.CopyButton, E.LinkButton, E.RelocButton })
 		{
-			step.Click();
+			Tool.GetComponent<Button>().onClick.Invoke();
 			foreach (GameObject b in new[] { E.MoveButton, E.ScaleButton, E.RotButton, E.LinkButton, E.CopyButton, E.RelocButton })
-				Assert.Equal(b == step.Button ? new Color(1, 1, 0, 0.5f) : new Color(0, 0, 0, 0), Tint(b));
+				Assert.Equal(b == Tool ? new Color(1, 1, 0, 0.5f) : new Color(0, 0, 0, 0), Tint(b));
 			Instructionator I = E.ControlDisplay.GetComponent<Instructionator>();
-			if (step.Button == E.ScaleButton)
+			if (Tool == E.ScaleButton)
 				Assert.Equal(new[] { "46", "82", "PM" }, I.Queue.ConvertAll(q => q.Highlight).ToArray());
-			if (step.Button == E.MoveButton)
+			if (Tool == E.MoveButton)
 			{
 				Assert.True(E.EditorPanelTranslate.activeSelf && !E.EditorPanelScale.activeSelf);
 				Assert.Same(a, E.AssetAdjuster.GetComponent<ConnectorGrid>().SelectedObject);
@@ -256,13 +269,11 @@ public class EditorTests : IDisposable
 	{
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
 		S.Edit(a);
-		E.TranslatePanelX.text = "10";
 		E.TranslatePanelY.text = "0";
 		E.TranslatePanelZ.text = "5";
-		E.SyncTranslateText();
+		EditorFixture.Enter(E.TranslatePanelX, "10");
 		EditorFixture.Near(new Vector3(10, 5, 0), a.transform.position);
-		E.TranslatePanelX.text = "abc";
-		E.SyncTranslateText();
+		EditorFixture.Enter(E.TranslatePanelX, "abc");
 		Assert.Equal("10", E.TranslatePanelX.text);
 	}
 
@@ -271,7 +282,7 @@ public class EditorTests : IDisposable
 	{
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
 		S.Edit(a);
-		S.Panel.StartScaling();
+		S.Push("Scale");
 		EditorFixture.Hold(KeyCode.KeypadPlus, 50);
 		EditorFixture.Near(new Vector3(1.01f, 1.01f, 1.01f), a.transform.localScale, 1e-4f);
 		Assert.Equal(1.01f, float.Parse(E.ScalePanelX.text), 4);
@@ -283,10 +294,11 @@ public class EditorTests : IDisposable
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
 		a.transform.localScale = new Vector3(2, -3, 4);
 		S.Edit(a);
-		E.ToggleScaleLock();
+		S.Push("Scale");
+		S.Push("Lock");
 		Assert.Equal(new Vector3(2, -2, 2), a.transform.localScale);
 		Input.SetKey(KeyCode.LeftShift, true);
-		E.ToggleScaleLock();
+		S.Push("Lock");
 		Assert.Equal(Vector3.one, a.transform.localScale);
 	}
 
@@ -295,7 +307,7 @@ public class EditorTests : IDisposable
 	{
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
 		S.Edit(a);
-		S.Panel.StartRotating();
+		S.Push("Rotate");
 		Input.SetKey(KeyCode.LeftControl, true);
 		EditorFixture.Press(KeyCode.Keypad4);
 		Assert.Equal(315f, a.transform.rotation.eulerAngles.y, 2);
@@ -336,8 +348,14 @@ public class EditorTests : IDisposable
 
 		EditorFixture.Hold(KeyCode.Keypad6, 50);
 		EditorFixture.Near(new Vector3(4, 4, 5), a.transform.position);
-		S.Panel.StopEditing();
-		EditorFixture.Near(new Vector3(3, 4, 5), a.transform.position);
+		S.Push("Save");
+		Assert.Matches(@"^id=1\nposition=(4|3\.99\d*),5,4\n", S.Server.Read("locations/1"));
+		Assert.False(S.EditInterface.activeSelf);
+		EditorFixture.Press(KeyCode.KeypadDivide);
+		EditorFixture.Hold(KeyCode.Keypad6, 50);
+		EditorFixture.Near(new Vector3(5, 4, 5), a.transform.position);
+		S.Push("Stop");
+		EditorFixture.Near(new Vector3(4, 4, 5), a.transform.position);
 		Assert.False(S.EditInterface.activeSelf);
 	}
 
@@ -349,7 +367,7 @@ public class EditorTests : IDisposable
 		src.transform.rotation = Quaternion.Euler(0, 90, 0);
 		src.transform.localScale = new Vector3(3, 3, 3);
 		S.Edit(a);
-		S.Panel.StartCopying();
+		S.Push("Copy");
 		S.UI.Select(src, "Values", false);
 		Frame.Tick();
 		Frame.Tick();
@@ -368,24 +386,26 @@ public class EditorTests : IDisposable
 		S.Srv.Username = "ed";
 		S.Srv.Password = "pw";
 		E.Builder.AroundAsset = 3;
-		S.UI.Select(a, "Values", false);
-		S.Panel.StartAnimating();
+		S.Edit(a);
+		S.Push("Animate");
 		InterScene I = InterScene.Get();
 		Assert.Equal((7, 3, S.Srv.WebServerURL, "ed", "pw"), (I.FocusAsset, I.AssetNumber, I.ServerURL, I.Username, I.Password));
 		Assert.Equal("ModelTweak", Application.LoadedLevels[Application.LoadedLevels.Count - 1]);
-		S.Panel.StartChangeAppearance();
+		S.Push("Appearance");
 		Assert.Equal("ModelAppearance", Application.LoadedLevels[Application.LoadedLevels.Count - 1]);
 	}
 
 	[Fact]
 	public void J63_TooltipShowsAndAHideInTheSameFrameIsIgnored()
 	{
-		S.Panel.Tooltip("Move the asset");
-		S.Panel.Tooltip("");
+		// the pointer passes over Rotate onto Move in one frame, then off the menu
+		S.Edit(S.Asset("Pump", 7, Vector3.zero));
+		EventSystem.SetPointerOver(E.RotButton);
+		EventSystem.SetPointerOver(E.MoveButton);
 		Assert.True(S.Tooltip.activeSelf);
 		Assert.Equal("Move the asset", S.Tooltip.GetComponentInChildren<Text>().text);
 		Frame.Tick();
-		S.Panel.Tooltip("");
+		EventSystem.SetPointerOver(null);
 		Assert.False(S.Tooltip.activeSelf);
 	}
 
@@ -408,16 +428,13 @@ public class EditorTests : IDisposable
 	public void J71_DraggingTheForwardArrow100PixelsMovesThePoint10Forward()
 	{
 		LineNodeEditor lne = E.transform.Find("LineNode").GetComponent<LineNodeEditor>();
-		lne.DefaultPoint.transform.position = new Vector3(1, 2, 3);
-		lne.DefaultPoint.transform.rotation = Quaternion.Euler(0, 90, 0);
-		lne.gameObject.SetActive(true);
-		Vector3 at = EditorFixture.Over(1, 3, 2); // the forward arrow on the point
+		Vector3 at = EditorFixture.Over(-8, 8); // the forward arrow on the scene's point
 		Input.SetMousePosition(at);
 		Input.SetMouseButton(0, true);
 		Frame.Tick();
 		Input.SetMousePosition(at + new Vector3(60, 80, 0));
 		Frame.Tick();
-		EditorFixture.Near(new Vector3(11, 2, 3), lne.EditorPoint.transform.position);
+		EditorFixture.Near(new Vector3(-8, 0, 18), lne.EditorPoint.transform.position);
 	}
 
 	[Fact]

@@ -81,7 +81,7 @@ public class ModelTweakTests : IDisposable
         List<string> Names = M.Behaviours.Select(B => B.Name).ToList();
         Names.Sort();
         M.BPanel_ScriptSelect.value = Names.IndexOf(name);
-        M.AddNewInstance();
+        Press("Add");
     }
 
     static List<GameObject> Built(GameObject region) =>
@@ -89,6 +89,8 @@ public class ModelTweakTests : IDisposable
 
     static string Text(GameObject G, string name) => G.GetComponentsInChildren<Text>().First(T => T.name == name).text;
     static Button Btn(GameObject G, string name) => G.GetComponentsInChildren<Button>().First(B => B.name == name);
+    // a button of the tool's own UI
+    void Press(string name) => Btn(M.AnimationButton.transform.parent.gameObject, name).onClick.Invoke();
     GameObject PropRow(string title) => Built(PropRegion).First(G => Text(G, "PropertyTitle") == title);
     GameObject Card(string heading) => Built(BRegion).Last(G => Text(G, "Heading") == heading);
     // a parameter's control row on an effect card
@@ -119,11 +121,11 @@ public class ModelTweakTests : IDisposable
     }
 
     [Fact] // J74
-    public void LoadNewAsset_FetchesAndBuildsTheModelAgain()
+    public void Reload_FetchesAndBuildsTheModelAgain()
     {
         Build();
         GameObject First = Root;
-        M.LoadNewAsset();
+        Press("Reload");
         Ticks(4);
         Assert.NotSame(First, Root);
         Assert.Equal("ModelSample", Root.name);
@@ -208,7 +210,7 @@ public class ModelTweakTests : IDisposable
     }
 
     [Fact] // J80, J81, J82
-    public void BindPropertyEntersAssignment_ApplyBindingAndFinishedBindingLeaveIt_SwitchPanelToggles()
+    public void BindPropertyEntersAssignment_ApplyAndDoneLeaveIt_SwitchPanelToggles()
     {
         Build();
         Select();
@@ -222,10 +224,11 @@ public class ModelTweakTests : IDisposable
         Assert.True(M.PropertyList.activeSelf && !M.ActionList.activeSelf);
         M.AnimationButton.onClick.Invoke();
         Assert.True(M.ActionList.activeSelf);
-        M.ApplyBinding("speed");
-        Assert.Contains(Debug.Logged, S => S.StartsWith("Applying Binding speed For Asset ModelSample"));
+        Press("Apply");
+        Assert.Contains(Debug.Logged, S => S.StartsWith("Applying Binding Apply For Asset ModelSample"));
         Assert.True(M.PropertyList.activeSelf && !M.ActionList.activeSelf);
-        M.FinishedBinding();
+        M.AnimationButton.onClick.Invoke();
+        Press("Done");
         Assert.Null(M.AssigningProp);
         Assert.Null(M.AssigningPart);
     }
@@ -383,12 +386,12 @@ public class ModelTweakTests : IDisposable
         AddEffect("Spin");
         M.AssetNameDropdown.value = 2;
         M.ServerName = "http://127.0.0.1:1";
-        M.SaveAndClose();
+        Press("SaveButton");
         Ticks(2);
         Assert.Contains(Debug.Logged, S => S.StartsWith("Failed To Submit Updates: "));
         Assert.Empty(Application.LoadedLevels);
         M.ServerName = "http://127.0.0.1:" + Port;
-        M.SaveAndClose();
+        Press("SaveButton");
         Ticks(2);
         Assert.Contains("Submitted: Saved model details 1", Debug.Logged);
         Assert.Equal(new[] { "0" }, Application.LoadedLevels);
@@ -399,7 +402,7 @@ public class ModelTweakTests : IDisposable
         Assert.Equal(new[] { "Pump.Flow", "Pump.Running", "Valve.Opening", "Valve.State" }, PB.Properties.Select(V => V.Name));
         Assert.Equal(new[] { "DynamicLightup:[12]", "DynamicSpin:1" }, PB.Behavours.Select(B => B.XML + ":" + B.Enabled));
         Assert.Equal("[11]", Part("Impeller").Behavours[0].Properties.First(P => P.Node == "speed").Value);
-        M.Close();
+        Press("CancelButton");
         Assert.Equal(new[] { "0" }, Application.LoadedLevels);
     }
 
