@@ -56,10 +56,15 @@ public static class ModelScene
         // the effect cards: a card template in the region and the parameter rows it is filled with
         GameObject BRegion = M.BPanel_Region = Node("EffectRegion", Canvas);
         GameObject Card = M.BPanel_Connection = Node("Card", BRegion);
-        Card.AddComponent<ScriptOptions>();
+        ScriptOptions Options = Card.AddComponent<ScriptOptions>();
+        Options.Tool = M;
+        Options.Popup = Node<PopupListMenu>("ConditionPopup", Canvas);
+        Node<Text>("Title", Options.Popup.gameObject);
+        Options.Popup.gameObject.SetActive(false);
         Card.AddComponent<Expandable>().Host = BRegion.AddComponent<ExpandableHost>();
         Node<Text>("Heading", Card);
-        Node<Text>("Linktext", Card);
+        // a click on the card's condition offers its choices
+        Node<Text>("Linktext", Card).gameObject.AddComponent<Button>().onClick.AddListener(Options.ChooseCondition);
         Node<Button>("DeleteButton", Node("Properties", Card));
         Card.SetActive(false);
         M.BPanel_Input = Fields("Input", Hidden, "Value");

@@ -8,7 +8,14 @@ namespace UnityEngine
         public static List<string> OpenedURLs = new List<string>();
         public static List<string> LoadedLevels = new List<string>();
 
-        public static void LoadLevel(int index) => LoadLevel(index.ToString());
+        // the index of the level loaded last (the first level, 0, at the start)
+        public static int loadedLevel { get; private set; }
+
+        public static void LoadLevel(int index)
+        {
+            loadedLevel = index;
+            LoadLevel(index.ToString());
+        }
 
         public static void LoadLevel(string name)
         {
@@ -26,6 +33,7 @@ namespace UnityEngine
         {
             OpenedURLs.Clear();
             LoadedLevels.Clear();
+            loadedLevel = 0;
         }
     }
 }

@@ -307,29 +307,33 @@ public class ModelTweakTests : IDisposable
         Assert.Equal(Turned, Root.transform.localRotation.eulerAngles.z, 3);
     }
 
-    [Fact] // J88, and conditions at run time
-    public void BindEnableMakesAnEffectFollowADigitalProperty()
+    [Fact] // J88, and conditions at run time: the light-up card's condition control ("[12]": Running On)
+    public void TheCardsConditionMakesItsEffectFollowADigitalProperty()
     {
         Build();
-        Select();
-        M.BindProperty(1, 12);
-        ModelTweakClicker.ScriptedBehaviour Tint = M.Behaviours.First(B => B.XML == "DynamicTint");
-        M.BindEnable(Tint, "On", "[12]", -1);
-        Assert.Equal("[Running]", Root.GetComponent<DynamicTint.Tinter>().Enabled);
-        Var("Pump.Running").Set("1", true);
-        Ticks(2);
-        Assert.Equal(0.75f, M.AssetMaterial.GetColor("_Tint").r, 3);
+        Select(true);
+        GameObject LightUp = Card("Light Up");
+        Assert.Equal("When On", Text(LightUp, "Linktext"));
+        Btn(LightUp, "Linktext").onClick.Invoke();
+        PopupListMenu Popup = LightUp.GetComponent<ScriptOptions>().Popup;
+        Assert.Equal(new[] { "Always", "When Off", "When On", "Inactive" }, Popup.GetComponentsInChildren<Text>().Skip(1).Select(T => T.text));
+        Popup.transform.Find("Item1").GetComponent<Button>().onClick.Invoke();
+        Frame.Tick();
+        Assert.Equal("When Off", Text(LightUp, "Linktext"));
+        Assert.Equal("[12|0]", Part("ModelSample").Behavours[0].Enabled);
+        Assert.Equal("[Running|0]", Root.GetComponent<DynamicLightup.Lighter>().Enabled);
         Var("Pump.Running").Set("0", true);
         Ticks(2);
-        Assert.Equal(1f, M.AssetMaterial.GetColor("_Tint").r, 3);
-        M.BindEnable(Tint, "Off", "[!12]", Part("ModelSample").Behavours.Last().UID);
+        Assert.Equal(new Color(1, 0, 0, 1), M.AssetMaterial.GetColor("_EmissionColor"));
+        Var("Pump.Running").Set("1", true);
         Ticks(2);
-        Assert.Equal("[!Running]", Root.GetComponent<DynamicTint.Tinter>().Enabled);
-        Assert.Equal(0.75f, M.AssetMaterial.GetColor("_Tint").r, 3);
-        M.BindEnable(Tint, "Inactive", "", 0);
+        Assert.Equal(new Color(0, 0, 0, 1), M.AssetMaterial.GetColor("_EmissionColor"));
+
+        Btn(LightUp, "Linktext").onClick.Invoke();
+        Popup.transform.Find("Item3").GetComponent<Button>().onClick.Invoke();
         Frame.Tick();
-        Assert.Equal("0", Part("ModelSample").Behavours.Last().Enabled);
-        Assert.Null(Root.GetComponent<DynamicTint.Tinter>());
+        Assert.Equal("0", Part("ModelSample").Behavours[0].Enabled);
+        Assert.Null(Root.GetComponent<DynamicLightup.Lighter>());
     }
 
     [Fact] // J89: each effect does what its name says on its part; Unapply undoes them

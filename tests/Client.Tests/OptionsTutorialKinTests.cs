@@ -112,6 +112,22 @@ public class OptionsTutorialKinTests
         Assert.Equal(2, P.ReloadList.value);
     }
 
+    [Fact]
+    public void J110_TheChosenIntervalReloadsTheSceneOnceItHasPassed_NeverDoesNot()
+    {
+        OptionsPage P = OptionsScene.Build();
+        Frame.Tick();
+        P.ReloadList.value = 1;
+        Frame.Tick(3500);
+        Assert.Empty(Application.LoadedLevels);
+        Frame.Tick(100);
+        Frame.Tick(100);
+        Assert.Equal(new[] { "0" }, Application.LoadedLevels);
+        P.ReloadList.value = 0;
+        Frame.Tick(100000);
+        Assert.Single(Application.LoadedLevels);
+    }
+
     // -- Tutorial checks (J111-J115) --
 
     static BeginTutorial Begin()
