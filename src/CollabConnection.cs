@@ -27,14 +27,19 @@ public class CollabConnection : MonoBehaviour
     public int BroadcasterID = -1;
     public bool IsBroadcasting = false;
 
-    // Voice is decoded as Speex ultra-wideband
+    // Voice is decoded as Speex ultra-wideband, into a 10 s loop
     private const int VoiceRate = 32000;
+    private const int VoiceLength = VoiceRate * 10;
 
     private UnityCollabClient Client = new UnityCollabClient();
     private int ShareTarget = -1;
     private List<GameObject> ListRows = new List<GameObject>();
     private List<GameObject> ShareButtons = new List<GameObject>();
     private Dictionary<int, AudioSource> Voices = new Dictionary<int, AudioSource>();
+    private Dictionary<int, int> VoiceWrites = new Dictionary<int, int>();
+    // The view last broadcast (none yet: no rotation equals the zero quaternion)
+    private Vector3 SentPosition;
+    private Quaternion SentRotation;
 
     void OnEnable()
     {
@@ -54,10 +59,20 @@ public class CollabConnection : MonoBehaviour
         }
     }
 
-    // Events read on the socket thread reach the scene here
+    // Events read on the socket thread reach the scene here; a broadcaster sends its view whenever it moves
     void Update()
     {
         Client.Process();
+        if (!IsBroadcasting)
+            return;
+        Transform Cam = Camera.main.transform;
+        if (Cam.position != SentPosition || Cam.rotation != SentRotation)
+        {
+            SentPosition = Cam.position;
+            SentRotation = Cam.rotation;
+            IShareHandler H = FindHandler("UPDATECAMERA");
+            SendTextMessageToGroup(ShareMessage(H.ShareCommand, H.GetPayload()), -1);
+        }
     }
 
     void OnDestroy()
@@ -136,9 +151,12 @@ public class CollabConnection : MonoBehaviour
         Instance.Client.CreateChannel(name);
     }
 
+    // The chat writes to the group again (MessageWith set it to one user)
     public void JoinGroup(int group)
     {
         Client.JoinChannel(group);
+        TextChat.UserID = -1;
+        TextChat.GroupID = group;
     }
 
     // Opens the chat with one user only
@@ -205,13 +223,18 @@ public class CollabConnection : MonoBehaviour
         // a URL share opens its popup here and sends itself (ShareURL.HandleText)
         if (h.GetShareType() == IShareType.URL)
             return;
-        if (Payload.StartsWith(h.ShareCommand + "^"))
-            Payload = Payload.Substring(h.ShareCommand.Length + 1);
-        string Msg = "SHARE^" + h.ShareCommand + "^" + Payload;
+        string Msg = ShareMessage(h.ShareCommand, Payload);
         if (h.GetShareType() == IShareType.User && ShareTarget >= 0)
             SendTextMessageToUser(Msg, ShareTarget);
         else
             SendTextMessageToGroup(Msg, -1);
+    }
+
+    private static string ShareMessage(string command, string payload)
+    {
+        if (payload.StartsWith(command + "^"))
+            payload = payload.Substring(command.Length + 1);
+        return "SHARE^" + command + "^" + payload;
     }
 
     // A share arrives as "SHARE^CMD^payload" or "CMD^payload" (e.g. CONFIRMBROADCAST); anything else is chat
@@ -223,6 +246,14 @@ public class CollabConnection : MonoBehaviour
         string Body = msg.StartsWith("SHARE^") ? msg.Substring(6) : msg;
         int Sep = Body.IndexOf('^');
         IShareHandler H = Sep > 0 ? FindHandler(Body.Substring(0, Sep)) : null;
+        // the broadcaster this user follows is followed at once
+        if (H != null && from == BroadcasterID)
+        {
+            H.HandleShare(Body.Substring(Sep + 1));
+            return;
+        }
+        // a line gets its texts only while the chat window is open
+        TextChat.gameObject.SetActive(true);
         if (H != null)
         {
             ShareQueueItem SQI = new ShareQueueItem();
@@ -239,7 +270,7 @@ public class CollabConnection : MonoBehaviour
             TextChat.NewMessageFromUser(msg, Name, from);
     }
 
-    // One looping clip and source per speaker
+    // One looping clip and source per speaker; a speaker's frames are written one after another from the first offset
     public void BufferAudioData(float[] data, int offset, int speaker)
     {
         AudioSource Src;
@@ -248,11 +279,13 @@ public class CollabConnection : MonoBehaviour
             GameObject Voice = new GameObject("Voice " + speaker);
             Voice.transform.SetParent(transform, false);
             Src = Voice.AddComponent<AudioSource>();
-            Src.clip = AudioClip.Create("Voice " + speaker, VoiceRate * 10, 1, VoiceRate, false);
+            Src.clip = AudioClip.Create("Voice " + speaker, VoiceLength, 1, VoiceRate, false);
             Src.loop = true;
             Voices[speaker] = Src;
+            VoiceWrites[speaker] = offset;
         }
-        Src.clip.SetData(data, offset);
+        Src.clip.SetData(data, VoiceWrites[speaker]);
+        VoiceWrites[speaker] = (VoiceWrites[speaker] + data.Length) % VoiceLength;
         if (!Src.isPlaying)
             Src.Play();
     }
@@ -264,6 +297,7 @@ public class CollabConnection : MonoBehaviour
         {
             Destroy(Src.gameObject);
             Voices.Remove(speaker);
+            VoiceWrites.Remove(speaker);
         }
     }
 

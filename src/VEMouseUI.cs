@@ -1,7 +1,8 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 // Main mouse/selection UI on the main camera: a left click selects the asset under the mouse
-// and opens its information window.
+// and opens its information window; a click on UI is left to the UI.
 public class VEMouseUI : MonoBehaviour
 {
     public static VEMouseUI Instance;
@@ -22,7 +23,7 @@ public class VEMouseUI : MonoBehaviour
 
     void Update()
     {
-        if (!ControlsShown || !Input.GetMouseButtonDown(0) || Camera.main == null)
+        if (!ControlsShown || !Input.GetMouseButtonDown(0) || Camera.main == null || EventSystem.current.IsPointerOverGameObject())
             return;
         RaycastHit Hit;
         if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out Hit))
@@ -57,6 +58,7 @@ public class VEMouseUI : MonoBehaviour
         {
             InfoPanel.SetActive(true);
             SelectedUI = InfoPanel;
+            InfoPanel.GetComponent<NewUIMode>().Show(g);
             Transform Tab = InfoPanel.transform.Find(panel);
             if (Tab != null)
                 Tab.gameObject.SetActive(true);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Nodes;
 
@@ -98,13 +99,14 @@ public static class CollabScene
         return Con;
     }
 
-    // What the shares act on, built once per scene: the main camera on its orbit rig with the mouse UI
+    // What the shares act on, built once per scene: the event system, the main camera on its orbit rig with the mouse UI
     // and the asset window it opens (value rows, scrollbar), the DataCore (scripts, properties, live
     // data), the sub-cameras and their panel, the icon toolbar, the building's levels and the pins.
     public static void BuildPanels()
     {
         if (Camera.main != null)
             return;
+        Node<EventSystem>("EventSystem");
         GameObject Rig = Node("Camera Rig");
         Rig.AddComponent<OrbitalCamera>();
         GameObject Cam = Node("Main Camera", Rig);

@@ -121,7 +121,8 @@ namespace ColabClient
                 V.StartSpeaking();
             }
 
-            List<byte[]> Frames = new List<byte[]>();
+            // each frame is decoded and handed on in turn
+            ulong Count = 0;
             bool More = true;
             while (More && Pos < packet.Length)
             {
@@ -135,14 +136,10 @@ namespace ColabClient
                 }
                 byte[] F = new byte[Len];
                 System.Array.Copy(packet, Pos + 1, F, 0, Len);
-                NewSpeexData(F, 0, Sequence + (ulong)Frames.Count);
-                Frames.Add(F);
-                Pos += 1 + Len;
-            }
-            if (Frames.Count > 0)
-            {
-                V.Decode(Frames);
+                NewSpeexData(F, 0, Sequence + Count++);
+                V.Decode(F);
                 V.NewVoiceData();
+                Pos += 1 + Len;
             }
         }
 

@@ -15,22 +15,19 @@ namespace ColabClient
         public abstract void StartSpeaking();
         public abstract void StopSpeaking();
 
-        // The index-th frame of the latest packet as 16-bit little-endian PCM
+        // The frame being handed on (index 0) as 16-bit little-endian PCM
         public byte[] GetFrameBytes(int index)
         {
             return Frames[index];
         }
 
-        internal void Decode(List<byte[]> speexFrames)
+        internal void Decode(byte[] speexFrame)
         {
             Frames.Clear();
-            foreach (byte[] F in speexFrames)
-            {
-                int Count = Decoder.Decode(F, 0, F.Length, Samples, 0, false);
-                byte[] Pcm = new byte[Count * 2];
-                Buffer.BlockCopy(Samples, 0, Pcm, 0, Pcm.Length);
-                Frames.Add(Pcm);
-            }
+            int Count = Decoder.Decode(speexFrame, 0, speexFrame.Length, Samples, 0, false);
+            byte[] Pcm = new byte[Count * 2];
+            Buffer.BlockCopy(Samples, 0, Pcm, 0, Pcm.Length);
+            Frames.Add(Pcm);
         }
     }
 }

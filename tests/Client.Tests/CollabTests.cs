@@ -174,6 +174,12 @@ public class CollabTests : IDisposable
         Type(A, "psst");
         Until(() => Chat(B).Count == 2);
         Assert.Equal("Incoming|Alice|psst", Chat(B)[1]);
+
+        // joining a group writes to the group again
+        Press(A.GroupPrefab, "Engineers");
+        Type(A, "again");
+        Until(() => Chat(B).Count == 3);
+        Assert.Equal("Outgoing|Alice|again", Chat(B)[2]);
     }
 
     [Fact]
@@ -262,27 +268,51 @@ public class CollabTests : IDisposable
     }
 
     [Fact]
-    public void J15_J29_J24_BroadcastRequestToOneUserIsConfirmedWithoutSharePrefix()
+    public void J31_AClickOnAShareLineLeavesTheOpenWindowToTheShare()
     {
         Connect();
-        int Alice = Session(A);
-        As(A, () => { Press(A.ContactPrefab, "Bob", "Share"); return 0; });
-        ClickShare<ShareRequestBroadcast>(A);
+        GameObject Pump = new GameObject("Pump");
+        VEMouseUI.Instance.Select(Pump, "Values", true);
+        Scrollbar Bar = VEMouseUI.GetSelectedUI().GetComponentInChildren<Scrollbar>();
+        Bar.value = 0.5f;
+        A.ShareWith(Session(B));
+        ClickShare<ShareScrollSelect>(A);
         Until(() => Chat(B).Count == 1);
-        Assert.Equal("IncomingShare|Alice|Alice is requesting to broadcast to you", Chat(B)[0]);
-
-        CollabConnection.Instance = B;
         ClickNewestShare(B, 0);
-        Assert.Equal(Alice, B.BroadcasterID);
-        Assert.False(B.TextChat.gameObject.activeSelf);
+        Assert.Same(Pump, VEMouseUI.Instance.GetSelection());
+        Assert.Equal(0f, Bar.value);
+    }
 
-        // "CONFIRMBROADCAST^<id>" comes back as a share; Alice opens her chat again and accepts
-        A.TextChat.gameObject.SetActive(true);
+    [Fact]
+    public void J15_J29_J24_J9_BroadcastRequestIsConfirmed_TheFollowerTakesTheBroadcastersView()
+    {
+        Connect();
+        int Bob = Session(B);
+        As(B, () => { Press(B.ContactPrefab, "Alice", "Share"); return 0; });
+        ClickShare<ShareRequestBroadcast>(B);
         Until(() => Chat(A).Count == 1);
-        Assert.Equal("IncomingShare|Bob|Bob is confirming your broadcast", Chat(A)[0]);
+        Assert.Equal("IncomingShare|Bob|Bob is requesting to broadcast to you", Chat(A)[0]);
+
         CollabConnection.Instance = A;
         ClickNewestShare(A, 0);
-        Assert.True(A.IsBroadcasting);
+        Assert.Equal(Bob, A.BroadcasterID);
+        Assert.False(A.TextChat.gameObject.activeSelf);
+
+        // "CONFIRMBROADCAST^<id>" comes back as a share, into Bob's chat (closed by his share), which opens
+        Until(() => Chat(B).Count == 1);
+        Assert.Equal("IncomingShare|Alice|Alice is confirming your broadcast", Chat(B)[0]);
+
+        // accepted, Bob sends his view in his next frame (his frames run after Alice's); he then stops and his
+        // camera is put back: Alice takes his view at once, without a line
+        Transform Cam = Camera.main.transform;
+        Cam.position = new Vector3(1, 2, 3);
+        CollabConnection.Instance = B;
+        ClickNewestShare(B, 0);
+        Assert.True(B.IsBroadcasting);
+        B.IsBroadcasting = false;
+        Cam.position = Vector3.zero;
+        Until(() => Cam.position == new Vector3(1, 2, 3));
+        Assert.Empty(Chat(A));
     }
 
     [Fact]
@@ -336,18 +366,31 @@ public class CollabTests : IDisposable
     {
         Connect();
         byte[] Frame1 = SpeexFrame();
-        // a microphone client: header (Speex << 5), sequence, length byte, frame; then an empty frame ends it
+        // a microphone client; its packets: header (Speex << 5), sequence, then frames, each behind a length byte
+        // (0x80: another follows); an empty frame ends it
         CollabSocket Mic = new CollabSocket();
         Mic.Connect(new IPEndPoint(IPAddress.Loopback, Port), "Mic");
         Mic.SendProto(CollabCx.PacketType.Authenticate, new Authenticate { Username = "Mic" });
-        MemoryStream P = new MemoryStream();
-        P.WriteByte(2 << 5);
-        P.Write(MumbleNum.getBytes(5, false));
-        P.WriteByte((byte)Frame1.Length);
-        P.Write(Frame1);
-        Mic.SendProto(CollabCx.PacketType.UDPTunnel, new UDPTunnel { Packet = P.ToArray() });
+        void Send(int frames)
+        {
+            MemoryStream P = new MemoryStream();
+            P.WriteByte(2 << 5);
+            P.Write(MumbleNum.getBytes(5, false));
+            for (int i = 0; i < frames; i++)
+            {
+                P.WriteByte((byte)(Frame1.Length | (i < frames - 1 ? 0x80 : 0)));
+                P.Write(Frame1);
+            }
+            Mic.SendProto(CollabCx.PacketType.UDPTunnel, new UDPTunnel { Packet = P.ToArray() });
+        }
+        Send(2);
+        Send(1);
 
-        Until(() => B.transform.Find("Voice 0") != null);
+        // the three frames play one after another in the speaker's loop
+        float[] Heard = new float[640 * 4];
+        bool Loud(int frame) => Array.FindIndex(Heard, frame * 640, 640, x => x != 0) >= 0;
+        Until(() => B.transform.Find("Voice 0") != null && B.transform.Find("Voice 0").GetComponent<AudioSource>().clip.GetData(Heard, 0) && Loud(2));
+        Assert.True(Loud(0) && Loud(1) && !Loud(3));
         Assert.Contains("NEWSPEEXDATA", Debug.Logged);
         Assert.Contains("Writing out a total of 640 bytes to the audio sample.", Debug.Logged);
         Assert.Contains("Someone has started speaking!", Debug.Logged);

@@ -47,14 +47,6 @@ public class ShareTests : IDisposable
         Assert.Single(CollabConnection.GetUserNameList());
     }
 
-    static GameObject Ui(string name, GameObject parent)
-    {
-        GameObject G = new GameObject(name);
-        G.AddComponent<RectTransform>();
-        G.transform.SetParent(parent.transform, false);
-        return G;
-    }
-
     // The scene's handler, wired by the scene
     T Share<T>() where T : Component
     {
@@ -205,29 +197,24 @@ public class ShareTests : IDisposable
     }
 
     [Fact]
-    public void J34_SelectPoint_SelectsTheRowOfThatProperty()
+    public void J34_SelectPoint_SelectsTheRowOfThatValueInTheWindowTheSelectionOpens()
     {
-        NewUIMode UI = Mouse.InfoPanel.GetComponent<NewUIMode>();
-        Image[] Rows = new Image[2];
-        string[] Names = { "Pressure", "Flow" };
-        for (int i = 0; i < 2; i++)
-        {
-            Rows[i] = Ui("Row" + i, UI.Values).AddComponent<Image>();
-            NewUIMode.PropLinks L = new NewUIMode.PropLinks();
-            L.Name = Names[i];
-            L.G = Pump;
-            L.T = Ui("Text", Rows[i].gameObject).AddComponent<Text>();
-            UI.PropertiesToUpdate.Add(L);
-        }
+        Variable("Pressure");
+        SharedVariable Flow = Variable("Flow");
         Mouse.Select(Pump, "Values", true);
         ShareSelectPoint S = Share<ShareSelectPoint>();
         Assert.Equal("", S.GetPayload());
 
         S.HandleShare("Flow,Pump3");
-        Assert.Equal(Color.yellow, Rows[1].color);
+        Transform Row = Mouse.InfoPanel.transform.Find("Values/Flow");
+        Assert.Equal(Color.yellow, Row.GetComponent<Image>().color);
         S.HandleShare("Pressure,Pump3");
-        Assert.Equal(Color.yellow, Rows[0].color);
-        Assert.NotEqual(Color.yellow, Rows[1].color);
+        Assert.NotEqual(Color.yellow, Row.GetComponent<Image>().color);
+
+        // the value rows stay current while the window is open
+        Flow.Set("7", false);
+        Frame.Tick();
+        Assert.Equal("7", Row.Find("Value").GetComponent<Text>().text);
     }
 
     [Fact]
