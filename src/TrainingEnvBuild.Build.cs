@@ -4,8 +4,8 @@ using System.Xml;
 using UnityEngine;
 
 /// <summary>
-/// The start of the build: fetches the assets from the web API, creates each one from its model under Environment and
-/// applies the bindings saved with the models.
+/// The start of the build: fetches the assets from the web API, creates each one from its model under Environment with
+/// its tags and applies the bindings saved for the assets.
 /// </summary>
 public partial class TrainingEnvBuild : MonoBehaviour
 {
@@ -104,21 +104,24 @@ public partial class TrainingEnvBuild : MonoBehaviour
             yield return W;
 
             LoadingDoc = null;
+            Scaling = Vector3.zero;
             LoadObjectDetails(W.text);
-            // LoadObjectDetails drops objects without a model or a location itself
+            // LoadObjectDetails drops objects without a model or a location itself; details that fail to parse
+            // (logged there) leave the scale, read last from the location, unset
             if (ObjectsPresent.Count < Pending)
             {
                 continue;
             }
             ObjectsPresent.RemoveAt(0);
-            if (LoadingDoc == null || LoadingDoc.GetElementsByTagName("modelid").Count == 0)
+            if (LoadingDoc == null || Scaling == Vector3.zero || LoadingDoc.GetElementsByTagName("modelid").Count == 0)
             {
                 continue;
             }
             BindingAssetDetail Detail = ReadDetail(ID, LoadingDoc);
             Assets.Add(Detail);
 
-            W = new WWW(Api + "vemodeldetails?id=" + LoadingDoc.GetElementsByTagName("modelid")[0].InnerText);
+            // the details saved for the asset (its model's if it has none)
+            W = new WWW(Api + "vemodeldetails?id=" + ID);
             yield return W;
             if (!string.IsNullOrEmpty(W.error))
             {
@@ -152,6 +155,11 @@ public partial class TrainingEnvBuild : MonoBehaviour
             Id.ARDIID = ID;
             Id.Name = Detail.Name;
             Id.TagName = Detail.ERN;
+            string Tags = Text(LoadingDoc, "tags");
+            if (Tags != string.Empty)
+            {
+                G.AddComponent<Tagged>().Tags = Tags.Split(',');
+            }
             Created.Add(new ObjectIndex(ID, G));
         }
 
@@ -201,7 +209,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
         return L.Count > 0 ? L[0].InnerText : string.Empty;
     }
 
-    // The model's saved binding, as ModelTweakClicker writes it: one instruction per part and bound asset;
+    // The asset's saved binding, as ModelTweakClicker writes it: one instruction per part and bound asset;
     // <identity> copies the asset's identity onto the part, each <property> binds one of its properties
     static void ReadBinding(int AssetID, XmlDocument Model, List<BindingInstructions> Bindings)
     {

@@ -22,7 +22,10 @@ public class VEMouseUI : MonoBehaviour
 
     void Update()
     {
-        if (!ControlsShown || !Input.GetMouseButtonDown(0) || Camera.main == null)
+        if ((!ControlsShown && !DisableSelection) || !Input.GetMouseButtonDown(0) || Camera.main == null)
+            return;
+        // While editing (controls hidden) a click still selects, but Shift+click is the editor's group toggle
+        if (DisableSelection && (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift)))
             return;
         RaycastHit Hit;
         if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out Hit))

@@ -35,8 +35,8 @@ public static class EditorScene
         OrbitalCamera Orbit = Need<OrbitalCamera>(Rig.gameObject);
         Orbit.PerspUI = Need<PerspectiveUI>(Orbit.gameObject);
         VEMouseUI UI = Need<VEMouseUI>(Cam);
-        if (Cam.GetComponent<AssetPlacementUI>() == null)
-            Cam.AddComponent<AssetPlacementUI>().enabled = false;
+        AssetPlacementUI Placer = Need<AssetPlacementUI>(Cam);
+        Placer.enabled = false;
 
         // The editor object is wired while inactive: its Start and OnEnable read the fields
         GameObject Ed = new GameObject("Editor");
@@ -54,6 +54,7 @@ public static class EditorScene
         GameObject Menu = E.EditInterface = Node("EditInterface", null, false);
         Menu.AddComponent<RectTransform>();
         E.UserInterface = UI;
+        Placer.Editor = E;
         E.OrbitalCam = Orbit;
         E.MoveButton = Tool(Panel, "Move", Panel.StartMoving, "Move the asset");
         E.RotButton = Tool(Panel, "Rotate", Panel.StartRotating, "Rotate the asset");
@@ -66,15 +67,15 @@ public static class EditorScene
         Button("Animate", Menu, "Animate", Panel.StartAnimating);
         Button("Appearance", Menu, "Appearance", Panel.StartChangeAppearance);
         Button("SelectRelated", Menu, "Select Related", E.SelectRelated);
-        // The gizmo's drag plane sits on its own layer (9); assets are on Default or the builder's layer 8
+        // The gizmo's drag plane sits on Ignore Raycast (2), so clicks select through it; assets are on Default or the builder's layer 8
         E.AssetAdjuster = Node("Gizmo");
         GameObject Plane = Node("Plane", E.AssetAdjuster);
-        Plane.layer = 9;
+        Plane.layer = 2;
         Plane.AddComponent<BoxCollider>().size = new Vector3(100, 0.01f, 100);
         E.AssetAdjuster.AddComponent<ConnectorGrid>().Panel = Plane;
         E.AssetAdjuster.SetActive(false);
         E.ObjectLayer = 1 | 1 << 8;
-        E.PanelLayer = 1 << 9;
+        E.PanelLayer = 1 << 2;
         // The value panels: a field's end of edit applies the typed value
         E.EditorPanelScale = Node("ScalePanel", Menu); E.EditorPanelTranslate = Node("TranslatePanel", Menu); E.EditorPanelRotate = Node("RotatePanel", Menu);
         E.TranslatePanelX = Field(E.EditorPanelTranslate, "X", E.SyncTranslateText);

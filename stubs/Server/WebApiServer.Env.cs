@@ -107,14 +107,14 @@ public partial class WebApiServer
         return Reply.Text("Saved " + id);
     }
 
-    // Behaviours live in the model details the model tweak tool saves (models/<id>.saved.xml, else the seed models/<id>.xml)
+    // Behaviours live in the assets' model details (ModelDetails); to's binding is kept
     Reply CopyBehaviours(Request r)
     {
         string from = Arg(r.Query, "from"), to = Arg(r.Query, "to");
         string src = ModelDetails(from) ?? string.Empty, dst = ModelDetails(to) ?? string.Empty;
         string binding = Element(dst, "binding") ?? "<binding></binding>";
         string behaviours = Element(src, "behaviours") ?? "<behaviours></behaviours>";
-        Write("models/" + to + ".saved.xml", binding + "\r\n" + behaviours);
+        Write("details/" + to + ".xml", binding + "\r\n" + behaviours);
         return Reply.Text("Copied behaviours " + from + " -> " + to);
     }
 

@@ -4,14 +4,14 @@ using System.Text.RegularExpressions;
 
 public partial class WebApiServer
 {
-    // models/<id>.xml holds a model's details (<model>, <metadata>, seed <binding>/<behaviours>);
-    // a POST keeps its content (<binding> + <behaviours>) in models/<id>.saved.xml, served in their place
+    // Keyed by asset id: models/<model id>.xml holds a model's details (<model>, <metadata>, any default
+    // <binding>/<behaviours>); a POST keeps its content (<binding> + <behaviours>) in details/<asset id>.xml, served in their place
     partial void AddModelRoutes()
     {
         Routes["GET /api/vemodeldetails"] = r => Found(ModelDetails(Arg(r.Query, "id")));
         Routes["POST /api/vemodeldetails"] = r =>
         {
-            Write("models/" + Arg(r.Form, "id") + ".saved.xml", Arg(r.Form, "content"));
+            Write("details/" + Arg(r.Form, "id") + ".xml", Arg(r.Form, "content"));
             return Reply.Text("Saved model details " + Arg(r.Form, "id"));
         };
 
@@ -29,10 +29,12 @@ public partial class WebApiServer
         }
     }
 
+    // Asset id's details: its model's (the modelid of assets/<id>.xml) with the binding and behaviours saved for it
     string ModelDetails(string id)
     {
-        string xml = Read("models/" + id + ".xml");
-        string saved = Read("models/" + id + ".saved.xml");
+        Match model = Regex.Match(Read("assets/" + id + ".xml") ?? string.Empty, @"<modelid>\s*(\d+)\s*</modelid>");
+        string xml = model.Success ? Read("models/" + model.Groups[1].Value + ".xml") : null;
+        string saved = Read("details/" + id + ".xml");
         if (xml == null || saved == null)
             return xml;
         foreach (string tag in new string[] { "binding", "behaviours" })

@@ -265,6 +265,17 @@ public class EditorTests : IDisposable
 	}
 
 	[Fact]
+	public void J50_SelectRelatedOffersTheTagsABuiltAssetCarries()
+	{
+		Transform env = EnvironmentScene.Build(S.Srv.WebServerURL).Environment.transform;
+		for (int i = 0; i < 30; i++)
+			Frame.Tick();
+		S.Edit(env.Find("Bypass Valve").gameObject);
+		S.Push("SelectRelated");
+		Assert.Equal(new[] { "Type: Valve", "Type: Manual" }, E.PopupMenu.Items.ToArray());
+	}
+
+	[Fact]
 	public void J51_TypedPositionIsInEnvironmentCoordinates()
 	{
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
@@ -357,25 +368,44 @@ public class EditorTests : IDisposable
 		S.Push("Stop");
 		EditorFixture.Near(new Vector3(4, 4, 5), a.transform.position);
 		Assert.False(S.EditInterface.activeSelf);
+
+		// clicking another asset while editing reverts the edited one and switches to the other
+		GameObject b = S.Asset("Valve", 2, new Vector3(-6, 0, 0));
+		EditorFixture.Press(KeyCode.KeypadDivide);
+		EditorFixture.Hold(KeyCode.Keypad6, 50);
+		EditorFixture.Click(EditorFixture.Over(-6, 0));
+		EditorFixture.Near(new Vector3(4, 4, 5), a.transform.position);
+		Assert.Same(b, E.LastSelected);
+	}
+
+	[Fact]
+	public void J59_RelocateClickPlacesTheAssetAndSavesItsLocation()
+	{
+		GameObject a = S.Asset("Pump", 1, Vector3.zero);
+		new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(40, 0, 40);
+		S.Edit(a);
+		S.Push("Relocate");
+		EditorFixture.Click(EditorFixture.Over(6, 2));
+		EditorFixture.Near(new Vector3(6, 0, 2), a.transform.position);
+		Assert.Matches(@"^id=1\nposition=(6|5\.99|6\.00)\d*,(2|1\.99|2\.00)\d*,0\nrotation=0,0,0\nscale=1,1,1\n", S.Server.Read("locations/1"));
+		Assert.Same(a, E.LastSelected);
 	}
 
 	[Fact]
 	public void J58_CopyModeTakesThePlacementAndCopiesBehaviours()
 	{
-		GameObject a = S.Asset("Valve", 7, Vector3.zero);
+		GameObject a = S.Asset("Bypass Valve", 3, Vector3.zero); // the seed's asset 3, on model 2
 		GameObject src = S.Asset("Pump", 1, new Vector3(10, 0.3f, 0.2f));
 		src.transform.rotation = Quaternion.Euler(0, 90, 0);
 		src.transform.localScale = new Vector3(3, 3, 3);
 		S.Edit(a);
 		S.Push("Copy");
-		S.UI.Select(src, "Values", false);
-		Frame.Tick();
-		Frame.Tick();
+		EditorFixture.Click(EditorFixture.Over(10, 0.2f, 1.8f));
 		Assert.Same(a, S.UI.GetSelection());
 		EditorFixture.Near(new Vector3(0, 0.3f, 0.2f), a.transform.position); // within 2.5% of the camera distance
 		Assert.Equal(90f, a.transform.rotation.eulerAngles.y, 2);
 		Assert.Equal(new Vector3(3, 3, 3), a.transform.localScale);
-		Assert.Contains("<DynamicSpin", S.Server.Read("models/7.saved.xml"));
+		Assert.Contains("<DynamicSpin", new WWW("http://" + S.Srv.WebURL + "/api/vemodeldetails?id=3").text);
 		Assert.Contains("Copying Complete!", Debug.Logged);
 	}
 

@@ -6,7 +6,8 @@ using UnityEngine;
 using Xunit;
 
 // Issue 9: the environment builders, started against the web API stand-in and its seeded assets
-// (1 "Pump": detailed location, model 1 with a saved binding, its part "Handle" bound to 2; 2 "Valve": plain location, model 2).
+// (1 "Pump": detailed location, model 1, a saved binding with its part "Handle" bound to 2; 2 "Valve": plain location,
+// model 2; 3 "Bypass Valve": model 2 with no saved details, tagged as the Valve).
 public class EnvBuildTests : IDisposable
 {
     readonly string Data = Path.Combine(Path.GetTempPath(), "envbuild-" + Guid.NewGuid().ToString("N"));
@@ -54,7 +55,7 @@ public class EnvBuildTests : IDisposable
     public void J94_BuildPlacesEachAssetAtItsParsedPose()
     {
         Build();
-        Assert.Equal(2, Env.transform.childCount);
+        Assert.Equal(3, Env.transform.childCount);
         Transform Pump = Asset("Pump").transform;
         Near(new Vector3(2, 0, 3), Pump.localPosition);
         Near(new Vector3(1, 2, 1), Pump.localScale);
@@ -67,18 +68,19 @@ public class EnvBuildTests : IDisposable
     }
 
     [Fact]
-    public void J94_InvalidLocationGoesToOrigin_NoModelIsDropped_UnbuiltBindingWarns()
+    public void J94_InvalidLocationGoesToOrigin_NoModelOrBadLocationIsDropped_UnbuiltBindingWarns()
     {
         Server.Write("models/9.xml", "<modeldetails><model><geometry>/models/1.obj</geometry></model></modeldetails>");
         Server.Write("models/8.xml", "<modeldetails><model><geometry>/models/none.obj</geometry></model><binding><identity path=\"\" boundasset=\"5\"></identity></binding></modeldetails>");
-        Server.Write("assets/3.xml", "<asset><id>3</id><name>Odd</name><properties><property type=\"LOCATION\">7</property><property type=\"MODEL\"><modelid>9</modelid></property></properties></asset>");
+        Server.Write("assets/6.xml", "<asset><id>6</id><name>Odd</name><properties><property type=\"LOCATION\">7</property><property type=\"MODEL\"><modelid>9</modelid></property></properties></asset>");
+        Server.Write("assets/7.xml", "<asset><id>7</id><name>Bad</name><properties><property type=\"LOCATION\">8.5,oops</property><property type=\"MODEL\"><modelid>9</modelid></property></properties></asset>");
         Server.Write("assets/4.xml", "<asset><id>4</id><name>Bare</name><properties><property type=\"LOCATION\">1,2</property></properties></asset>");
         Server.Write("assets/5.xml", "<asset><id>5</id><name>Ghost</name><properties><property type=\"LOCATION\">1,2</property><property type=\"MODEL\"><modelid>8</modelid></property></properties></asset>");
         Build();
 
         Assert.Contains("Invalid Location 7", Debug.Logged);
         Near(Vector3.zero, Asset("Odd").transform.localPosition);
-        Assert.DoesNotContain(Env.transform.Cast<Transform>(), T => T.name == "Bare" || T.name == "Ghost");
+        Assert.DoesNotContain(Env.transform.Cast<Transform>(), T => T.name == "Bare" || T.name == "Ghost" || T.name == "Bad");
         Assert.Contains("Bound Object Unavailable", Debug.Logged);
     }
 
@@ -116,6 +118,9 @@ public class EnvBuildTests : IDisposable
         Assert.Equal("7:21:opening", DSS.GetAddressForProperty(Opening));
         Assert.Contains(Opening, DataCore.GetCore().GetComponent<InteractionSystem>().Properties);
         Assert.Equal(8, Valve.layer);
+        // the details of asset 3 are its model's, with no binding of asset 2's
+        Identity Twin = Asset("Bypass Valve").GetComponent<Identity>();
+        Assert.Equal((3, false), (Twin.ARDIID, Twin.Secondary));
     }
 
     [Fact]

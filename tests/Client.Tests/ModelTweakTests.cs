@@ -8,10 +8,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// The model tweak tool (ModelTweakClicker, J73–J91) against the web API stand-in and its seeded model:
+// The model tweak tool (ModelTweakClicker, J73–J91) against the web API stand-in and its seeded asset 1:
 // models/1.xml (Pump: 11 Flow analogue, 12 Running digital Off/On; Valve: 21 Opening, 22 State enum
-// Shut/Open/Stuck; root bound to Pump with Flow and Running, Handle to Valve, a spin on Impeller, a light-up enabled "[12]")
-// and models/1.obj (root casing "ModelSample", parts "Impeller" and "Handle").
+// Shut/Open/Stuck), details/1.xml (root bound to Pump with Flow and Running, Handle to Valve, a spin on Impeller,
+// a light-up enabled "[12]") and models/1.obj (root casing "ModelSample", parts "Impeller" and "Handle").
 public class ModelTweakTests : IDisposable
 {
     readonly string Dir = Path.Combine(Path.GetTempPath(), "mtt-" + Guid.NewGuid().ToString("N"));
@@ -35,10 +35,10 @@ public class ModelTweakTests : IDisposable
     }
 
     // The scene as the host holds it, with the editor's hand-over to asset 1 on the stand-in
-    void Build(bool run = true)
+    void Build(bool run = true, int asset = 1)
     {
         Frame.Reset();
-        M = ModelScene.Build("127.0.0.1:" + Port, 1);
+        M = ModelScene.Build("127.0.0.1:" + Port, asset);
         Cam = Camera.main.gameObject;
         PropRegion = M.PropAdjust_Region;
         BRegion = M.BPanel_Region;
@@ -118,6 +118,14 @@ public class ModelTweakTests : IDisposable
         Assert.Equal(new[] { "Pump.Flow", "Pump.Running" }, PB.Properties.Select(V => V.Name));
         Assert.Equal("[Flow]", Part("Impeller").ModelPart.GetComponent<DynamicSpin.Spinner>().Speed);
         Assert.Equal("[Running]", Root.GetComponent<DynamicLightup.Lighter>().Enabled);
+    }
+
+    [Fact] // J73: asset 3 has no saved details: its model's (model 2) come
+    public void Start_OnAnAssetWithoutSavedDetailsLoadsItsModel()
+    {
+        Build(true, 3);
+        Assert.Equal("ModelSample", Root.name);
+        Assert.Equal(new[] { "Bypass Valve", "Valve" }, M.Assets.Select(A => A.Name));
     }
 
     [Fact] // J74
