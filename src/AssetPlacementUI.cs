@@ -22,7 +22,10 @@ public class AssetPlacementUI : MonoBehaviour
 
 	void Update()
 	{
-		if (!Input.GetMouseButtonDown(0) || EventSystem.current.IsPointerOverGameObject())
+		// editing has ended (Save, Stop) before a click
+		if (!Editor.EditInterface.activeSelf)
+			enabled = false;
+		if (!enabled || !Input.GetMouseButtonDown(0) || EventSystem.current.IsPointerOverGameObject())
 			return;
 		RaycastHit Hit;
 		if (!Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out Hit))

@@ -104,7 +104,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
             yield return W;
 
             LoadingDoc = null;
-            Scaling = Vector3.zero;
+            Scaling = new Vector3(float.NaN, float.NaN, float.NaN);
             LoadObjectDetails(W.text);
             // LoadObjectDetails drops objects without a model or a location itself; details that fail to parse
             // (logged there) leave the scale, read last from the location, unset
@@ -113,7 +113,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
                 continue;
             }
             ObjectsPresent.RemoveAt(0);
-            if (LoadingDoc == null || Scaling == Vector3.zero || LoadingDoc.GetElementsByTagName("modelid").Count == 0)
+            if (LoadingDoc == null || float.IsNaN(Scaling.x) || LoadingDoc.GetElementsByTagName("modelid").Count == 0)
             {
                 continue;
             }

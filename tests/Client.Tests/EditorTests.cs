@@ -389,6 +389,12 @@ public class EditorTests : IDisposable
 		EditorFixture.Near(new Vector3(6, 0, 2), a.transform.position);
 		Assert.Matches(@"^id=1\nposition=(6|5\.99|6\.00)\d*,(2|1\.99|2\.00)\d*,0\nrotation=0,0,0\nscale=1,1,1\n", S.Server.Read("locations/1"));
 		Assert.Same(a, E.LastSelected);
+
+		// stopping before the click ends the relocation
+		S.Push("Relocate");
+		S.Push("Stop");
+		EditorFixture.Click(EditorFixture.Over(-6, 2));
+		EditorFixture.Near(new Vector3(6, 0, 2), a.transform.position);
 	}
 
 	[Fact]
