@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using NSpeex;
 
 namespace ColabClient
@@ -9,7 +8,7 @@ namespace ColabClient
     {
         private SpeexDecoder Decoder = new SpeexDecoder(BandMode.UltraWide, true);
         private short[] Samples = new short[4096];
-        private List<byte[]> Frames = new List<byte[]>();
+        private byte[] Frame = new byte[0];
 
         public abstract void NewVoiceData();
         public abstract void StartSpeaking();
@@ -18,16 +17,14 @@ namespace ColabClient
         // The frame being handed on (index 0) as 16-bit little-endian PCM
         public byte[] GetFrameBytes(int index)
         {
-            return Frames[index];
+            return Frame;
         }
 
         internal void Decode(byte[] speexFrame)
         {
-            Frames.Clear();
             int Count = Decoder.Decode(speexFrame, 0, speexFrame.Length, Samples, 0, false);
-            byte[] Pcm = new byte[Count * 2];
-            Buffer.BlockCopy(Samples, 0, Pcm, 0, Pcm.Length);
-            Frames.Add(Pcm);
+            Frame = new byte[Count * 2];
+            Buffer.BlockCopy(Samples, 0, Frame, 0, Frame.Length);
         }
     }
 }

@@ -22,14 +22,6 @@ namespace UnityEngine
             for (int i = 0; i < data.Length; i++) this.data[(offsetSamples * channels + i) % this.data.Length] = data[i];
             return true;
         }
-
-        // reads from offsetSamples, wrapping round the end of the clip
-        public bool GetData(float[] data, int offsetSamples)
-        {
-            if (this.data.Length == 0) return false;
-            for (int i = 0; i < data.Length; i++) data[i] = this.data[(offsetSamples * channels + i) % this.data.Length];
-            return true;
-        }
     }
 
     public sealed class AudioSource : Behaviour

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
 using ColabClient;
@@ -387,9 +388,16 @@ public class CollabTests : IDisposable
         Send(1);
 
         // the three frames play one after another in the speaker's loop
-        float[] Heard = new float[640 * 4];
-        bool Loud(int frame) => Array.FindIndex(Heard, frame * 640, 640, x => x != 0) >= 0;
-        Until(() => B.transform.Find("Voice 0") != null && B.transform.Find("Voice 0").GetComponent<AudioSource>().clip.GetData(Heard, 0) && Loud(2));
+        // what the clip holds (the engine stand-in's samples)
+        float[] Heard = new float[0];
+        bool Loud(int frame) => Heard.Length > 0 && Array.FindIndex(Heard, frame * 640, 640, x => x != 0) >= 0;
+        Until(() =>
+        {
+            Transform Voice = B.transform.Find("Voice 0");
+            if (Voice != null)
+                Heard = (float[])typeof(AudioClip).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Voice.GetComponent<AudioSource>().clip);
+            return Loud(2);
+        });
         Assert.True(Loud(0) && Loud(1) && !Loud(3));
         Assert.Contains("NEWSPEEXDATA", Debug.Logged);
         Assert.Contains("Writing out a total of 640 bytes to the audio sample.", Debug.Logged);
