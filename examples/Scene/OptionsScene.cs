@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static Nodes;
 
@@ -12,6 +13,8 @@ public static class OptionsScene
         GameObject Core = DataCore.GetCore();
         EditorScene.Need<SceneReloader>(Core);
         EditorScene.Need<DynamicServerSource>(Core);
+        if (EventSystem.current == null)
+            new GameObject("EventSystem").AddComponent<EventSystem>();
 
         if (Camera.main == null)
         {

@@ -303,16 +303,22 @@ public class CollabTests : IDisposable
         Until(() => Chat(B).Count == 1);
         Assert.Equal("IncomingShare|Alice|Alice is confirming your broadcast", Chat(B)[0]);
 
-        // accepted, Bob sends his view in his next frame (his frames run after Alice's); he then stops and his
-        // camera is put back: Alice takes his view at once, without a line
+        // accepted, Bob turns his view with a left drag and sends it in his next frame (his frames run after
+        // Alice's); he then stops and his rig is put back: Alice takes his view at once, without a line
         Transform Cam = Camera.main.transform;
-        Cam.position = new Vector3(1, 2, 3);
+        Input.SetMouseButton(0, true);
+        Input.SetAxis("Mouse X", 9);
+        Frame.Tick();
+        Input.SetMouseButton(0, false);
+        Input.SetAxis("Mouse X", 0);
+        Quaternion View = Cam.rotation;
+        Assert.False(View == Quaternion.identity);
         CollabConnection.Instance = B;
         ClickNewestShare(B, 0);
         Assert.True(B.IsBroadcasting);
         B.IsBroadcasting = false;
-        Cam.position = Vector3.zero;
-        Until(() => Cam.position == new Vector3(1, 2, 3));
+        Cam.parent.rotation = Quaternion.identity;
+        Until(() => Cam.rotation == View);
         Assert.Empty(Chat(A));
     }
 

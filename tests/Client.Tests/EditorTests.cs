@@ -212,16 +212,22 @@ public class EditorTests : IDisposable
 		GameObject t = S.Asset("Pole2", 8, new Vector3(3, 0, 0), "Pole");
 		GameObject n = S.Asset("Pole3", 9, new Vector3(6, 0, 0), "Pole");
 		Material tm = t.GetComponent<MeshRenderer>().material;
+		Quaternion View = S.Cam.transform.parent.rotation;
 		S.Edit(a);
 		Input.SetMousePosition(EditorFixture.Over(0.5f, 0));
 		Input.SetMouseButton(0, true);
 		Frame.Tick();
 		Input.SetMousePosition(EditorFixture.Over(1.2f, 0.1f));
+		Input.SetAxis("Mouse X", 3); // the drag moves the asset, not the view
+		Input.SetAxis("Mouse Y", 2);
 		Frame.Tick();
 		EditorFixture.Near(Vector3.zero, a.transform.position);
 		Assert.Same(E.HighlightMat, t.GetComponent<MeshRenderer>().material);
 		Input.SetMouseButton(0, false);
+		Input.SetAxis("Mouse X", 0);
+		Input.SetAxis("Mouse Y", 0);
 		Frame.Tick();
+		Assert.Equal(View, S.Cam.transform.parent.rotation);
 		Assert.Same(tm, t.GetComponent<MeshRenderer>().material);
 
 		// No identical neighbour: the asset follows the cursor

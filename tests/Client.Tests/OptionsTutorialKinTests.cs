@@ -56,6 +56,19 @@ public class OptionsTutorialKinTests
         Assert.Equal(4, P.ResolutionList.value);
     }
 
+    // How far up a left drag of one unit of Mouse Y turns the rig's forward
+    static float DragUp(OrbitalCamera Rig)
+    {
+        float Before = Rig.transform.forward.y;
+        Input.SetMouseButton(0, true);
+        Input.SetAxis("Mouse Y", 1);
+        Frame.Tick();
+        Input.SetMouseButton(0, false);
+        Input.SetAxis("Mouse Y", 0);
+        Frame.Tick();
+        return Rig.transform.forward.y - Before;
+    }
+
     [Fact]
     public void J103_J110_EachControlChangesItsSetting_AndANewPageReadsThemBack()
     {
@@ -88,9 +101,15 @@ public class OptionsTutorialKinTests
         Assert.True(P.TouchPad.activeSelf);
         Assert.True(P.Cam.TouchControlsActivated);
         Assert.Equal(1, PlayerPrefs.GetInt("TouchControls"));
+        // a left drag with Mouse Y tilts the rig up, over a control not at all, and down once Invert Y is on
+        Assert.True(DragUp(P.Cam) > 0.05f);
+        UnityEngine.EventSystems.EventSystem.SetPointerOver(P.InvertY.gameObject);
+        Assert.Equal(0, DragUp(P.Cam), 4);
+        UnityEngine.EventSystems.EventSystem.SetPointerOver(null);
         P.InvertY.isOn = true;
         Assert.True(P.Cam.InvertYAxis);
         Assert.Equal(1, PlayerPrefs.GetInt("InvertControllerY"));
+        Assert.True(DragUp(P.Cam) < -0.05f);
         P.ReloadList.value = 2;
         Assert.Equal("Daily", C.GetComponent<SceneReloader>().GetReloadInterval());
 
