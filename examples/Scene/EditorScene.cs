@@ -47,7 +47,7 @@ public static class EditorScene
         EditPanel Panel = Ed.AddComponent<EditPanel>();
         E.Builder = Panel.Builder = Node("Optimiser").AddComponent<OptimisedEnvBuild>();
         Panel.EditController = E;
-        Panel.TTControl = Node("Tooltip");
+        Panel.TTControl = Node("Tooltip", null, false);
         Node("Text", Panel.TTControl).AddComponent<Text>();
 
         // The edit menu (shown in edit mode): the tools, each with its tooltip, and the menu's buttons
@@ -67,6 +67,9 @@ public static class EditorScene
         Button("Animate", Menu, "Animate", Panel.StartAnimating);
         Button("Appearance", Menu, "Appearance", Panel.StartChangeAppearance);
         Button("SelectRelated", Menu, "Select Related", E.SelectRelated);
+        Button("Confirm", Menu, "Confirm", E.ConfirmChanges);
+        // The Edit toggle stands outside the edit menu: it opens and closes edit mode for the selection
+        Button("Edit", null, "Edit", E.SwitchToEditMode);
         // The gizmo's drag plane sits on Ignore Raycast (2), so clicks select through it; assets are on Default or the builder's layer 8
         E.AssetAdjuster = Node("Gizmo");
         GameObject Plane = Node("Plane", E.AssetAdjuster);

@@ -75,11 +75,14 @@ namespace UnityEngine
 
         public void SetParent(Transform p) => SetParent(p, true);
 
-        // appends as last child; keeps the world pose or the local values
+        // appends as last child; keeps the world pose or the local values; the object itself or one of its
+        // descendants as the parent leaves the hierarchy as it was
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (parent == null) parent = null;
             if (ReferenceEquals(parent, parentRaw)) return;
+            for (Transform t = parent; (object)t != null; t = t.parentRaw)
+                if (ReferenceEquals(t, this)) return;
             bool wasActive = gameObject.activeInHierarchy;
             Vector3 pos = position, scale = lossyScale;
             Quaternion rot = rotation;

@@ -78,10 +78,10 @@ public class EditorFixture : IDisposable
 		Press(KeyCode.KeypadDivide);
 	}
 
-	// Presses the edit menu's button of that name
+	// Presses the shown button of that name
 	public void Push(string button)
 	{
-		foreach (Button B in Editor.EditInterface.GetComponentsInChildren<Button>())
+		foreach (Button B in UnityEngine.Object.FindObjectsOfType<Button>())
 			if (B.name == button)
 				B.onClick.Invoke();
 	}
@@ -163,6 +163,14 @@ public class EditorTests : IDisposable
 		EditorFixture.Press(KeyCode.KeypadDivide);
 		Assert.False(S.EditInterface.activeSelf);
 		Assert.Equal(Before, Paint(a));
+
+		// the Edit button opens edit mode for the selection and closes it again
+		S.UI.Select(a, "", false);
+		S.Push("Edit");
+		Assert.True(S.EditInterface.activeSelf);
+		Assert.Equal(0.5f, Tint(E.MoveButton).a);
+		S.Push("Edit");
+		Assert.False(S.EditInterface.activeSelf);
 	}
 
 	[Fact]
@@ -279,6 +287,12 @@ public class EditorTests : IDisposable
 		S.Edit(env.Find("Bypass Valve").gameObject);
 		S.Push("SelectRelated");
 		Assert.Equal(new[] { "Type: Valve", "Type: Manual" }, E.PopupMenu.Items.ToArray());
+
+		// "Type: Valve" groups the other valve with the selection, which stays where it was
+		Transform Valve = env.Find("Valve");
+		E.PopupMenu.transform.Find("Item0").GetComponent<Button>().onClick.Invoke();
+		Assert.Same(E.LastSelected.transform, Valve.parent);
+		Assert.Same(env, E.LastSelected.transform.parent);
 	}
 
 	[Fact]
@@ -371,8 +385,10 @@ public class EditorTests : IDisposable
 		EditorFixture.Press(KeyCode.KeypadDivide);
 		EditorFixture.Hold(KeyCode.Keypad6, 50);
 		EditorFixture.Near(new Vector3(5, 4, 5), a.transform.position);
+		S.Push("Confirm"); // Stop now returns here
+		EditorFixture.Hold(KeyCode.Keypad6, 50);
 		S.Push("Stop");
-		EditorFixture.Near(new Vector3(4, 4, 5), a.transform.position);
+		EditorFixture.Near(new Vector3(5, 4, 5), a.transform.position);
 		Assert.False(S.EditInterface.activeSelf);
 
 		// clicking another asset while editing reverts the edited one and switches to the other
@@ -380,7 +396,7 @@ public class EditorTests : IDisposable
 		EditorFixture.Press(KeyCode.KeypadDivide);
 		EditorFixture.Hold(KeyCode.Keypad6, 50);
 		EditorFixture.Click(EditorFixture.Over(-6, 0));
-		EditorFixture.Near(new Vector3(4, 4, 5), a.transform.position);
+		EditorFixture.Near(new Vector3(5, 4, 5), a.transform.position);
 		Assert.Same(b, E.LastSelected);
 	}
 
@@ -440,8 +456,9 @@ public class EditorTests : IDisposable
 	[Fact]
 	public void J63_TooltipShowsAndAHideInTheSameFrameIsIgnored()
 	{
-		// the pointer passes over Rotate onto Move in one frame, then off the menu
+		// hidden until the first hover; the pointer passes over Rotate onto Move in one frame, then off the menu
 		S.Edit(S.Asset("Pump", 7, Vector3.zero));
+		Assert.False(S.Tooltip.activeSelf);
 		EventSystem.SetPointerOver(E.RotButton);
 		EventSystem.SetPointerOver(E.MoveButton);
 		Assert.True(S.Tooltip.activeSelf);
