@@ -132,7 +132,7 @@ public static class MechanismScene
         CosmeticLinks L = new GameObject("Pipe").AddComponent<CosmeticLinks>();
         L.transform.position = points[0];
         L.Points = new List<Vector3>(points);
-        L.MaterialToUse = new Material();
+        L.MaterialToUse = new Material { name = "Pipe" };
         return L;
     }
 

@@ -45,16 +45,16 @@ public static class ModelScene
         M.CancelButton = Button("CancelButton", Canvas, "Cancel", M.Close).gameObject;
         M.AssetPanel = Node("AssetPanel", Canvas);
         M.PropertyList = Node("PropertyList", Canvas);
-        // the assigning panel, shown while an effect is assigned to a property
+        // the effect panel, shown in place of the property rows: its buttons, the script list and the cards' region
         M.ActionList = Node("ActionList", Canvas);
         Button("Done", M.ActionList, "Done", M.FinishedBinding);
         Button("Apply", M.ActionList, "Apply", () => M.ApplyBinding("Apply"));
-        M.BPanel_ScriptSelect = Node<Dropdown>("ScriptSelect", Canvas);
+        M.BPanel_ScriptSelect = Node<Dropdown>("ScriptSelect", M.ActionList);
         M.BPanel_ScriptSelect.options.Add(new Dropdown.OptionData("Spin"));
-        Button("Add", Canvas, "Add", M.AddNewInstance);
+        Button("Add", M.ActionList, "Add", M.AddNewInstance);
 
         // the effect cards: a card template in the region and the parameter rows it is filled with
-        GameObject BRegion = M.BPanel_Region = Node("EffectRegion", Canvas);
+        GameObject BRegion = M.BPanel_Region = Node("EffectRegion", M.ActionList);
         GameObject Card = M.BPanel_Connection = Node("Card", BRegion);
         ScriptOptions Options = Card.AddComponent<ScriptOptions>();
         Options.Tool = M;
@@ -79,7 +79,7 @@ public static class ModelScene
         M.BPanel_Colour = Fields("Colour", Hidden, "R", "G", "B", "A");
 
         // the property rows, one template per style
-        GameObject PropRegion = M.PropAdjust_Region = Node("PropRegion", Canvas);
+        GameObject PropRegion = M.PropAdjust_Region = Node("PropRegion", M.PropertyList);
         M.PropAdjust_Analogue = Row("Analogue", PropRegion, G => Node<Slider>("Slider", G));
         M.PropAdjust_Enum = Row("Enum", PropRegion, G => Node<Dropdown>("Dropdown", G));
         M.PropAdjust_Digital = Row("Digital", PropRegion, G =>

@@ -1,16 +1,28 @@
-// Part of the stand-in for the Unity engine: renderers hold materials; bounds are the world box of the MeshFilter's mesh.
+// Part of the stand-in for the Unity engine: renderers hold materials (their own copies once read); bounds are the world box of the MeshFilter's mesh.
 namespace UnityEngine
 {
     public class Renderer : Component
     {
         Material[] m_Materials = new Material[0];
+        bool m_Copied;
 
         public bool enabled { get; set; } = true;
 
-        // returns the assigned instance (no per-renderer copy)
+        // the first read gives the renderer its own copies of its materials, used from then on; assigning sets them
+        Material[] Own()
+        {
+            if (!m_Copied && m_Materials.Length > 0)
+            {
+                for (int i = 0; i < m_Materials.Length; i++)
+                    if (m_Materials[i] != null) m_Materials[i] = new Material(m_Materials[i]);
+                m_Copied = true;
+            }
+            return m_Materials;
+        }
+
         public Material material
         {
-            get => m_Materials.Length > 0 ? m_Materials[0] : null;
+            get => Own().Length > 0 ? m_Materials[0] : null;
             set
             {
                 if (m_Materials.Length == 0) m_Materials = new Material[1];
@@ -20,7 +32,7 @@ namespace UnityEngine
 
         public Material[] materials
         {
-            get => (Material[])m_Materials.Clone();
+            get => (Material[])Own().Clone();
             set => m_Materials = value == null ? new Material[0] : (Material[])value.Clone();
         }
 

@@ -60,6 +60,8 @@ public class ModelTweakTests : IDisposable
     }
 
     static GameObject Root => ModelTweakClicker.Model3D;
+    // the green of a part's own paint
+    static float Paint(GameObject part) => part.GetComponent<Renderer>().material.GetColor("_Paint").g;
     ModelTweakClicker.PartBinding Part(string name) => M.PartBindings.First(P => P.ModelPart.name == name);
     SharedVariable Var(string name) => M.GetComponents<SharedVariable>().First(V => V.Name == name);
 
@@ -169,12 +171,12 @@ public class ModelTweakTests : IDisposable
         Ticks(60);
         Assert.True(M.AssetNameDropdown.gameObject.activeSelf && M.AnimationButton.interactable && M.DeselectButton.activeSelf);
         Assert.Equal(1, M.AssetNameDropdown.value); // bound to Pump
-        Assert.Equal(0.8f, M.AssetMaterial.GetColor("_Paint").g, 3);
+        Assert.Equal(0.8f, Paint(Root), 3);
         Assert.Equal(-12.5f, Cam.transform.position.z, 3); // 2.5 x the part's largest extent (5) in front of it
         M.DeselectButton.GetComponent<Button>().onClick.Invoke();
         Ticks(60);
         Assert.False(M.AssetNameDropdown.gameObject.activeSelf || M.AnimationButton.interactable || M.DeselectButton.activeSelf);
-        Assert.Equal(0.5f, M.AssetMaterial.GetColor("_Paint").g, 3);
+        Assert.Equal(0.5f, Paint(Root), 3);
         Assert.Equal(-15f, Cam.transform.position.z, 3);
         Assert.False(PropRow("Flow").transform.Find("AddButton").gameObject.activeSelf); // nothing to add to
     }
@@ -224,17 +226,17 @@ public class ModelTweakTests : IDisposable
         Select();
         M.BindProperty(1, 99);
         Assert.Contains("No Variable Found", Debug.Logged);
+        // the Animation button swaps the shown rows and cards
+        Assert.True(BRegion.activeInHierarchy && !PropRegion.activeInHierarchy);
+        M.AnimationButton.onClick.Invoke();
+        Assert.True(PropRegion.activeInHierarchy && !BRegion.activeInHierarchy);
         Btn(PropRow("Flow"), "DisplayButton").onClick.Invoke();
         Assert.Equal("Flow", M.AssigningProp.Name);
         Assert.Same(Part("ModelSample"), M.AssigningPart);
-        Assert.True(M.ActionList.activeSelf && !M.PropertyList.activeSelf);
-        M.AnimationButton.onClick.Invoke();
-        Assert.True(M.PropertyList.activeSelf && !M.ActionList.activeSelf);
-        M.AnimationButton.onClick.Invoke();
-        Assert.True(M.ActionList.activeSelf);
+        Assert.True(BRegion.activeInHierarchy && !PropRegion.activeInHierarchy);
         Press("Apply");
         Assert.Contains(Debug.Logged, S => S.StartsWith("Applying Binding Apply For Asset ModelSample"));
-        Assert.True(M.PropertyList.activeSelf && !M.ActionList.activeSelf);
+        Assert.True(PropRegion.activeInHierarchy && !BRegion.activeInHierarchy);
         M.AnimationButton.onClick.Invoke();
         Press("Done");
         Assert.Null(M.AssigningProp);
@@ -332,10 +334,10 @@ public class ModelTweakTests : IDisposable
         Assert.Equal("[Running|0]", Root.GetComponent<DynamicLightup.Lighter>().Enabled);
         Var("Pump.Running").Set("0", true);
         Ticks(2);
-        Assert.Equal(new Color(1, 0, 0, 1), M.AssetMaterial.GetColor("_EmissionColor"));
+        Assert.Equal(new Color(1, 0, 0, 1), Root.GetComponent<Renderer>().material.GetColor("_EmissionColor"));
         Var("Pump.Running").Set("1", true);
         Ticks(2);
-        Assert.Equal(new Color(0, 0, 0, 1), M.AssetMaterial.GetColor("_EmissionColor"));
+        Assert.Equal(new Color(0, 0, 0, 1), Root.GetComponent<Renderer>().material.GetColor("_EmissionColor"));
 
         Btn(LightUp, "Linktext").onClick.Invoke();
         Popup.transform.Find("Item3").GetComponent<Button>().onClick.Invoke();
@@ -367,8 +369,8 @@ public class ModelTweakTests : IDisposable
         Vector3 Home = Handle.localPosition;
         M.Apply();
         Frame.Tick();
-        Assert.Equal(new Color(0, 0, 1, 1), M.AssetMaterial.GetColor("_Tint"));
-        Assert.Equal(new Color(1, 1, 0, 1), M.AssetMaterial.GetColor("_EmissionColor"));
+        Assert.Equal(new Color(0, 0, 1, 1), Root.GetComponent<Renderer>().material.GetColor("_Tint"));
+        Assert.Equal(new Color(1, 1, 0, 1), Root.GetComponent<Renderer>().material.GetColor("_EmissionColor"));
         Text Label = Root.GetComponentInChildren<Text>();
         Assert.Equal(("Hot", 1f, 2f), (Label.text, Label.color.r, Label.transform.localPosition.y));
         Assert.Equal(0.5f, Clip.normalizedTime, 3);
@@ -381,8 +383,8 @@ public class ModelTweakTests : IDisposable
 
         M.Unapply();
         Frame.Tick();
-        Assert.Equal(new Color(1, 1, 1, 1), M.AssetMaterial.GetColor("_Tint"));
-        Assert.Equal(new Color(0, 0, 0, 1), M.AssetMaterial.GetColor("_EmissionColor"));
+        Assert.Equal(new Color(1, 1, 1, 1), Root.GetComponent<Renderer>().material.GetColor("_Tint"));
+        Assert.Equal(new Color(0, 0, 0, 1), Root.GetComponent<Renderer>().material.GetColor("_EmissionColor"));
         Assert.Null(Root.GetComponentInChildren<Text>());
         Assert.Equal(Quaternion.identity, Impeller.localRotation);
         Assert.Equal(Quaternion.identity, Handle.localRotation);
@@ -394,9 +396,10 @@ public class ModelTweakTests : IDisposable
     public void SaveAndClosePostsTheConfiguration_AFreshStartReadsItBack()
     {
         Build();
-        Select(true);
-        AddEffect("Spin");
+        Select();
         M.AssetNameDropdown.value = 2;
+        M.AnimationButton.onClick.Invoke();
+        AddEffect("Spin");
         M.ServerName = "http://127.0.0.1:1";
         Press("SaveButton");
         Ticks(2);
@@ -438,12 +441,27 @@ Objects:  {
             P: ""Lcl Translation"", ""Lcl Translation"", """", ""A"",0,2,0
         }
     }
+    Geometry: 11, ""Geometry::Arm"", ""Mesh"" {
+        Vertices: *12 {
+            a: 0,0,0,1,0,0,1,1,0,0,1,0
+        }
+        PolygonVertexIndex: *4 {
+            a: 0,1,2,-4
+        }
+    }
+    Model: 40, ""Model::Arm"", ""Mesh"" {
+        Properties70:  {
+            P: ""Lcl Translation"", ""Lcl Translation"", """", ""A"",1,0,0
+        }
+    }
 }
 Connections:  {
     ;Model::Body, Model::RootNode
     C: ""OO"",20,0
     C: ""OO"",30,20
     C: ""OO"",10,20
+    C: ""OO"",40,20
+    C: ""OO"",11,40
 }");
         Build();
         GameObject G = Root;
@@ -452,5 +470,14 @@ Connections:  {
         Transform Lid = G.transform.GetChild(0);
         Assert.Equal(("Lid", new Vector3(0, 2, 0)), (Lid.name, Lid.localPosition));
         Assert.Null(Lid.GetComponent<MeshFilter>());
+
+        // a click on the arm (10 right of the body's centre once scaled) paints the arm alone
+        Input.SetMousePosition(new Vector3(1583, 540, 0));
+        Input.SetMouseButton(0, true);
+        Frame.Tick();
+        Input.SetMouseButton(0, false);
+        Ticks(60);
+        Assert.Equal(0.8f, Paint(G.transform.Find("Arm").gameObject), 3);
+        Assert.Equal(0.5f, Paint(G), 3);
     }
 }

@@ -71,7 +71,7 @@ public class SlicerLinksTests
 
         Mesh M = L.GetComponent<MeshFilter>().sharedMesh;
         Assert.Equal("Pipe Mesh", M.name);
-        Assert.Same(L.MaterialToUse, L.GetComponent<MeshRenderer>().material);
+        Assert.Equal("Pipe", L.GetComponent<MeshRenderer>().material.name);
         Vector3[] V = M.vertices;
         // local ring centres: both ends, and either side of the bend pulled back by a quarter turn of radius 0.5
         float Cut = (float)System.Math.PI / 8;
