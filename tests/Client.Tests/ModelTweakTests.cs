@@ -442,11 +442,11 @@ Objects:  {
         }
     }
     Geometry: 11, ""Geometry::Arm"", ""Mesh"" {
-        Vertices: *12 {
-            a: 0,0,0,1,0,0,1,1,0,0,1,0
+        Vertices: *9 {
+            a: 0,0,0,1,0,0,0,1,0
         }
-        PolygonVertexIndex: *4 {
-            a: 0,1,2,-4
+        PolygonVertexIndex: *3 {
+            a: 0,1,-3
         }
     }
     Model: 40, ""Model::Arm"", ""Mesh"" {
@@ -471,8 +471,8 @@ Connections:  {
         Assert.Equal(("Lid", new Vector3(0, 2, 0)), (Lid.name, Lid.localPosition));
         Assert.Null(Lid.GetComponent<MeshFilter>());
 
-        // a click on the arm (10 right of the body's centre once scaled) paints the arm alone
-        Input.SetMousePosition(new Vector3(1583, 540, 0));
+        // a click on the arm's triangle (at 8, -2 once scaled) paints the arm alone
+        Input.SetMousePosition(new Vector3(1459, 415, 0));
         Input.SetMouseButton(0, true);
         Frame.Tick();
         Input.SetMouseButton(0, false);
