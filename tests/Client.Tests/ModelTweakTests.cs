@@ -167,7 +167,7 @@ public class ModelTweakTests : IDisposable
     public void ClickingAPartSelectsIt_KillFocusDeselects()
     {
         Build();
-        Select();
+        Select(true);
         Ticks(60);
         Assert.True(M.AssetNameDropdown.gameObject.activeSelf && M.AnimationButton.interactable && M.DeselectButton.activeSelf);
         Assert.Equal(1, M.AssetNameDropdown.value); // bound to Pump
@@ -176,6 +176,7 @@ public class ModelTweakTests : IDisposable
         M.DeselectButton.GetComponent<Button>().onClick.Invoke();
         Ticks(60);
         Assert.False(M.AssetNameDropdown.gameObject.activeSelf || M.AnimationButton.interactable || M.DeselectButton.activeSelf);
+        Assert.True(PropRegion.activeInHierarchy && !BRegion.activeInHierarchy); // the cards are put away with the part
         Assert.Equal(0.5f, Paint(Root), 3);
         Assert.Equal(-15f, Cam.transform.position.z, 3);
         Assert.False(PropRow("Flow").transform.Find("AddButton").gameObject.activeSelf); // nothing to add to
