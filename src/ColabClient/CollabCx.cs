@@ -31,7 +31,7 @@ namespace ColabClient
         public void Connect(string host, int port, string name)
         {
             IPAddress Address = Dns.GetHostAddresses(host).First(a => a.AddressFamily == AddressFamily.InterNetwork);
-            Socket.Connect(new IPEndPoint(Address, port), name);
+            Socket.Connect(new IPEndPoint(Address, port), host);
             Authenticate Auth = new Authenticate();
             Auth.Username = name;
             Send(PacketType.Authenticate, Auth);

@@ -58,7 +58,8 @@ namespace ColabClient
             }
 			
 			BaseStream = m_client.GetStream();
-			SSL = BaseStream;
+			SSL = new SslStream(BaseStream, false, ValidateCallback, SelectCallback);
+			((SslStream)SSL).AuthenticateAsClient(Name);
 
             Rdr = new BinaryReader(SSL);
 			Wrtr = new BinaryWriter(SSL);

@@ -1,9 +1,12 @@
-// Stands in for the collaboration server: the protobuf-over-TCP protocol of src/ColabClient, on 127.0.0.1.
+// Stands in for the collaboration server: the protobuf-over-TLS protocol of src/ColabClient, on 127.0.0.1.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Threading;
 using ColabClient;
 using Mumble;
@@ -19,6 +22,10 @@ public class CollabServer
         public string Name;
         public uint Channel;
     }
+
+    // The certificate for 127.0.0.1 and localhost: made at the first start, kept in the current user's store and
+    // trusted there (as a deployed server's is trusted on the machines of its users), reused while it is valid
+    public static readonly X509Certificate2 Certificate = StoredCertificate();
 
     private TcpListener Listener;
     // Everything below is guarded by lock (Peers)
@@ -67,7 +74,9 @@ public class CollabServer
         Peer P = new Peer { Tcp = tcp };
         try
         {
-            P.S = tcp.GetStream();
+            SslStream Ssl = new SslStream(tcp.GetStream());
+            Ssl.AuthenticateAsServer(Certificate);
+            P.S = Ssl;
             byte[] Type = new byte[2];
             while (true)
             {
@@ -92,6 +101,28 @@ public class CollabServer
             // disconnected
         }
         Leave(P);
+    }
+
+    private static X509Certificate2 StoredCertificate()
+    {
+        const string Subject = "CN=Collaboration server stand-in";
+        using X509Store My = new X509Store(StoreName.My, StoreLocation.CurrentUser);
+        My.Open(OpenFlags.ReadWrite);
+        foreach (X509Certificate2 C in My.Certificates.Find(X509FindType.FindBySubjectDistinguishedName, Subject, true))
+            if (C.HasPrivateKey)
+                return C;
+        CertificateRequest Request = new CertificateRequest(Subject, RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        SubjectAlternativeNameBuilder Names = new SubjectAlternativeNameBuilder();
+        Names.AddIpAddress(IPAddress.Loopback);
+        Names.AddDnsName("localhost");
+        Request.CertificateExtensions.Add(Names.Build());
+        Request.CertificateExtensions.Add(new X509BasicConstraintsExtension(true, false, 0, true));
+        X509Certificate2 Made = X509CertificateLoader.LoadPkcs12(Request.CreateSelfSigned(DateTimeOffset.Now.AddDays(-1), DateTimeOffset.Now.AddYears(1)).Export(X509ContentType.Pfx), null);
+        My.Add(Made);
+        using X509Store Root = new X509Store(StoreName.Root, StoreLocation.CurrentUser);
+        Root.Open(OpenFlags.ReadWrite);
+        Root.Add(X509CertificateLoader.LoadCertificate(Made.RawData));
+        return Made;
     }
 
     private static T Read<T>(Peer p)

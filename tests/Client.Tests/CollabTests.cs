@@ -376,7 +376,7 @@ public class CollabTests : IDisposable
         // a microphone client; its packets: header (Speex << 5), sequence, then frames, each behind a length byte
         // (0x80: another follows); an empty frame ends it
         CollabSocket Mic = new CollabSocket();
-        Mic.Connect(new IPEndPoint(IPAddress.Loopback, Port), "Mic");
+        Mic.Connect(new IPEndPoint(IPAddress.Loopback, Port), "127.0.0.1");
         Mic.SendProto(CollabCx.PacketType.Authenticate, new Authenticate { Username = "Mic" });
         void Send(int frames)
         {

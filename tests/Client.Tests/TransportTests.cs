@@ -1,6 +1,8 @@
 using System.IO;
 using System.Net;
+using System.Net.Security;
 using System.Net.Sockets;
+using System.Security.Authentication;
 using System.Threading.Tasks;
 using ColabClient;
 using ProtoBuf;
@@ -15,16 +17,21 @@ public class TransportTests
         [ProtoMember(2)] public uint Number;
     }
 
-    // A CollabSocket connected to a loopback peer that sends every byte straight back.
-    static CollabSocket EchoSocket(out TcpListener listener)
+    // A CollabSocket connected, as the server names itself, to a loopback TLS peer (the server stand-in's
+    // certificate) that sends every byte straight back.
+    static CollabSocket EchoSocket(out TcpListener listener, string serverName = "127.0.0.1")
     {
         listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         Task<TcpClient> accepted = listener.AcceptTcpClientAsync();
+        Task.Run(() =>
+        {
+            SslStream peer = new SslStream(accepted.Result.GetStream());
+            peer.AuthenticateAsServer(CollabServer.Certificate);
+            peer.CopyTo(peer);
+        });
         CollabSocket socket = new CollabSocket();
-        socket.Connect((IPEndPoint)listener.LocalEndpoint, "tester");
-        NetworkStream peer = accepted.Result.GetStream();
-        Task.Run(() => peer.CopyTo(peer));
+        socket.Connect((IPEndPoint)listener.LocalEndpoint, serverName);
         return socket;
     }
 
@@ -51,6 +58,12 @@ public class TransportTests
     }
 
     [Fact]
+    public void J1_ConnectRefusesAServerWhoseCertificateIsForAnotherName()
+    {
+        Assert.Throws<AuthenticationException>(() => EchoSocket(out TcpListener listener, "collab.example"));
+    }
+
+    [Fact]
     public void J1_ConnectFailureMarksTheSocketDisconnected()
     {
         TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -58,7 +71,7 @@ public class TransportTests
         IPEndPoint closed = (IPEndPoint)listener.LocalEndpoint;
         listener.Stop();
         CollabSocket socket = new CollabSocket();
-        Assert.ThrowsAny<SocketException>(() => socket.Connect(closed, "tester"));
+        Assert.ThrowsAny<SocketException>(() => socket.Connect(closed, "127.0.0.1"));
         Assert.Equal(CollabSocket.SocketState.Disconnected, socket.State);
         Assert.False(socket.IsReady);
     }
