@@ -220,8 +220,9 @@ public class CollabConnection : MonoBehaviour
     public void SendShare(IShareHandler h)
     {
         string Payload = h.GetPayload();
-        // a URL share opens its popup here and sends itself (ShareURL.HandleText)
-        if (h.GetShareType() == IShareType.URL)
+        // a URL share opens its popup here and sends itself (ShareURL.HandleText), as does a share
+        // whose popup picks its payload (null: ShareAskBroadcast.HandleList)
+        if (h.GetShareType() == IShareType.URL || Payload == null)
             return;
         string Msg = ShareMessage(h.ShareCommand, Payload);
         if (h.GetShareType() == IShareType.User && ShareTarget >= 0)

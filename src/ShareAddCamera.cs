@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class ShareAddCamera : MonoBehaviour, IShareHandler
@@ -18,13 +19,13 @@ public class ShareAddCamera : MonoBehaviour, IShareHandler
 
         string[] Seglets = mVals[0].Split(',');
 
-        Vector3 Pos = new Vector3(float.Parse(Seglets[0]),
-            float.Parse(Seglets[1]), float.Parse(Seglets[2]));
+        Vector3 Pos = new Vector3(float.Parse(Seglets[0], CultureInfo.InvariantCulture),
+            float.Parse(Seglets[1], CultureInfo.InvariantCulture), float.Parse(Seglets[2], CultureInfo.InvariantCulture));
 
         Seglets = mVals[1].Split(',');
 
-        Quaternion Rot = new Quaternion(float.Parse(Seglets[0]), float.Parse(Seglets[1]),
-            float.Parse(Seglets[2]), float.Parse(Seglets[3]));
+        Quaternion Rot = new Quaternion(float.Parse(Seglets[0], CultureInfo.InvariantCulture), float.Parse(Seglets[1], CultureInfo.InvariantCulture),
+            float.Parse(Seglets[2], CultureInfo.InvariantCulture), float.Parse(Seglets[3], CultureInfo.InvariantCulture));
 
         Debug.Log("Adding Camera from Share Request" + Payload);
 
@@ -70,8 +71,8 @@ public class ShareAddCamera : MonoBehaviour, IShareHandler
         Quaternion q = new Quaternion(Camera.main.transform.rotation.x, Camera.main.transform.rotation.y,
             Camera.main.transform.rotation.z, Camera.main.transform.rotation.w);
 
-        p1 = v.x + "," + v.y + "," + v.z;
-        p2 = q.x + "," + q.y + "," + q.z + "," + q.w;
+        p1 = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", v.x, v.y, v.z);
+        p2 = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", q.x, q.y, q.z, q.w);
 
         GameObject selection = VEMouseUI.Instance.GetSelection();
 

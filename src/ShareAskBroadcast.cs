@@ -5,7 +5,7 @@ public class ShareAskBroadcast : MonoBehaviour, IShareHandler
     public PopupListMenu PopupList;
 
     //This is the variable we are going to use when someone click on it.
-    int TargetUserID;
+    int TargetUserID = -1;
 
     public string ShareCommand
     {
@@ -15,8 +15,9 @@ public class ShareAskBroadcast : MonoBehaviour, IShareHandler
     public void HandleShare(string Payload)
     {
         
-
-        CollabConnection.Instance.IsBroadcasting = true;
+        //Only the user named in the payload starts broadcasting
+        if (int.Parse(Payload) == CollabConnection.GetSessionID())
+            CollabConnection.Instance.IsBroadcasting = true;
     }
 
     public string ActionName(string User)
@@ -45,13 +46,8 @@ public class ShareAskBroadcast : MonoBehaviour, IShareHandler
 
         PopupList.PopupAt(-(Screen.width / 2), Screen.height / 2, PopupListMenu.AppearOnSide.right, PopupList.gameObject, "Select User", '\n');
 
-
-        //Set target user id
-        if (TargetUserID != -1)
-        {
-            CollabConnection.Instance.BroadcasterID = TargetUserID;
-        }
-        return "ASKBROADCAST^" + TargetUserID;
+        //Nothing is sent from here; HandleList sends the request once a user is picked
+        return null;
     }
 
     public IShareType GetShareType()
@@ -72,5 +68,12 @@ public class ShareAskBroadcast : MonoBehaviour, IShareHandler
     public void HandleList(int i, string code)
     {
         TargetUserID = CollabConnection.GetUserIDFromName(code);
+
+        //Set target user id
+        if (TargetUserID != -1)
+        {
+            CollabConnection.Instance.BroadcasterID = TargetUserID;
+        }
+        CollabConnection.Instance.SendTextMessageToGroup("SHARE^ASKBROADCAST^" + TargetUserID, -1);
     }
 }

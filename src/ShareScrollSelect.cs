@@ -1,3 +1,4 @@
+using System.Globalization;
 using UnityEngine;
 
 public class ShareScrollSelect : MonoBehaviour, IShareHandler
@@ -12,12 +13,13 @@ public class ShareScrollSelect : MonoBehaviour, IShareHandler
         //grab our currently selected UI, then find its scroll bar
         GameObject currentUI = VEMouseUI.GetSelectedUI();
 
-        UnityEngine.UI.Scrollbar sb = currentUI.GetComponentInChildren<UnityEngine.UI.Scrollbar>();
+        UnityEngine.UI.Scrollbar sb = currentUI != null ? currentUI.GetComponentInChildren<UnityEngine.UI.Scrollbar>() : null;
 
         //Convert our payload into a float
-        float mVal = float.Parse(Payload);
+        float mVal = float.Parse(Payload, CultureInfo.InvariantCulture);
 
-        sb.value = mVal;
+        if (sb != null)
+            sb.value = mVal;
     }
 
     public string ActionName(string User)

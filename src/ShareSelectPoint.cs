@@ -27,7 +27,7 @@ public class ShareSelectPoint : MonoBehaviour, IShareHandler {
 
     /// <summary>
     /// Payload is "PropName,GameObjectName"; fewer than two fields throws on the index, and no
-    /// matching property leaves p unset so the access below fails.
+    /// matching property leaves the selection as it is.
     /// </summary>
     public void HandleShare(string Payload) {
         string[] PayloadData = Payload.Split(','); //Get the name of the component and the game object name
@@ -40,7 +40,8 @@ public class ShareSelectPoint : MonoBehaviour, IShareHandler {
         UIItemSelect select = ValuesUI.GetComponentInChildren<UIItemSelect>();
         //Find the property
         NewUIMode.PropLinks p = UI.GetComponent<NewUIMode>().PropertiesToUpdate.Find(x => x.Name == PropName && x.G.name == GameObjectName);
-
+        if (p == null)
+            return;
 
         // The selectable row is the parent of the property's text object, so that parent is what
         // gets selected.

@@ -28,9 +28,9 @@ public class ShareShowAsset : MonoBehaviour, IShareHandler {
 
     public string GetPayload() {
         GameObject Selected = VEMouseUI.Instance.GetSelection();
-        // Selected is dereferenced here, so the null check further down never protects this line.
-        Identity id = Selected.GetComponent<Identity>();
-        Debug.Log("Object name is: " + Selected.name);
+        // With nothing selected there is no Identity and an empty name is sent.
+        Identity id = Selected != null ? Selected.GetComponent<Identity>() : null;
+        Debug.Log("Object name is: " + (Selected != null ? Selected.name : string.Empty));
         // An Identity id is sent with a leading '#'; without one the plain object name is sent.
         if (id != null)
             return "SHOWASSET^#" + id.ARDIID;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class ShareSubCamPanelMove : MonoBehaviour, IShareHandler {
@@ -19,7 +20,7 @@ public class ShareSubCamPanelMove : MonoBehaviour, IShareHandler {
     }
 
     public string GetPayload() {
-        return "0";
+        return string.Format(CultureInfo.InvariantCulture, "{0},{1}", SubCamPanel.Offset.x, SubCamPanel.Offset.y);
     }
 
     public IShareType GetShareType() {
@@ -32,8 +33,8 @@ public class ShareSubCamPanelMove : MonoBehaviour, IShareHandler {
     /// </summary>
     public void HandleShare(string Payload) {
         string[] Pos = Payload.Split(',');
-        SubCamPanel.Offset = new Vector2(float.Parse(Pos[0]), float.Parse(Pos[1]));
-        SubCamPanel.Roaming.Offset = new Vector2(float.Parse(Pos[0]), float.Parse(Pos[1]));
+        SubCamPanel.Offset = new Vector2(float.Parse(Pos[0], CultureInfo.InvariantCulture), float.Parse(Pos[1], CultureInfo.InvariantCulture));
+        SubCamPanel.Roaming.Offset = new Vector2(float.Parse(Pos[0], CultureInfo.InvariantCulture), float.Parse(Pos[1], CultureInfo.InvariantCulture));
     }
 
     public string ShareName() {

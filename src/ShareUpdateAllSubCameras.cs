@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 public class ShareUpdateAllSubCameras : MonoBehaviour, IShareHandler {
@@ -29,8 +30,8 @@ public class ShareUpdateAllSubCameras : MonoBehaviour, IShareHandler {
         string UpdateString = "SHARECAMERAS^";
         foreach (RoamingCameras.SubCamera SC in RC.cameras) {
             if (SC.CamType == RoamingCameras.SubCameraType.Perspective) {
-                string Position = SC.Cam.transform.position.x + "," + SC.Cam.transform.position.y + "," + SC.Cam.transform.position.z;
-                string LookDirection = SC.Cam.transform.rotation.x + "," + SC.Cam.transform.rotation.y + "," + SC.Cam.transform.rotation.z + "," + SC.Cam.transform.rotation.w;
+                string Position = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", SC.Cam.transform.position.x, SC.Cam.transform.position.y, SC.Cam.transform.position.z);
+                string LookDirection = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", SC.Cam.transform.rotation.x, SC.Cam.transform.rotation.y, SC.Cam.transform.rotation.z, SC.Cam.transform.rotation.w);
                 string Parent = string.Empty;
                 if (SC.Cam.transform.parent != null) {
                     Parent = SC.Cam.transform.parent.name;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 public class ShareUpdateCamera : MonoBehaviour, IShareHandler {
@@ -24,8 +25,8 @@ public class ShareUpdateCamera : MonoBehaviour, IShareHandler {
         Vector3 p = Camera.main.transform.position;
         Quaternion d = Camera.main.transform.rotation;
 
-        Position = p.x + "," + p.y + "," + p.z;
-        LookDirection = d.x + "," + d.y + "," + d.z + "," + d.w;
+        Position = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", p.x, p.y, p.z);
+        LookDirection = string.Format(CultureInfo.InvariantCulture, "{0},{1},{2},{3}", d.x, d.y, d.z, d.w);
         // The separator is " | " with spaces, so the float parse on the receiving side has to
         // accept the surrounding whitespace.
         return "UPDATECAMERA^" + Position + " | " + LookDirection;
@@ -43,8 +44,8 @@ public class ShareUpdateCamera : MonoBehaviour, IShareHandler {
         string[] PosSplit = PosDir[0].Split(',');
         string[] DirSplit = PosDir[1].Split(',');
 
-        Vector3 Pos = new Vector3(float.Parse(PosSplit[0]), float.Parse(PosSplit[1]), float.Parse(PosSplit[2]));
-        Quaternion Dir = new Quaternion(float.Parse(DirSplit[0]), float.Parse(DirSplit[1]), float.Parse(DirSplit[2]), float.Parse(DirSplit[3]));
+        Vector3 Pos = new Vector3(float.Parse(PosSplit[0], CultureInfo.InvariantCulture), float.Parse(PosSplit[1], CultureInfo.InvariantCulture), float.Parse(PosSplit[2], CultureInfo.InvariantCulture));
+        Quaternion Dir = new Quaternion(float.Parse(DirSplit[0], CultureInfo.InvariantCulture), float.Parse(DirSplit[1], CultureInfo.InvariantCulture), float.Parse(DirSplit[2], CultureInfo.InvariantCulture), float.Parse(DirSplit[3], CultureInfo.InvariantCulture));
         // This assumes the main camera has a parent carrying OrbitalCamera.
         OrbitalCamera O = Camera.main.transform.parent.GetComponent<OrbitalCamera>();
         O.UpdatePosition();

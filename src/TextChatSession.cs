@@ -129,6 +129,12 @@ public class TextChatSession : MonoBehaviour {
         MSD.ShareData = SQI;
         MSD.CloseOnAccept = SQI.CloseOnAccept;
         ChatObjects.Add(B);
+
+        if (AutoSize) {
+            RectTransform ViewArea = LogList.transform.GetChild(0).gameObject.GetComponent<RectTransform>();
+            ViewArea.sizeDelta = new Vector2(ViewArea.sizeDelta.x, Mathf.Max(ViewArea.sizeDelta.y, ypos + 40));
+        }
+        LogList.GetComponent<ScrollRect>().normalizedPosition = new Vector2(1, 0);
     }
 
     private void AddLine(LoggedMessage LM, bool AutoSize = true) {

@@ -56,8 +56,7 @@ internal class UnityCollabClient : CollabClient
     override public void NewSpeexData(byte[] buffer, int offset, ulong Sequence)
     {
         Debug.LogError("NEWSPEEXDATA");
-        System.Random R= new System.Random();
-        int SampleRate = 44100;
+        int SampleRate = 32000;
 
 
         BandMode BM;
@@ -75,7 +74,7 @@ internal class UnityCollabClient : CollabClient
 
         if (AC == null)
         {
-            AudioLoopPoint = 441000;//441000 = 10 seconds at 44100hz
+            AudioLoopPoint = SampleRate * 10;//10 seconds
             AC = AudioClip.Create("Incoming Audio", AudioLoopPoint, 1, SampleRate, false);
         }
         float[] SampleData = new float[decode_size];
@@ -83,8 +82,7 @@ internal class UnityCollabClient : CollabClient
         for (int i = 0; i < decode_size; i++)
         {
             //next lets convert the data
-            SampleData[i] = ((float)((short)(DecodeBuffer[i] / 32767.0f)));
-            SampleData[i] = (float)(R.NextDouble() * 2) - 1;
+            SampleData[i] = DecodeBuffer[i] / 32767.0f;
 
         }
         Debug.Log("Writing out a total of " + decode_size + " bytes to the audio sample.");
@@ -133,7 +131,7 @@ internal class UnityCollabClient : CollabClient
         private int BufLen= 0;
         private int LastWrite= 0;
 
-        int SpeakerID;
+        int SpeakerID { get { return (int)Session; } }
 
         public UnityIncomingVoice()
 		{

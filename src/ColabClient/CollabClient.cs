@@ -117,6 +117,7 @@ namespace ColabClient
             if (!Voices.TryGetValue((uint)Sender, out V))
             {
                 V = CreateIVoice();
+                V.Session = (uint)Sender;
                 Voices[(uint)Sender] = V;
                 V.StartSpeaking();
             }

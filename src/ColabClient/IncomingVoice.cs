@@ -10,6 +10,9 @@ namespace ColabClient
         private short[] Samples = new short[4096];
         private byte[] Frame = new byte[0];
 
+        // The session of the user speaking
+        public uint Session;
+
         public abstract void NewVoiceData();
         public abstract void StartSpeaking();
         public abstract void StopSpeaking();

@@ -32,14 +32,28 @@ public class MumbleNum
 			seq = (ulong)(buf[offset + 1] + (b << 8));
 			return 2;
 		}
-		else if ((b & 0xF0) == 0xF0)
+		else if ((b & 0x20) == 0)
+		{ //110xxxxx
+			seq = (ulong)(((b & 0x1F) << 16) + (buf[offset + 1] << 8) + buf[offset + 2]);
+			return 3;
+		}
+		else if ((b & 0x10) == 0)
+		{ //1110xxxx
+			seq = (ulong)(((b & 0x0F) << 24) + (buf[offset + 1] << 16) + (buf[offset + 2] << 8) + buf[offset + 3]);
+			return 4;
+		}
+		else if ((b & 0xFC) == 0xF0)
 		{ //full 32bits of info
             seq = 0;
+			for (int i = 1; i < 5; i++)
+				seq = (seq << 8) | buf[offset + i];
 			return 5;
 		}
 		else
 		{ //64 bits of info
             seq = 0;
+			for (int i = 1; i < 9; i++)
+				seq = (seq << 8) | buf[offset + i];
 			return 9;
 		}
 		
@@ -67,12 +81,16 @@ public class MumbleNum
 		{
 			byte[] val = new byte[5];
 			val[0] = (byte)(0xF0);
+			for (int i = 1; i < 5; i++)
+				val[i] = (byte)(Value >> (8 * (4 - i)));
 			return val;
 		}
 		else
 		{
 			byte[] val = new byte[9];
 			val[0] = (byte)(0xF4);
+			for (int i = 1; i < 9; i++)
+				val[i] = (byte)(Value >> (8 * (8 - i)));
 			return val;
 		}
 		

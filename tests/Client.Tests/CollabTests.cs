@@ -240,6 +240,9 @@ public class CollabTests : IDisposable
         Assert.False(A.SharePanel.activeSelf);
         Until(() => Chat(B).Count == 1);
         Assert.Equal("IncomingShare|Alice|Alice would like to show you a specific asset", Chat(B)[0]);
+        // the log's content grows to hold the line and scrolls to it
+        Assert.True(B.TextChat.IncomingPrefab.transform.parent.GetComponent<RectTransform>().sizeDelta.y > 100);
+        Assert.Equal(new Vector2(1, 0), B.TextChat.LogList.GetComponent<ScrollRect>().normalizedPosition);
 
         // accepting runs the shared selection on B's scene (the scene's own selection moved on meanwhile)
         VEMouseUI.Instance.Select(Sphere, "Values", false);
@@ -323,7 +326,7 @@ public class CollabTests : IDisposable
     }
 
     [Fact]
-    public void J41_UrlShareOpensTheLinkAtTheReceiver()
+    public void J41_J20_PopupSharesGoOutOnceAnswered_TheLinkOpens_TheUserPickedBroadcasts()
     {
         Connect();
         int Bob = Session(B);
@@ -337,6 +340,20 @@ public class CollabTests : IDisposable
         Assert.StartsWith("IncomingShare|Alice|Alice would like to share a document/web link:", Chat(B)[0]);
         ClickNewestShare(B, 0);
         Assert.Equal(new[] { "https://example.org/doc" }, Application.OpenedURLs);
+
+        // the user picked in the list is asked to broadcast, and followed
+        CollabConnection.Instance = A;
+        A.ShareWith(Bob);
+        ClickShare<ShareAskBroadcast>(A);
+        Ticks(5);
+        Assert.Single(Chat(B));
+        foreach (Text T in A.GetComponent<ShareAskBroadcast>().PopupList.GetComponentsInChildren<Text>())
+            if (T.text == "Bob") T.GetComponent<Button>().onClick.Invoke();
+        Assert.Equal(Bob, A.BroadcasterID);
+        Until(() => Chat(B).Count == 2);
+        CollabConnection.Instance = B;
+        ClickNewestShare(B, 0);
+        Assert.True(B.IsBroadcasting);
     }
 
     [Fact]
@@ -392,6 +409,8 @@ public class CollabTests : IDisposable
         }
         Send(2);
         Send(1);
+        Until(() => As(B, () => CollabConnection.GetUserIDFromName("Mic")) > 0);
+        string Speaker = "Voice " + As(B, () => CollabConnection.GetUserIDFromName("Mic"));
 
         // the three frames play one after another in the speaker's loop
         // what the clip holds (the engine stand-in's samples)
@@ -399,20 +418,28 @@ public class CollabTests : IDisposable
         bool Loud(int frame) => Heard.Length > 0 && Array.FindIndex(Heard, frame * 640, 640, x => x != 0) >= 0;
         Until(() =>
         {
-            Transform Voice = B.transform.Find("Voice 0");
+            Transform Voice = B.transform.Find(Speaker);
             if (Voice != null)
                 Heard = (float[])typeof(AudioClip).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Voice.GetComponent<AudioSource>().clip);
             return Loud(2);
         });
         Assert.True(Loud(0) && Loud(1) && !Loud(3));
+        // the camera's clip holds the first frame as decoded, at the decoder's 32 kHz
+        AudioClip Clip = Camera.main.GetComponent<AudioSource>().clip;
+        Assert.Equal(32000, typeof(AudioClip).GetField("frequency", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Clip));
+        float[] Played = (float[])typeof(AudioClip).GetField("data", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Clip);
+        short[] Pcm = new short[640];
+        new NSpeex.SpeexDecoder(NSpeex.BandMode.UltraWide, true).Decode(Frame1, 0, Frame1.Length, Pcm, 0, false);
+        for (int i = 0; i < Pcm.Length; i++)
+            Assert.Equal(Pcm[i] / 32768.0, Played[i], 1e-3);
         Assert.Contains("NEWSPEEXDATA", Debug.Logged);
         Assert.Contains("Writing out a total of 640 bytes to the audio sample.", Debug.Logged);
         Assert.Contains("Someone has started speaking!", Debug.Logged);
-        Assert.True(B.transform.Find("Voice 0").GetComponent<AudioSource>().isPlaying);
+        Assert.True(B.transform.Find(Speaker).GetComponent<AudioSource>().isPlaying);
         Assert.True(Camera.main.GetComponent<AudioSource>().isPlaying);
 
         Mic.SendProto(CollabCx.PacketType.UDPTunnel, new UDPTunnel { Packet = new byte[] { 2 << 5, 6, 0 } });
-        Until(() => B.transform.Find("Voice 0") == null);
+        Until(() => B.transform.Find(Speaker) == null);
         Assert.Contains("Someone has stopped speaking!", Debug.Logged);
         Mic.Close();
     }

@@ -96,6 +96,33 @@ public class ShareTests : IDisposable
     }
 
     [Fact]
+    public void J17_J43_CameraPosesTravelUnderACommaDecimalCulture()
+    {
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Cam.transform.position = new Vector3(1.5f, 2, 3);
+            ShareAddCamera S = Share<ShareAddCamera>();
+            S.HandleShare(S.GetPayload().Substring("ADDCAMERA^".Length));
+            Assert.True(Roaming.cameras[0].Cam.transform.position == new Vector3(1.5f, 2, 3));
+            ShareUpdateCamera U = Share<ShareUpdateCamera>();
+            Assert.Equal("UPDATECAMERA^1.5,2,3 | 0,0,0,1", U.GetPayload());
+            U.HandleShare("0.5,0,0|0,0,0,1");
+            Assert.True(Cam.transform.position == new Vector3(0.5f, 0, 0));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        }
+    }
+
+    [Fact]
+    public void J36_ShowAsset_WithNothingSelectedSendsNoName()
+    {
+        Assert.Equal("SHOWASSET^", Share<ShareShowAsset>().GetPayload());
+    }
+
+    [Fact]
     public void J18_AddFeed_AddsAFeedCameraUnderThatName()
     {
         ShareAddFeedCamera S = Share<ShareAddFeedCamera>();
@@ -210,6 +237,7 @@ public class ShareTests : IDisposable
         Assert.Equal(Color.yellow, Row.GetComponent<Image>().color);
         S.HandleShare("Pressure,Pump3");
         Assert.NotEqual(Color.yellow, Row.GetComponent<Image>().color);
+        S.HandleShare("Nothing,Pump3");
 
         // the value rows stay current while the window is open
         Flow.Set("7", false);
@@ -337,18 +365,20 @@ public class ShareTests : IDisposable
         Connect();
         ShareAskBroadcast S = Share<ShareAskBroadcast>();
         Transform List = S.PopupList.transform;
-        Assert.Equal("ASKBROADCAST^0", S.GetPayload());
+        Assert.Null(S.GetPayload());
         Assert.True(List.gameObject.activeSelf);
         Assert.Equal("Select User", List.Find("Title").GetComponent<Text>().text);
         Assert.Equal("Ann", List.Find("Item0").GetComponent<Text>().text);
         List.Find("Item0").GetComponent<Button>().onClick.Invoke();
         Assert.False(List.gameObject.activeSelf);
-        // the pick goes out with the next request (left as it is)
+        // the pick sends the request (CollabTests) and is the broadcaster followed
         int Me = CollabConnection.GetSessionID();
-        Assert.Equal("ASKBROADCAST^" + Me, S.GetPayload());
         Assert.Equal(Me, Con.BroadcasterID);
 
-        S.HandleShare("");
+        // only the user it names starts broadcasting
+        S.HandleShare("999");
+        Assert.False(Con.IsBroadcasting);
+        S.HandleShare(Me.ToString());
         Assert.True(Con.IsBroadcasting);
     }
 

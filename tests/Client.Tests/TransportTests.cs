@@ -64,14 +64,19 @@ public class TransportTests
     }
 
     [Fact]
-    public void J2_MumbleNumbersRoundTripInOneAndTwoBytes()
+    public void J2_MumbleNumbersRoundTripInEachForm()
     {
-        foreach (ulong value in new ulong[] { 127, 16383 })
+        foreach (ulong value in new ulong[] { 127, 16383, 70000, 1UL << 40 })
         {
             byte[] bytes = MumbleNum.getBytes(value, false);
-            Assert.Equal(value < 128 ? 1 : 2, bytes.Length);
+            Assert.Equal(value < 128 ? 1 : value < 16384 ? 2 : value < 70001 ? 5 : 9, bytes.Length);
             Assert.Equal(bytes.Length, MumbleNum.getValue(bytes, 0, out ulong back));
             Assert.Equal(value, back);
         }
+        // the 3- and 4-byte forms other encoders use
+        Assert.Equal(3, MumbleNum.getValue(new byte[] { 0xC1, 2, 3 }, 0, out ulong three));
+        Assert.Equal(0x10203UL, three);
+        Assert.Equal(4, MumbleNum.getValue(new byte[] { 0xE1, 2, 3, 4 }, 0, out ulong four));
+        Assert.Equal(0x1020304UL, four);
     }
 }
