@@ -16,6 +16,7 @@ public class AOESlicer : MonoBehaviour
     float LastSliceY;
     float LastSliceZ;
     bool[] Trimmed;
+    Mesh SlicedMesh;
 
     /// <summary>
     /// Does nothing while baseMesh is null.
@@ -52,9 +53,8 @@ public class AOESlicer : MonoBehaviour
         Vector3 knife = new Vector3(baseMesh.bounds.size.x * 1.1f * SliceX, baseMesh.bounds.size.y * 1.1f * SliceY, baseMesh.bounds.size.z * 1.1f * SliceZ);
             knife += baseMesh.bounds.min;
 
-        // The plane is fixed at normal +X through the local origin. Points with x <= 0 are on its
-        // back side.
-        Plane Knife = new Plane(new Vector3(1.0f, 0.0f, 0.0f), 0.0f);
+        // The plane has normal +X through the knife. Points with x <= knife.x are on its back side.
+        Plane Knife = new Plane(new Vector3(1.0f, 0.0f, 0.0f), knife);
 
         Debug.Log("Cutting Model Along Knife Edge @ " + Knife.normal + ", " + Knife.distance);
 
@@ -313,10 +313,10 @@ public class AOESlicer : MonoBehaviour
                 continue;
 
             HullVertex NewVert = new HullVertex();
-            NewVert.Position = new double[3];
-            NewVert.Position[0] = newVertex[v].x;
-            NewVert.Position[1] = newVertex[v].y;
-            NewVert.Position[2] = newVertex[v].z;
+            // Handed as 2D points (y, z) in the cut plane.
+            NewVert.Position = new double[2];
+            NewVert.Position[0] = newVertex[v].y;
+            NewVert.Position[1] = newVertex[v].z;
             HullVerts.Add(NewVert);
 
             verts++;
@@ -338,7 +338,7 @@ public class AOESlicer : MonoBehaviour
             for (int i = 0; i < 3; i++)
             {
                 bool Matched = false;
-                Vector3 Test = new Vector3((float)C.Vertices[i].Position[0], (float)C.Vertices[i].Position[1], (float)C.Vertices[i].Position[2]);
+                Vector3 Test = new Vector3(knife.x, (float)C.Vertices[i].Position[0], (float)C.Vertices[i].Position[1]);
                 for (int k = 0; k < HullVertices.Count; k++)
                 {
                     Vector3 Dist = HullVertices[k] - Test;
@@ -390,8 +390,11 @@ public class AOESlicer : MonoBehaviour
         LulWatWut.name = "Sliced Mesh";
 
         MeshFilter mf = gameObject.GetComponent<MeshFilter>();
-        // Replaces only the shared mesh reference. baseMesh itself is never modified.
-        mf.sharedMesh = LulWatWut;
+        // Replaces only the shared mesh reference. baseMesh itself is never modified; the mesh the
+        // last slice made is destroyed.
+        if (null != SlicedMesh)
+            Destroy(SlicedMesh);
+        mf.sharedMesh = SlicedMesh = LulWatWut;
     }
 
     private void OnEnable()
@@ -409,9 +412,10 @@ public class AOESlicer : MonoBehaviour
     void Start()
     {
         MeshFilter mf = gameObject.GetComponent<MeshFilter>();
-        // Captures whatever mesh the filter holds at start, which is later used as the restore
-        // target.
-        baseMesh = mf.sharedMesh;
+        // Captures whatever mesh the filter holds at start as the restore target, unless the
+        // inspector assigned one (OnEnable has then already put a sliced mesh on the filter).
+        if (null == baseMesh)
+            baseMesh = mf.sharedMesh;
     }
 
     private void Update()

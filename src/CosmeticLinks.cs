@@ -242,7 +242,7 @@ public class CosmeticLinks : MonoBehaviour {
 			if(I < CCount - 1) {
 				
 				//Look ahead rotation
-				Vector3 NextUp = (Points[I] - Points[I + 1]).normalized;
+				Vector3 NextUp = (Points[I + 1] - Points[I]).normalized;
 				Quaternion NextLookAt = Quaternion.LookRotation(NextUp);
 
 				//Use LookAt as its pretty much fixed whereas OldQuat is junk

@@ -60,9 +60,8 @@ public class MouseLight : MonoBehaviour {
         {
             if(WasLit)
             {
-                // The fade-out always starts from T = 1, full intensity, even if the fade-in had
-                // not finished.
-                LightTiming = Time.time;//Revert completely
+                // The fade-out starts at the light's current level, as the fade-in does.
+                LightTiming = Time.time - (1.0f - LightIntensity / Intensity);
                 FadeIn = false;
             }
             WasLit = false;

@@ -105,11 +105,12 @@ public class OptionsPage : MonoBehaviour
 
         DetailSlide.value = LODTweaking.Thresholds.z;
 
-        // When the current size is not in the list, a "Custom" entry is appended. It has no
-        // matching ResSet element, so it sits at an index one past the end of ResSet.
+        // When the current size is not in the list, a "Custom" entry is appended, with the current
+        // size as its ResSet element.
         if(OptimalResolution == -1)
         {
             Resolutions.Add("Custom");
+            ResSet.Add(Screen.currentResolution);
             OptimalResolution = Resolutions.Count - 1;
         }
 
@@ -148,7 +149,7 @@ public class OptionsPage : MonoBehaviour
     }
 
     /// <summary>
-    /// The index comes from the dropdown, which lines up with ResSet except for the "Custom" entry.
+    /// The index comes from the dropdown, which lines up with ResSet, the "Custom" entry included.
     /// </summary>
     public void ChangeResolution(int i)
     {

@@ -86,8 +86,7 @@ public class KeyPressCheck:MonoBehaviour
 
     private void Update()
     {
-        // Every listed key is checked in the same frame. Disabling the component does not stop the
-        // loop, so two keys pressed together can report the action twice.
+        // Every listed key is checked in the same frame until one completes the action.
         foreach(KeyCode K in WaitForKey)
         {
             switch(CheckType)
@@ -100,6 +99,7 @@ public class KeyPressCheck:MonoBehaviour
                             Scenario.ActionComplete(ActionComplete);
                         }
                         enabled = false;
+                        return;
                     }
                     break;
                 case KeyPressType.OnRelease:
@@ -110,6 +110,7 @@ public class KeyPressCheck:MonoBehaviour
                             Scenario.ActionComplete(ActionComplete);
                         }
                         enabled = false;
+                        return;
                     }
                     break;
                 case KeyPressType.Hold:
@@ -126,6 +127,7 @@ public class KeyPressCheck:MonoBehaviour
                                 Scenario.ActionComplete(ActionComplete);
                             }
                             enabled = false;
+                            return;
                         }
                     }
                     break;

@@ -48,7 +48,9 @@ public class ConditionalAnimationSplitter : MonoBehaviour, ISharedPropertyUser {
 	finalTime = 1f - finalTime;
 	}
 	// Speed 0 freezes the clip, so the shared property alone sets the pose and playback never
-	// moves it.
+	// moves it. Update stops the clip after the pause, so it plays again for the new pose.
+	GetComponent<Animation>().Play(Current.name);
+	Pause = 2;
 	GetComponent<Animation>()[Current.name].speed = 0;
   	GetComponent<Animation>()[Current.name].normalizedTime =finalTime;
 	}//end PropUpdated
@@ -371,6 +373,7 @@ Vector3 MyAngleTo = transform.InverseTransformPoint(HingePointRemote.position);
 	}//end tangents
 	
 	float LastLineLength;
+	Vector3 LastRemote;
 	void Update () {
 	
 	
@@ -388,10 +391,11 @@ Vector3 MyAngleTo = transform.InverseTransformPoint(HingePointRemote.position);
 	if(Left <= HingeRadius) Left = HingeRadius + 0.1f;
 	if(Dist + Left < Radius) Left = (Radius - Dist) * 1.01f;
 	
-	// The solve runs again only when the reach length changes.
-	if(First == false &&  Left == LastLineLength) return;
+	// The solve runs again only when the reach length or the remote hinge's offset changes.
+	if(First == false &&  Left == LastLineLength && HingePointRemote.position - transform.position == LastRemote) return;
 	First = false;
 	LastLineLength = Left;
+	LastRemote = HingePointRemote.position - transform.position;
 	
 	
 	
@@ -810,7 +814,7 @@ InitialLocal = Target.transform.localPosition;
 	
 	if(Prop == null){
 		Prop = InteractionSystem.Depend(gameObject,this, PropName);
-		PropertyUpdated();
+		if(Prop != null) PropertyUpdated();
 	}
 
     }

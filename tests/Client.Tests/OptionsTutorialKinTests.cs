@@ -47,13 +47,18 @@ public class OptionsTutorialKinTests
         Assert.False(P.NeverDisableAnim.isOn);
         Assert.Equal(0, P.ReloadList.value);
 
-        // a size the screen does not list gets a "Custom" entry, which has no resolution behind it
+        // a size the screen does not list gets a "Custom" entry, which sets that size again
         Screen.SetResolution(1600, 900, true);
         P = OptionsScene.Build();
         Frame.Tick();
         Assert.Equal("Custom", P.ResolutionList.options.Last().text);
         Assert.Equal(5, P.ResolutionList.options.Count);
         Assert.Equal(4, P.ResolutionList.value);
+        Assert.True(P.Fullscreen.isOn);
+        Assert.DoesNotContain(Debug.Logged, s => s.Contains("Exception"));
+        P.ResolutionList.value = 0;
+        P.ResolutionList.value = 4;
+        Assert.Equal(1600, Screen.width);
     }
 
     // How far up a left drag of one unit of Mouse Y turns the rig's forward
@@ -292,6 +297,11 @@ public class OptionsTutorialKinTests
         K.transform.localRotation = Quaternion.identity;
         Frame.Tick();
         Assert.True(K.transform.localRotation == Quaternion.identity);
+
+        // the remote hinge moved round to z -3, at the same distance: solved again
+        K.HingePointRemote.position = new Vector3(0, 0, -3);
+        Frame.Tick();
+        Near(new Vector3(0, 4, -3), K.DebugSphere.position);
     }
 
     [Fact]
@@ -369,5 +379,10 @@ public class OptionsTutorialKinTests
         K.Invert = true;
         V.Set("200", true);
         Near(new Vector3(1, 0, 0.8f), K.Target.transform.position);
+
+        // a value not there yet when the stroke starts
+        MechanismScene.Stroke().PropName = "Later";
+        Frame.Tick();
+        Assert.DoesNotContain(Debug.Logged, s => s.Contains("Exception"));
     }
 }

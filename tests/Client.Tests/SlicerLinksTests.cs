@@ -17,8 +17,8 @@ public class SlicerLinksTests
         return new Vector3(u.y * v.z - u.z * v.y, u.z * v.x - u.x * v.z, u.x * v.y - u.y * v.x).magnitude / 2;
     }
 
-    // total area of the mesh's triangles, and of those lying in the cut plane x = 0
-    static void Areas(Mesh M, out float all, out float cap)
+    // total area of the mesh's triangles, and of those lying in the cut plane x = k
+    static void Areas(Mesh M, float k, out float all, out float cap)
     {
         Vector3[] V = M.vertices;
         int[] T = M.GetTriangles(0);
@@ -27,13 +27,13 @@ public class SlicerLinksTests
         {
             float A = Area(V[T[i]], V[T[i + 1]], V[T[i + 2]]);
             all += A;
-            if (Mathf.Abs(V[T[i]].x) + Mathf.Abs(V[T[i + 1]].x) + Mathf.Abs(V[T[i + 2]].x) < 1e-4f)
+            if (Mathf.Abs(V[T[i]].x - k) + Mathf.Abs(V[T[i + 1]].x - k) + Mathf.Abs(V[T[i + 2]].x - k) < 1e-4f)
                 cap += A;
         }
     }
 
     [Fact]
-    public void J125_Slicer_CutsAwayTheBackHalf_CapsTheWholeCut_AndRestoresTheBaseMesh()
+    public void J125_Slicer_CutsAtSliceXAcrossTheBounds_CapsTheWholeCut_AndRestoresTheBaseMesh()
     {
         AOESlicer S = MechanismScene.Slicer();
         MeshFilter F = S.GetComponent<MeshFilter>();
@@ -42,12 +42,13 @@ public class SlicerLinksTests
 
         Mesh M = F.sharedMesh;
         Assert.Equal("Sliced Mesh", M.name);
-        Assert.True(M.bounds.min == new Vector3(0, -0.5f, -0.5f) && M.bounds.size == new Vector3(0.5f, 1, 1));
+        // SliceX 0.5 of 1.1 times the width from the -x side: x 0.05
+        Assert.True(M.bounds.min == new Vector3(0.05f, -0.5f, -0.5f) && M.bounds.size == new Vector3(0.45f, 1, 1));
         float All, Cap;
-        Areas(M, out All, out Cap);
-        // the +x face, half of each side face, and a cap over the whole 1 x 1 cut
+        Areas(M, 0.05f, out All, out Cap);
+        // the +x face, 0.45 of each side face, and a cap over the whole 1 x 1 cut
         Assert.Equal(1, Cap, 4);
-        Assert.Equal(4, All, 4);
+        Assert.Equal(3.8f, All, 4);
 
         S.SliceX = 0;
         S.SliceY = 0;
@@ -56,11 +57,32 @@ public class SlicerLinksTests
 
         S.SliceX = 0.3f;
         Frame.Tick();
-        Assert.Equal("Sliced Mesh", F.sharedMesh.name);
+        Assert.Equal(-0.17f, F.sharedMesh.bounds.min.x, 4);
         S.enabled = false;
         Assert.Same(Base, F.sharedMesh);
         S.enabled = true;
         Assert.Equal("Sliced Mesh", F.sharedMesh.name);
+    }
+
+    [Fact]
+    public void J125_Slicer_KeepsAnAssignedBaseMesh_AndDestroysTheMeshItMadeBefore()
+    {
+        // the base mesh set before the slicer is enabled, as the inspector would
+        AOESlicer S = MechanismScene.Slicer();
+        MeshFilter F = S.GetComponent<MeshFilter>();
+        S.enabled = false;
+        Mesh Base = S.baseMesh = F.sharedMesh;
+        S.enabled = true;
+        Frame.Tick();
+        Mesh First = F.sharedMesh;
+
+        S.SliceX = 0.3f;
+        Frame.Tick();
+        Assert.True(First == null);
+        Assert.Equal(-0.17f, F.sharedMesh.bounds.min.x, 4);
+        S.SliceX = S.SliceY = 0;
+        Frame.Tick();
+        Assert.Same(Base, F.sharedMesh);
     }
 
     [Fact]
@@ -82,6 +104,14 @@ public class SlicerLinksTests
         int[] T = M.GetTriangles(0);
         Assert.Equal(3 * 36, T.Length);
         Assert.All(T, t => Assert.InRange(t, 0, 23));
+
+        // a straight run is not pulled back at its middle point
+        L = MechanismScene.Links(new Vector3(0, 1, 0), new Vector3(0, 1, 2), new Vector3(0, 1, 4));
+        Frame.Tick();
+        V = L.GetComponent<MeshFilter>().sharedMesh.vertices;
+        Assert.Equal(18, V.Length);
+        for (int i = 0; i < 18; i++)
+            Assert.Equal(0.5f, (V[i] - new Vector3(0, 0, 2 * (i / 6))).magnitude, 4);
     }
 
     [Fact]
