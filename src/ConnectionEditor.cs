@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -422,7 +423,7 @@ public class ConnectionEditor : MonoBehaviour
 				Path += "A-" + this.StartPoint.gameObject.GetComponent<Identity>().ARDIID;
 
 				Vector3 V = Point.transform.localPosition;
-				Path += ":" + V.x.ToString() + "," + V.y.ToString() + "," + V.z.ToString();
+				Path += ":" + V.x.ToString(CultureInfo.InvariantCulture) + "," + V.y.ToString(CultureInfo.InvariantCulture) + "," + V.z.ToString(CultureInfo.InvariantCulture);
 			}
 			else if (z == this.LEA.WorldPoints.Length - 1)
 			{
@@ -431,12 +432,12 @@ public class ConnectionEditor : MonoBehaviour
 				Path += "|A-" + this.Target.gameObject.GetComponent<Identity>().ARDIID;
 
 				Vector3 V = Point.transform.localPosition;
-				Path += ":" + V.x.ToString() + "," + V.y.ToString() + "," + V.z.ToString();
+				Path += ":" + V.x.ToString(CultureInfo.InvariantCulture) + "," + V.y.ToString(CultureInfo.InvariantCulture) + "," + V.z.ToString(CultureInfo.InvariantCulture);
 			}
 			else
 			{
 				Vector3 V = Point.transform.localPosition;
-				Path += "|" + V.x.ToString() + "," + V.y.ToString() + "," + V.z.ToString();
+				Path += "|" + V.x.ToString(CultureInfo.InvariantCulture) + "," + V.y.ToString(CultureInfo.InvariantCulture) + "," + V.z.ToString(CultureInfo.InvariantCulture);
 			}
 
 		}
@@ -622,13 +623,13 @@ public class ConnectionEditor : MonoBehaviour
 				Text T = Button.transform.Find("AssetName").gameObject.GetComponent<Text>();
 				T.text = Rel.Name;
 				UnityEngine.UI.Button B = T.gameObject.GetComponent<UnityEngine.UI.Button>();
-				B.onClick.AddListener(() => { this.RelSelected(indx); });
+				B.onClick.AddListener(() => { this.StartPoint.GetComponent<ConnectionPointEditor>().Choose(indx); });
 
 				T = Button.transform.Find("RelatedBy").gameObject.GetComponent<Text>();
 				T.text = "Connection Point";
 
 				B = T.gameObject.GetComponent<UnityEngine.UI.Button>();
-				B.onClick.AddListener(() => { this.RelSelected(indx); });
+				B.onClick.AddListener(() => { this.StartPoint.GetComponent<ConnectionPointEditor>().Choose(indx); });
 
 				ypos -= (BT.sizeDelta.y + 5);
 
@@ -648,7 +649,7 @@ public class ConnectionEditor : MonoBehaviour
 
 			float ypos = 0;
 
-			ConnectionPoint[] Rels = this.StartPoint.GetComponents<ConnectionPoint>();
+			ConnectionPoint[] Rels = this.Target.GetComponents<ConnectionPoint>();
 
 			int z = -1;
 			foreach (ConnectionPoint Rel in Rels)
@@ -665,13 +666,13 @@ public class ConnectionEditor : MonoBehaviour
 				Text T = Button.transform.Find("AssetName").gameObject.GetComponent<Text>();
 				T.text = Rel.Name;
 				UnityEngine.UI.Button B = T.gameObject.GetComponent<UnityEngine.UI.Button>();
-				B.onClick.AddListener(() => { this.RelSelected(indx); });
+				B.onClick.AddListener(() => { this.Target.GetComponent<ConnectionPointEditor>().Choose(indx); });
 
 				T = Button.transform.Find("RelatedBy").gameObject.GetComponent<Text>();
 				T.text = "Connection Point";
 
 				B = T.gameObject.GetComponent<UnityEngine.UI.Button>();
-				B.onClick.AddListener(() => { this.RelSelected(indx); });
+				B.onClick.AddListener(() => { this.Target.GetComponent<ConnectionPointEditor>().Choose(indx); });
 
 				ypos -= (BT.sizeDelta.y + 5);
 
@@ -776,7 +777,7 @@ public class ConnectionEditor : MonoBehaviour
 				{
 					int RID = RD.GetIDForName(R.Relationship);
 					Vector3[] Pnts = RPC.GetPath(StartPoint, Targ, RID);
-					if (Pnts.Length > 2)
+					if ((Pnts != null) && (Pnts.Length > 2))
 					{
 						this.CopyTargets.Add(R.Relationship);
 					}
@@ -869,10 +870,10 @@ public class ConnectionEditor : MonoBehaviour
 			WF.AddField("fromid", this.StartPoint.GetComponent<Identity>().ARDIID);
 			WF.AddField("toid", this.Target.GetComponent<Identity>().ARDIID);
 
-			string Loc = Shave(ExitPoint.transform.position.ToString()) + "|" + Shave(ExitPoint.transform.rotation.ToString()) + "|" + Shave(ExitPoint.transform.lossyScale.ToString());
+			string Loc = Shave(ExitPoint.transform.position.ToString("R")) + "|" + Shave(ExitPoint.transform.rotation.ToString("R")) + "|" + Shave(ExitPoint.transform.lossyScale.ToString("R"));
 			WF.AddField("spoint", Loc);
 
-			Loc = Shave(EntryPoint.transform.position.ToString()) + "|" + Shave(EntryPoint.transform.rotation.ToString()) + "|" + Shave(EntryPoint.transform.lossyScale.ToString());
+			Loc = Shave(EntryPoint.transform.position.ToString("R")) + "|" + Shave(EntryPoint.transform.rotation.ToString("R")) + "|" + Shave(EntryPoint.transform.lossyScale.ToString("R"));
 			WF.AddField("epoint", Loc);
 
 			Loc = string.Empty;
@@ -884,13 +885,19 @@ public class ConnectionEditor : MonoBehaviour
 					Loc += "|";
 				}
 
-				Loc += this.LEA.WorldPoints[i].transform.position;
+				Loc += this.LEA.WorldPoints[i].transform.position.ToString("R");
 			}
 
 			WF.AddField("points", Loc);
 			WWW www = new WWW("http://" + ServerName + "/api/saveconnection", WF);
 
 			yield return www;
+
+			if (string.IsNullOrEmpty(www.error) != true)
+			{
+				Debug.LogError("Failure: " + www.error);
+				yield break;
+			}
 
 			Debug.Log("Saved Connection - " + www.text);
 
@@ -951,6 +958,10 @@ public class ConnectionEditor : MonoBehaviour
 
 			// This needs at least two chunks. The first chunk is the output on the start asset and
 			// is linked to the second chunk's ID.
+			if (ChunkSet.Count < 2)
+			{
+				yield break;
+			}
 			RPC.AddOutput(ChunkSet[0].ID, Rel, ChunkSet[0].Vector, ChunkSet[1].ID, this.StartPoint);
 
 

@@ -274,6 +274,11 @@ public class ConnectionPointEditor : MonoBehaviour {
 	void FocusOnNext() {
 		Camera.main.transform.parent.SetParent(NextObject.transform, false);
 	}
+	//A row of the connection editor's list picks the i-th connection point, as a click on its marker does
+	public void Choose(int i) {
+		GameObject G = Points[i];
+		Commit(gameObject, G.transform.position, G.transform.forward, G.transform.lossyScale);
+	}
 	//Commits gathered data to the connection editor
 
 	void Commit(GameObject G, Vector3 P, Vector3 V, Vector3 S) {
@@ -310,7 +315,7 @@ public class ConnectionPointEditor : MonoBehaviour {
 		}
 		MousePoint.SetActive(true);
 		MousePoint.transform.position = Point;
-        MousePoint.transform.localRotation = Quaternion.LookRotation(Normal);
+        MousePoint.transform.rotation = Quaternion.LookRotation(Normal);
         if (NextObject != null) {
             MousePoint.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
         } else {

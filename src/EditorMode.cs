@@ -5,6 +5,7 @@ using Mumble;
 using System.Net.Sockets;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class EditorMode : MonoBehaviour
 {
@@ -230,6 +231,8 @@ public class EditorMode : MonoBehaviour
 
 			Selected.transform.localScale = T;
 		} else {
+			if (Scl.y < Scl.z)
+				Scl.z = Scl.y; // the smaller of y and z
 			Vector3 T = new Vector3 (Scl.z, Scl.z, Scl.z);
 
 			if (Old.x < 0)
@@ -380,6 +383,8 @@ public class EditorMode : MonoBehaviour
 				//Must have a target item in the Scene... Waiting For User
 				Debug.LogWarning ("Entering Copy Mode...");
 			}
+			// Another tool ends a relocation not yet clicked; Relocate enables it again below
+			Camera.main.GetComponent<AssetPlacementUI> ().enabled = false;
 			if (EM == EditingMode.Connect) {
 				//We need to enter a form of chain selection, when one is selected we need to lock the translation-to-path & path
 				//  to it. Enabling us to seamlessly move things in the direction we want, while maintaining a connection
@@ -642,7 +647,7 @@ public class EditorMode : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Popup handler. An entry starting with "Type:" adds every Tagged object with that tag. Any
+	/// Popup handler. An entry starting with "Type:" adds every other Tagged object with that tag. Any
 	/// other entry is treated as a relationship type and expands from the selection and from items
 	/// already added. The menu builds type entries as "Type: tag", so the remainder is trimmed.
 	/// </summary>
@@ -657,7 +662,7 @@ public class EditorMode : MonoBehaviour
 				foreach (string TagName in T.Tags) {
 					if (TagName == SubStr) {
 						Identity I = T.GetComponent<Identity>();
-						if (I != null)
+						if (I != null && T.gameObject != LastSelected)
 						{	
 							A = new AdditionalItem();
 							A.Object = T.gameObject;
@@ -848,6 +853,8 @@ public class EditorMode : MonoBehaviour
 						// one becomes the baseline.
 						Revert ();
 						Store (Selected);
+						if (Selected != null)
+							TranslateMode = GetTranslateMode (Selected); // the new selection's own way of applying edits
 					}
 				}
 			} else {
@@ -1192,9 +1199,10 @@ public class EditorMode : MonoBehaviour
 											SnapIndicator.transform.rotation = MI_SelectedObject.transform.rotation;
 											SnapIndicator.SetActive (true);
 										}
-										// Snapping places the object at SnapPosition. With no
-										// neighbour that is the cursor point less the grab offset.
-										MI_SelectedObject.transform.position = SnapPosition;
+										// Within SnapDistance the object snaps to SnapPosition (with no
+										// neighbour the cursor point less the grab offset); farther away
+										// it stays at the cursor, aligned to the target's height.
+										MI_SelectedObject.transform.position = (Vector3.Distance (NewPosition, SnapPosition) < SnapDistance) ? SnapPosition : NewPosition;
 
 								} else {
 									Line.enabled = false;
@@ -1533,9 +1541,9 @@ public class EditorMode : MonoBehaviour
 			}
 		}
 		Details[0] = I.ARDIID;
-		Details[1] = Position.x + "," + Position.y + "," + Position.z;
-		Details[2] = Rotation.eulerAngles.x + "," + Rotation.eulerAngles.y + "," + Rotation.eulerAngles.z;
-		Details[3] = (Scale.x) + "," + (Scale.y) + "," + (Scale.z);
+		Details[1] = string.Format (CultureInfo.InvariantCulture, "{0},{1},{2}", Position.x, Position.y, Position.z);
+		Details[2] = string.Format (CultureInfo.InvariantCulture, "{0},{1},{2}", Rotation.eulerAngles.x, Rotation.eulerAngles.y, Rotation.eulerAngles.z);
+		Details[3] = string.Format (CultureInfo.InvariantCulture, "{0},{1},{2}", Scale.x, Scale.y, Scale.z);
 		Details[4] = "";
 
 		// The offsets field holds "offset|rotationOffset" for objects driven by a follow, path or
@@ -1545,18 +1553,18 @@ public class EditorMode : MonoBehaviour
 			switch (TranslateMode) {
 			case TranslateApplyMode.followasset:
 				FollowPosition FP = (FollowPosition)TranslateApply;
-				Details[4] = Shave(FP.Offset.ToString()) + "|" + Shave (FP.ROffset.ToString());
+				Details[4] = Shave(FP.Offset.ToString("R")) + "|" + Shave (FP.ROffset.ToString("R"));
 				break;
 			case TranslateApplyMode.followrel:
 				DynamicPath DP = (DynamicPath)TranslateApply;
-				Details[4] = Shave(DP.Offset.ToString()) + "|" + Shave (DP.ROffset.ToString());
+				Details[4] = Shave(DP.Offset.ToString("R")) + "|" + Shave (DP.ROffset.ToString("R"));
 				break;
 			case TranslateApplyMode.connected:
 				ConnectAssets CA = (ConnectAssets)TranslateApply;
-				Details[4] = Shave(CA.Offset.ToString()) + "|" + Shave (CA.ROffset.ToString());
+				Details[4] = Shave(CA.Offset.ToString("R")) + "|" + Shave (CA.ROffset.ToString("R"));
 				break;
 			case TranslateApplyMode.parent:
-				Details[4] = Shave(SelectedAsset.transform.localPosition.ToString()) + "|" + Shave (SelectedAsset.transform.localRotation.eulerAngles.ToString());
+				Details[4] = Shave(SelectedAsset.transform.localPosition.ToString("R")) + "|" + Shave (SelectedAsset.transform.localRotation.eulerAngles.ToString("R"));
 				break;
 			}
 		}
@@ -1719,7 +1727,10 @@ public class EditorMode : MonoBehaviour
 
 		WWW www = new WWW("http://" + ServerName+ "/api/setlocation", WF);
 		yield return www;
-		Debug.Log ("Saved Item Position - " + www.text);
+		if (!string.IsNullOrEmpty (www.error))
+			Debug.LogError ("Failure: " + www.error);
+		else
+			Debug.Log ("Saved Item Position - " + www.text);
 	}
 
 	public GameObject FindNearestNeighbour (GameObject thisObject, GameObject Except = null)

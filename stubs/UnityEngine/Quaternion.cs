@@ -1,5 +1,6 @@
 // Part of the stand-in for the Unity engine: rotation quaternion (Euler order Z, X, Y like Unity).
 using System;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -140,5 +141,7 @@ namespace UnityEngine
 
         public override string ToString() =>
             "(" + Vector3.F1(x) + ", " + Vector3.F1(y) + ", " + Vector3.F1(z) + ", " + Vector3.F1(w) + ")";
+        public string ToString(string format) =>
+            "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ", " + z.ToString(format, CultureInfo.InvariantCulture) + ", " + w.ToString(format, CultureInfo.InvariantCulture) + ")";
     }
 }

@@ -63,5 +63,7 @@ namespace UnityEngine
             return s == "-0.0" ? "0.0" : s;
         }
         public override string ToString() => "(" + F1(x) + ", " + F1(y) + ", " + F1(z) + ")";
+        // each value in the given format, invariant (as Unity's ToString(format))
+        public string ToString(string format) => "(" + x.ToString(format, CultureInfo.InvariantCulture) + ", " + y.ToString(format, CultureInfo.InvariantCulture) + ", " + z.ToString(format, CultureInfo.InvariantCulture) + ")";
     }
 }

@@ -121,6 +121,28 @@ public class ConnectionEditorTests : IDisposable
 	}
 
 	[Fact]
+	public void ANamedPointsRowStartsTheConnectionAtThatPoint()
+	{
+		Choose();
+		Rows()[0].transform.Find("AssetName").GetComponent<Button>().onClick.Invoke(); // Inlet
+		Frame.Tick();
+		Assert.Equal("Click where the connection ends, or choose below...", S.Conn.UIHelpText.text);
+		EditorFixture.Click(Centre);
+		EditorFixture.Click(Centre);
+		EditorFixture.Near(new Vector3(-0.5f, 0, 0), Pump.transform.Find("Connection").GetComponent<LineRenderer>().GetPosition(0));
+	}
+
+	[Fact]
+	public void MarkerOnATurnedAssetFacesOutOfTheFaceUnderTheMouse()
+	{
+		Pump.transform.rotation = Quaternion.Euler(90, 0, 0);
+		Choose();
+		Input.SetMousePosition(Centre);
+		Frame.Tick();
+		EditorFixture.Near(Vector3.up, Marker(Pump).forward);
+	}
+
+	[Fact]
 	public void StartMarkerIsSizedByTheMouseWithAFloorAndSlidByTheKeypad()
 	{
 		Choose();

@@ -251,6 +251,36 @@ public class EditorTests : IDisposable
 	}
 
 	[Fact]
+	public void J49_FartherThanSnapDistanceTheAssetStaysAtTheCursorAndTheIndicatorShowsTheSnap()
+	{
+		GameObject a = S.Asset("Pole1", 7, new Vector3(0.5f, 0, 0), "Pole");
+		S.Asset("Pole2", 8, new Vector3(3, 0, 0), "Pole");
+		S.Asset("Pole3", 9, new Vector3(6, 0, 0), "Pole");
+		S.Edit(a);
+		Input.SetMousePosition(EditorFixture.Over(0.5f, 0));
+		Input.SetMouseButton(0, true);
+		Frame.Tick();
+		Input.SetMousePosition(EditorFixture.Over(-6, 0));
+		Frame.Tick();
+		EditorFixture.Near(new Vector3(-6, 0, 0), a.transform.position);
+		Assert.True(E.SnapIndicator.activeSelf);
+		EditorFixture.Near(Vector3.zero, E.SnapIndicator.transform.position);
+	}
+
+	[Fact]
+	public void J48_AfterClickingAnotherAssetTheKeypadMovesThatAsset()
+	{
+		GameObject a = S.Asset("Pump", 7, Vector3.zero);
+		FollowPosition fp = a.AddComponent<FollowPosition>();
+		GameObject b = S.Asset("Valve", 8, new Vector3(-6, 0, 0));
+		S.Edit(a);
+		EditorFixture.Click(EditorFixture.Over(-6, 0));
+		EditorFixture.Hold(KeyCode.Keypad6, 50);
+		EditorFixture.Near(new Vector3(-5, 0, 0), b.transform.position);
+		Assert.Equal(Vector3.zero, fp.Offset);
+	}
+
+	[Fact]
 	public void J50_ShiftClickTogglesGroupMembersAndRAddsRelatedAssets()
 	{
 		GameObject a = S.Asset("Pump", 7, Vector3.zero);
@@ -401,6 +431,18 @@ public class EditorTests : IDisposable
 	}
 
 	[Fact]
+	public void J56_OffsetsAndTheLocationAreSavedInFullUnderACommaCulture()
+	{
+		GameObject a = S.Asset("Pump", 1, new Vector3(3.25f, 4, 5));
+		a.AddComponent<FollowPosition>().Offset = new Vector3(0.125f, 0, -0.03f);
+		S.Edit(a);
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try { EditorFixture.Press(KeyCode.KeypadEnter); }
+		finally { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
+		Assert.Equal("id=1\nposition=3.25,5,4\nrotation=0,0,0\nscale=1,1,1\noffsets=0.125, 0, -0.03|0, 0, 0\n", S.Server.Read("locations/1"));
+	}
+
+	[Fact]
 	public void J59_RelocateClickPlacesTheAssetAndSavesItsLocation()
 	{
 		GameObject a = S.Asset("Pump", 1, Vector3.zero);
@@ -415,6 +457,13 @@ public class EditorTests : IDisposable
 		// stopping before the click ends the relocation
 		S.Push("Relocate");
 		S.Push("Stop");
+		EditorFixture.Click(EditorFixture.Over(-6, 2));
+		EditorFixture.Near(new Vector3(6, 0, 2), a.transform.position);
+
+		// and so does another tool
+		S.Edit(a);
+		S.Push("Relocate");
+		S.Push("Move");
 		EditorFixture.Click(EditorFixture.Over(-6, 2));
 		EditorFixture.Near(new Vector3(6, 0, 2), a.transform.position);
 	}
