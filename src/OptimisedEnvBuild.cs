@@ -62,6 +62,10 @@ public partial class OptimisedEnvBuild : MonoBehaviour
 
         if (HasValidMeshRenderers(G))
         {
+            // Renderer bounds are world axis-aligned, so the object is un-rotated while they are
+            // read; its rotation is restored at the end.
+            Quaternion Or = G.transform.rotation;
+            G.transform.rotation = Quaternion.identity;
             List<GameObject> Members = new List<GameObject>();
             
             StringBuilder report= new StringBuilder("Preparing " + G.name + "...\r\n");
@@ -92,12 +96,10 @@ public partial class OptimisedEnvBuild : MonoBehaviour
                     continue;
 
                 var MR = Next.GetComponent<MeshRenderer>();
-                if (MR)
+                // A renderer with zero-size bounds is left out so it cannot drag the box out to
+                // its own centre point; its children are still walked.
+                if (MR && MR.bounds.size.sqrMagnitude != 0f)
                 {
-                    // A renderer with zero-size bounds is skipped so it cannot drag the box out to
-                    // its own centre point.
-                    if (MR.bounds.size.sqrMagnitude == 0f)
-                        continue;
                     // While the box is still the zero-size seed from the root's position, the
                     // first real renderer replaces it outright; encapsulating would stretch the
                     // box back to that position. A box flat along x is also treated as unseeded.
@@ -117,8 +119,7 @@ public partial class OptimisedEnvBuild : MonoBehaviour
 
             BoxCollider newCol = G.AddComponent<BoxCollider>();
             // W is in world space; converting size and centre into local space lets the collider
-            // follow the object's scale. A rotated root gives a size vector from the rotated
-            // extents, which can have negative parts.
+            // follow the object's scale.
             newCol.size = G.transform.InverseTransformVector(W.size);
             newCol.center = G.transform.InverseTransformPoint(W.center);
             
@@ -126,6 +127,7 @@ public partial class OptimisedEnvBuild : MonoBehaviour
             // by it.
             Rigidbody rb = G.AddComponent<Rigidbody>();
             rb.isKinematic = true;
+            G.transform.rotation = Or;
         }
     }
 
@@ -164,8 +166,8 @@ public partial class OptimisedEnvBuild : MonoBehaviour
         
         // Besides the tag, an object counts as mobile if any of its behaviours has one of these
         // type names, matched by name only.
-        MonoBehaviour[] IsTagged = G.GetComponents<MonoBehaviour>();
-        foreach (MonoBehaviour mB in IsTagged)
+        Behaviour[] IsTagged = G.GetComponents<Behaviour>();
+        foreach (Behaviour mB in IsTagged)
            switch (mB.GetType().Name)
            {
                case "AbsoluteAngle":
@@ -268,9 +270,6 @@ public partial class OptimisedEnvBuild : MonoBehaviour
                     B = I.G;
                 if (I.ID == Rel.to)
                     A = I.G;
-
-                if (B != null && A != null)
-                    break;
             }
 
             // A type of 0 means no link; such relations are never removed from the list.

@@ -340,16 +340,10 @@ public partial class TrainingEnvBuild : MonoBehaviour
                     continue;
                 }
                 MR = CG.GetComponent<MeshRenderer>();
-                if (MR != null)
+                // Zero-size renderers would pull the box toward their position without adding
+                // volume, so they are left out; their children are still walked.
+                if (MR != null && MR.bounds.size.sqrMagnitude != 0)
                 {
-                    var MB = MR.bounds;
-                    // Zero-size renderers would pull the box toward their position without adding
-                    // volume, so they are ignored; their children are skipped too because of the
-                    // continue.
-                    if (MB.size.sqrMagnitude == 0)
-                    {
-                        continue;
-                    }
                     if (OBounds.size.x == 0)
                     {
                         var Tester = MR.bounds;
@@ -649,6 +643,10 @@ public partial class TrainingEnvBuild : MonoBehaviour
                                                     break;
                                                 }
                                             }
+                                            if (Pr == null)
+                                            {
+                                                continue;
+                                            }
                                             SVRenamer SVR = target.AddComponent<SVRenamer>();
                                             SVR.Property = SV;
                                             SVR.NewName = Pr.Name;
@@ -676,7 +674,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
                                                     // "@a:b:c:initial" subscribes with the three given
                                                     // parts; the last part is the starting display
                                                     // value.
-                                                    if (BAP.Value[0] == '@')
+                                                    if (!string.IsNullOrEmpty(BAP.Value) && BAP.Value[0] == '@')
                                                     {
                                                         // Got a dynamic value
                                                         string[] Var = BAP.Value.Split(':');
@@ -809,7 +807,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
                                             {
                                                 CV.Animatable = false;
                                             }
-                                            if (BAP.Value[0] == '@')
+                                            if (!string.IsNullOrEmpty(BAP.Value) && BAP.Value[0] == '@')
                                             {
                                                 string[] Var = BAP.Value.Split(':');
                                                 string Val = Var[0].Substring(1);

@@ -124,6 +124,15 @@ public class EnvBuildTests : IDisposable
     }
 
     [Fact]
+    public void J95_AnEmptyBoundValueGivesAnEmptyVariable()
+    {
+        Server.Write("assets/4.xml", "<asset><id>4</id><name>Gauge</name><properties><property type=\"LOCATION\">1,2</property><property type=\"MODEL\"><modelid>2</modelid></property><property type=\"MEASUREMENT\" id=\"21\" format=\"0\" min=\"0\" max=\"100\"></property></properties></asset>");
+        Server.Write("details/4.xml", "<binding><property path=\"\" boundasset=\"4\" boundproperty=\"21\"/></binding>");
+        Build();
+        Assert.Equal("", Asset("Gauge").GetComponents<SharedVariable>().Single(V => V.Name == "Opening").Value);
+    }
+
+    [Fact]
     public void J96_ContainingIdentityIsTheOutermost()
     {
         GameObject A = new GameObject("A"), B = new GameObject("B"), C = new GameObject("C");
@@ -153,6 +162,17 @@ public class EnvBuildTests : IDisposable
     }
 
     [Fact]
+    public void J97_ARotatedAssetsBoxIsInItsOwnAxes()
+    {
+        Server.Write("assets/3.xml", "<asset><id>3</id><name>Bypass Valve</name><properties><property type=\"LOCATION\">6,0,3|1,1,1|0,0.7071068,0,0.7071068</property><property type=\"MODEL\"><modelid>2</modelid></property></properties></asset>");
+        Build();
+        Optimise();
+        BoxCollider Box = Asset("Bypass Valve").GetComponent<BoxCollider>();
+        Near(new Vector3(0, 0.4f, -0.2f), Box.center);
+        Near(new Vector3(2, 2.8f, 2.4f), Box.size);
+    }
+
+    [Fact]
     public void J98_MarkAssetMobileAddsTheTagOnce()
     {
         GameObject G = new GameObject("Crane");
@@ -175,6 +195,16 @@ public class EnvBuildTests : IDisposable
         Rigidbody Rb = Asset("Valve").GetComponent<Rigidbody>();
         Assert.True(Rb.isKinematic);
         Assert.Equal(0f, Rb.mass);
+    }
+
+    [Fact]
+    public void J99_AnAnimatorKeepsThePartsBody()
+    {
+        Build();
+        Asset("Valve").AddComponent<Animator>();
+        Optimise();
+        Rigidbody Rb = Asset("Valve").GetComponent<Rigidbody>();
+        Assert.True(Rb != null && Rb.isKinematic && Rb.mass == 0f);
     }
 
     [Fact]
@@ -203,5 +233,16 @@ public class EnvBuildTests : IDisposable
         Assert.Same(Asset("Pump"), To.Target);
         Assert.True(To.Forwards);
         Assert.Contains("ERROR - Relationship Information Not Found For 9", Debug.Logged);
+    }
+
+    [Fact]
+    public void J101_CreatedObjectsOverrideTheMapping()
+    {
+        // the Bypass Valve's Handle shows the Valve too, created after it
+        Server.Write("details/3.xml", "<binding><identity path=\"Handle\" boundasset=\"2\"></identity></binding>");
+        Build();
+        Optimise();
+        GameObject Handle = Asset("Bypass Valve").transform.Find("Handle").gameObject;
+        Assert.Contains(Asset("Pump").GetComponents<RelatedTo>(), R => R.Relationship == "Int_Connected" && R.Target == Handle);
     }
 }
