@@ -5,6 +5,7 @@ using System.IO;
 using System.Xml;
 using System.Text;
 using System.Reflection;
+using System.Security;
 using System;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
@@ -150,8 +151,8 @@ public class ModelTweakClicker : MonoBehaviour
 
     /// <summary>
     /// Serialises bindings and enabled effects into the format that LoadBindings and LoadBehaviours
-    /// read. Part paths come from GetPath, so loading must resolve the same hierarchy. Values are
-    /// written without XML escaping, so quotes or '&lt;' in a value produce unreadable XML.
+    /// read. Part paths come from GetPath, so loading must resolve the same hierarchy. Paths and
+    /// values are XML-escaped, so quotes or '&lt;' in them read back as they were.
     /// </summary>
     public void Save()
     {
@@ -161,7 +162,7 @@ public class ModelTweakClicker : MonoBehaviour
         {
             if (PB.BoundTo != null)
             {
-                SB.Append("  <identity path=\"" + PB.GetPath() + "\" boundasset=\"" + PB.BoundTo.ID + "\">\r\n");
+                SB.Append("  <identity path=\"" + SecurityElement.Escape(PB.GetPath()) + "\" boundasset=\"" + PB.BoundTo.ID + "\">\r\n");
                 SB.Append("  </identity>\r\n");
             }
             foreach (SharedVariable S in PB.Properties)
@@ -174,7 +175,7 @@ public class ModelTweakClicker : MonoBehaviour
                         // variable that belongs to no asset property is silently dropped.
                         if (P.Var == S)
                         {
-                            SB.Append("  <property path=\"" + PB.GetPath() + "\" boundasset=\"" + A.ID + "\" boundproperty=\"" + P.ID + "\"/>\r\n");
+                            SB.Append("  <property path=\"" + SecurityElement.Escape(PB.GetPath()) + "\" boundasset=\"" + A.ID + "\" boundproperty=\"" + P.ID + "\"/>\r\n");
                         }
                     }
                 }
@@ -197,7 +198,7 @@ public class ModelTweakClicker : MonoBehaviour
                 SB.Append("   <" + SB2.XML + " ");
                 foreach (ScriptedBehaviour.Property P in SB2.Properties)
                 {
-                    SB.Append(P.Node + "=\"" + P.Value + "\" ");
+                    SB.Append(P.Node + "=\"" + SecurityElement.Escape(P.Value) + "\" ");
                 }
                 // "1" is the default on load, so only non-default enabled values are written.
                 if (SB2.Enabled != "1")
@@ -208,7 +209,7 @@ public class ModelTweakClicker : MonoBehaviour
                 // element without appliesto to the First binding.
                 if (!PB.First)
                 {
-                    SB.Append(" appliesto=\"" + PB.GetPath() + "\"");
+                    SB.Append(" appliesto=\"" + SecurityElement.Escape(PB.GetPath()) + "\"");
                 }
                 SB.Append("/>\r\n");
             }
@@ -357,14 +358,13 @@ public class ModelTweakClicker : MonoBehaviour
         {
             if (Base.transform.GetChild(i).name == Route[Depth])
             {
-                Depth += 1;
-                if (Depth >= Route.Length)
+                if (Depth + 1 >= Route.Length)
                 {
                     return Base.transform.GetChild(i).gameObject;
                 }
                 else
                 {
-                    GameObject Found = FollowPath(Base.transform.GetChild(i).gameObject, Depth, ref Route);
+                    GameObject Found = FollowPath(Base.transform.GetChild(i).gameObject, Depth + 1, ref Route);
                     if (Found != null)
                     {
                         return Found;
@@ -375,7 +375,7 @@ public class ModelTweakClicker : MonoBehaviour
 
         // When the first segment matches no direct child, the whole subtree is searched by that
         // one name. This is the only fallback, so a deeper mismatch returns null.
-        if (Depth == 0)
+        if (Depth == 0 && Base.transform.Find(Route[0]) == null)
         {
             return SearchForName(Base, Route[0]);
         }
@@ -589,8 +589,7 @@ public class ModelTweakClicker : MonoBehaviour
 
     /// <summary>
     /// Parses the document and starts loading the geometry it names. The outer catch never sees a
-    /// parse error, because the inner one logs and continues. A failed parse then fails on NL[0]
-    /// when no model element exists.
+    /// parse error, because the inner one logs it and stops the load.
     /// </summary>
     private void LoadAll(string S)
     {
@@ -606,6 +605,7 @@ public class ModelTweakClicker : MonoBehaviour
             catch (Exception E)
             {
                 Debug.LogError("Error Parsing Asset XML: " + E.Message);
+                return;
             }
         }
         catch (Exception E)
@@ -666,7 +666,7 @@ public class ModelTweakClicker : MonoBehaviour
     /// <summary>
     /// The id argument is ignored and the dropdown's value is read instead. Index 0 unbinds, and
     /// index n binds Assets[n - 1], matching the list built in LoadPropertyAdjustmentList. Binding
-    /// appends every property variable of the asset without checking for duplicates.
+    /// appends every property variable of the asset that the part does not hold yet.
     /// </summary>
     public void SetPartAsset(int id)
     {
@@ -693,7 +693,10 @@ public class ModelTweakClicker : MonoBehaviour
                     PB.BoundTo = Assets[id - 1];
                     foreach (Asset.Property P in Assets[id - 1].Properties)
                     {
-                        PB.Properties.Add(P.Var);
+                        if (!PB.Properties.Contains(P.Var))
+                        {
+                            PB.Properties.Add(P.Var);
+                        }
                     }
                     LoadPropertyAdjustmentList();
                 }
@@ -730,6 +733,18 @@ public class ModelTweakClicker : MonoBehaviour
     {
 
         Debug.Log("Starting Loading Process...");
+        // The reload starts afresh: the old model, its assets, bindings and variables go, and
+        // both halves of the join must finish again.
+        Destroy(Model3D);
+        foreach (SharedVariable V in Variables)
+        {
+            Destroy(V);
+        }
+        Variables.Clear();
+        Assets.Clear();
+        PartBindings.Clear();
+        XMLLoaded = false;
+        ModelLoaded = false;
         Load();
         Apply(false);
     }
@@ -807,6 +822,7 @@ public class ModelTweakClicker : MonoBehaviour
             Contents = TR.ReadToEnd();
             TR.Close();
 
+            ParseModel(Contents);
             FinishProcessingXML();
         }
         else if (Geometry == "-1")
@@ -1179,6 +1195,7 @@ public class ModelTweakClicker : MonoBehaviour
         }
         
         CameraMovementTiming = Time.time;
+        ColorFadeTiming = -1f;
         PropertyList.SetActive(true);
         AssetPanel.SetActive(false);
         ActionList.SetActive(false);
@@ -1331,8 +1348,8 @@ public class ModelTweakClicker : MonoBehaviour
         float Y = 0f;
 
         // The current caption is captured before ClearOptions so the same behaviour can be
-        // reselected. ValuePos counts in Behaviours order, but Options is sorted afterwards, so
-        // the index is only stable when Behaviours is already name-sorted.
+        // reselected. ValuePos counts in Behaviours order, and Options is sorted afterwards, so
+        // that behaviour's name is looked up again in the sorted list.
         string LastSelected = BPanel_ScriptSelect.options[BPanel_ScriptSelect.value].text;
         BPanel_ScriptSelect.ClearOptions();
         List<string> Options = new List<string>();
@@ -1349,7 +1366,7 @@ public class ModelTweakClicker : MonoBehaviour
         }
         Options.Sort();
         BPanel_ScriptSelect.AddOptions(Options);
-        BPanel_ScriptSelect.value = ValuePos;
+        BPanel_ScriptSelect.value = Options.IndexOf(Behaviours[ValuePos].Name);
 
         Dictionary<string, string> Lookup = new Dictionary<string, string>();
 
@@ -2755,7 +2772,7 @@ public class ModelTweakClicker : MonoBehaviour
                             {
                                 SV = V2;
                                 // The existing value is restored into the control. For enums,
-                                // V2.Value is used as the dropdown index and must be an integer.
+                                // the option whose key is V2.Value is selected.
                                 SLI.value = float.Parse(V2.Value);
                                 break;
                             }
@@ -2833,7 +2850,7 @@ public class ModelTweakClicker : MonoBehaviour
                             if (V2.Name == A.Name + "." + P.Name)
                             {
                                 SV = V2;
-                                DD.value = int.Parse(V2.Value);
+                                DD.value = Values.FindIndex(O => O.EndsWith("(" + V2.Value + ")"));
                                 break;
                             }
                         }
@@ -3200,9 +3217,8 @@ public class ModelTweakClicker : MonoBehaviour
                                 }
 
                             }
-                            // For an analogue assignment every property of the new instance is
-                            // bound to the assigned id. This happens once per value-kind template
-                            // property.
+                            // For an analogue assignment every value-kind property of the new
+                            // instance is bound to the assigned id.
                             if (AssigningProp.Style == Asset.Property.StyleOption.analogue)
                             {
                                 foreach (ScriptedBehaviour.Property P in SB.Properties)
@@ -3211,8 +3227,11 @@ public class ModelTweakClicker : MonoBehaviour
                                     {
                                         foreach (ScriptedBehaviour.Property NewP in NewSB.Properties)
                                         {
-                                            NewP.BoundTo = AssigningProp.ID.ToString();
-                                            NewP.Value = "[" + AssigningProp.ID + "]";
+                                            if (NewP.Node == P.Node)
+                                            {
+                                                NewP.BoundTo = AssigningProp.ID.ToString();
+                                                NewP.Value = "[" + AssigningProp.ID + "]";
+                                            }
                                         }
                                     }
                                 }

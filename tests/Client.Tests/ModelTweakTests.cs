@@ -138,8 +138,26 @@ public class ModelTweakTests : IDisposable
         Press("Reload");
         Ticks(4);
         Assert.NotSame(First, Root);
+        Assert.True(First == null); // the old model is gone
         Assert.Equal("ModelSample", Root.name);
-        Assert.Equal(4, M.Assets.Count); // lists are not reset: the assets are appended again
+        Assert.Equal(2, M.Assets.Count);
+        Assert.Equal(3, M.PartBindings.Count);
+        Assert.Equal(4, M.GetComponents<SharedVariable>().Length);
+        Assert.Equal(new[] { "Pump.Flow", "Pump.Running" }, Part("ModelSample").Properties.Select(V => V.Name));
+    }
+
+    [Fact] // J73: a server name that is not HTTP names a local details file, whose geometry is a local file
+    public void Start_FromALocalFileBuildsTheModel()
+    {
+        string Details = Path.Combine(Dir, "local.xml");
+        File.WriteAllText(Details, File.ReadAllText(Path.Combine(Dir, "models", "1.xml")).Replace("/models/1.obj", Path.Combine(Dir, "models", "1.obj")));
+        Frame.Reset();
+        M = ModelScene.Build(string.Empty, 1);
+        M.ServerName = Details;
+        M.BaseID = 1;
+        Ticks(2);
+        Assert.Equal("ModelSample", Root.name);
+        Assert.Equal(new[] { "ModelSample", "Impeller", "Handle" }, M.PartBindings.Select(P => P.ModelPart.name));
     }
 
     [Fact] // J73: the metadata rules
@@ -220,6 +238,18 @@ public class ModelTweakTests : IDisposable
         Assert.Equal("|0|Off|On", Var("Pump.Running").Format);
     }
 
+    [Fact] // J78: a picked enum option, keyed by a range, shows again when the list is rebuilt
+    public void EnumControlKeepsThePickedOptionOnARebuild()
+    {
+        string Details = Path.Combine(Dir, "models", "1.xml");
+        File.WriteAllText(Details, File.ReadAllText(Details).Replace("1=Open^2=Stuck", "1-4=Open^5=Stuck"));
+        Build();
+        PropRow("State").GetComponentInChildren<Dropdown>().value = 1;
+        Assert.Equal("1-4", Var("Valve.State").Value);
+        Select();
+        Assert.Equal(1, PropRow("State").GetComponentInChildren<Dropdown>().value);
+    }
+
     [Fact] // J80, J81, J82
     public void BindPropertyEntersAssignment_ApplyAndDoneLeaveIt_SwitchPanelToggles()
     {
@@ -278,6 +308,26 @@ public class ModelTweakTests : IDisposable
         AddEffect("Tint");
         AddEffect("Tint");
         Assert.Equal(new[] { "[12]", "[12|0]" }, PB.Behavours.Where(B => B.XML == "DynamicTint").Select(B => B.Enabled));
+    }
+
+    [Fact] // J83, J84: the chosen effect stays chosen when the panel is rebuilt
+    public void ARebuiltPanelAddsTheEffectChosenBefore()
+    {
+        Build();
+        Select(true);
+        AddEffect("Tint");
+        Press("Add");
+        Assert.Equal(new[] { "DynamicTint" }, Part("ModelSample").Behavours.Skip(1).Select(B => B.XML));
+    }
+
+    [Fact] // J84: while an analogue property is assigned a new effect's value parameters are bound to it
+    public void AnAnalogueAssignmentBindsOnlyTheNewEffectsValues()
+    {
+        Build();
+        Select();
+        Btn(PropRow("Flow"), "DisplayButton").onClick.Invoke();
+        AddEffect("Spin");
+        Assert.Equal(new[] { "[11]", "0,0,1", "0" }, Part("ModelSample").Behavours.Last().Properties.Select(P => P.Value));
     }
 
     [Fact] // J85, J86
@@ -420,6 +470,20 @@ public class ModelTweakTests : IDisposable
         Assert.Equal("[11]", Part("Impeller").Behavours[0].Properties.First(P => P.Node == "speed").Value);
         Press("CancelButton");
         Assert.Equal(new[] { "0" }, Application.LoadedLevels);
+    }
+
+    [Fact] // J90: a text with a quote and an ampersand is saved and read back
+    public void SavedTextWithQuoteAndAmpersandReadsBack()
+    {
+        Build();
+        Select(true);
+        AddEffect("Add Text");
+        Frame.Tick();
+        Param(Card("Add Text"), "Text").GetComponentInChildren<InputField>().text = "Say \"hi\" & go";
+        Press("SaveButton");
+        Ticks(2);
+        Build();
+        Assert.Equal("Say \"hi\" & go", Part("ModelSample").Behavours.Last().Properties.First(P => P.Node == "text").Value);
     }
 
     [Fact] // J73: a geometry file in the ';'-commented ASCII FBX form
