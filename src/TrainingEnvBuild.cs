@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using System.Xml;
 using UnityEngine;
@@ -54,11 +55,11 @@ public partial class TrainingEnvBuild : MonoBehaviour
                             // part is x,y,z, the second is scale x,y,z, the third is quaternion
                             // x,y,z,w. Note the parse order here takes the third part for rotation
                             // before the second for scale.
-                            Location = new Vector3(float.Parse(LaLa[0]), float.Parse(LaLa[1]), float.Parse(LaLa[2]));
+                            Location = new Vector3(float.Parse(LaLa[0], CultureInfo.InvariantCulture), float.Parse(LaLa[1], CultureInfo.InvariantCulture), float.Parse(LaLa[2], CultureInfo.InvariantCulture));
                             LaLa = tStr.Split(',');
-                            Facing = new Quaternion(float.Parse(LaLa[0]), float.Parse(LaLa[1]), float.Parse(LaLa[2]), float.Parse(LaLa[3]));
+                            Facing = new Quaternion(float.Parse(LaLa[0], CultureInfo.InvariantCulture), float.Parse(LaLa[1], CultureInfo.InvariantCulture), float.Parse(LaLa[2], CultureInfo.InvariantCulture), float.Parse(LaLa[3], CultureInfo.InvariantCulture));
                             LaLa = sStr.Split(',');
-                            Scaling = new Vector3(float.Parse(LaLa[0]), float.Parse(LaLa[1]), float.Parse(LaLa[2]));
+                            Scaling = new Vector3(float.Parse(LaLa[0], CultureInfo.InvariantCulture), float.Parse(LaLa[1], CultureInfo.InvariantCulture), float.Parse(LaLa[2], CultureInfo.InvariantCulture));
                         }
                         else
                         {
@@ -91,7 +92,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
 
 							    // Only x and y come from a plain location; z is always zero in
 							    // this format.
-							    Location = new Vector3(float.Parse(LocVals[0]), float.Parse(LocVals[1]), 0.0f);
+							    Location = new Vector3(float.Parse(LocVals[0], CultureInfo.InvariantCulture), float.Parse(LocVals[1], CultureInfo.InvariantCulture), 0.0f);
                             }
                             // Clear To Default
                             Facing = Quaternion.identity;

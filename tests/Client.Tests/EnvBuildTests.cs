@@ -24,6 +24,7 @@ public class EnvBuildTests : IDisposable
 
     public void Dispose()
     {
+        CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         Server.Stop();
         Directory.Delete(Data, true);
     }
@@ -51,9 +52,12 @@ public class EnvBuildTests : IDisposable
         Assert.True((Expected - Actual).magnitude < 1e-3f, "expected " + Expected + " got " + Actual);
     }
 
-    [Fact]
-    public void J94_BuildPlacesEachAssetAtItsParsedPose()
+    [Theory]
+    [InlineData("")]
+    [InlineData("de-DE")] // a comma-decimal culture reads the same poses
+    public void J94_BuildPlacesEachAssetAtItsParsedPose(string Culture)
     {
+        CultureInfo.CurrentCulture = new CultureInfo(Culture);
         Build();
         Assert.Equal(3, Env.transform.childCount);
         Transform Pump = Asset("Pump").transform;
