@@ -57,9 +57,20 @@ namespace ColabClient
                 throw e;
             }
 			
+			SslStream Tls = new SslStream(m_client.GetStream(), false, ValidateCallback, SelectCallback);
+            try
+            {
+                Tls.AuthenticateAsClient(Name);
+            }
+            catch (System.Exception e)
+            {
+                State = SocketState.Disconnected;
+                m_client.Close();
+                throw e;
+            }
+
 			BaseStream = m_client.GetStream();
-			SSL = new SslStream(BaseStream, false, ValidateCallback, SelectCallback);
-			((SslStream)SSL).AuthenticateAsClient(Name);
+			SSL = Tls;
 
             Rdr = new BinaryReader(SSL);
 			Wrtr = new BinaryWriter(SSL);

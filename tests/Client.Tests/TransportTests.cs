@@ -19,7 +19,7 @@ public class TransportTests
 
     // A CollabSocket connected, as the server names itself, to a loopback TLS peer (the server stand-in's
     // certificate) that sends every byte straight back.
-    static CollabSocket EchoSocket(out TcpListener listener, string serverName = "127.0.0.1")
+    static CollabSocket EchoSocket(out TcpListener listener, string serverName = "127.0.0.1", CollabSocket socket = null)
     {
         listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -30,7 +30,7 @@ public class TransportTests
             peer.AuthenticateAsServer(CollabServer.Certificate);
             peer.CopyTo(peer);
         });
-        CollabSocket socket = new CollabSocket();
+        socket = socket ?? new CollabSocket();
         socket.Connect((IPEndPoint)listener.LocalEndpoint, serverName);
         return socket;
     }
@@ -60,7 +60,10 @@ public class TransportTests
     [Fact]
     public void J1_ConnectRefusesAServerWhoseCertificateIsForAnotherName()
     {
-        Assert.Throws<AuthenticationException>(() => EchoSocket(out TcpListener listener, "collab.example"));
+        CollabSocket socket = new CollabSocket();
+        Assert.Throws<AuthenticationException>(() => EchoSocket(out TcpListener listener, "collab.example", socket));
+        Assert.Equal(CollabSocket.SocketState.Disconnected, socket.State);
+        socket.Close();
     }
 
     [Fact]
