@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the environment builders, started against the web API stand-in and its seeded assets
+// The environment builders, started against the web API stand-in and its seeded assets
 // (1 "Pump": detailed location, model 1, a saved binding with its part "Handle" bound to 2; 2 "Valve": plain location,
 // model 2; 3 "Bypass Valve": model 2 with no saved details, tagged as the Valve).
 public class EnvBuildTests : IDisposable

@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 10: the options page, the tutorial checks and the kinematic solvers of kinv2.cs.
+// The options page, the tutorial checks and the kinematic solvers of kinv2.cs.
 public class OptionsTutorialKinTests
 {
     public OptionsTutorialKinTests()

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 4: the script queue and its steps, the selection, highlighting, and the shares on them.
+// The script queue and its steps, the selection, highlighting, and the shares on them.
 public class ScriptTests
 {
     GameObject Rig, Panel;

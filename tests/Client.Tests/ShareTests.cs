@@ -5,7 +5,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Issue 5: the share commands on sub-cameras, levels, the toolbar, pins, popups, broadcasting and the
+// The share commands on sub-cameras, levels, the toolbar, pins, popups, broadcasting and the
 // camera, each from its sender's GetPayload (and popup) to its receiver's HandleShare.
 public class ShareTests : IDisposable
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 10: the mesh slicer, the tube links, the mouse light and the held object.
+// The mesh slicer, the tube links, the mouse light and the held object.
 public class SlicerLinksTests
 {
     public SlicerLinksTests()
