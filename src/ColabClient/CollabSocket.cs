@@ -131,9 +131,9 @@ namespace ColabClient
         public CollabCx.PacketType GetNextPacketType()
         {
 
-            short SzVal = IPAddress.NetworkToHostOrder(Rdr.ReadInt16());
+            short TypeVal = IPAddress.NetworkToHostOrder(Rdr.ReadInt16());
 
-            return (CollabCx.PacketType)SzVal;
+            return (CollabCx.PacketType)TypeVal;
         }
 
         //Send Packet, blocking
