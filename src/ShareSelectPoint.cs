@@ -45,9 +45,9 @@ public class ShareSelectPoint : MonoBehaviour, IShareHandler {
 
         // The selectable row is the parent of the property's text object, so that parent is what
         // gets selected.
-        GameObject Index = p.T.transform.parent.gameObject;
+        GameObject Row = p.T.transform.parent.gameObject;
 
-        select.SetSelection(Index);
+        select.SetSelection(Row);
     }
 
     public string ShareName() {
