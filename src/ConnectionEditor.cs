@@ -595,7 +595,7 @@ public class ConnectionEditor : MonoBehaviour
 
 				// This runs once per server relationship, so the final size reflects all rows
 				// added.
-				RectTransform RT = ((RectTransform)this.UIRelationshipButton.transform.parent.GetComponent<RectTransform>());
+				RectTransform RT = this.UIRelationshipButton.transform.parent.GetComponent<RectTransform>();
 				RT.sizeDelta = new Vector2(RT.sizeDelta.x, (-ypos) + 5);
 			}
 		}
