@@ -1418,12 +1418,12 @@ public class ModelTweakClicker : MonoBehaviour
                             // splits into id 42 and value "3".
                             if (SavedEnabled[0] == '[')
                             {
-                                string Op3 = SavedEnabled.Substring(1, SavedEnabled.Length - 2);
-                                if (Op3[0] == '!')
+                                string Inner = SavedEnabled.Substring(1, SavedEnabled.Length - 2);
+                                if (Inner[0] == '!')
                                 {
-                                    Op3 = Op3.Substring(1);
+                                    Inner = Inner.Substring(1);
                                 }
-                                string[] Ops = Op3.Split(new char[] { '|' });
+                                string[] Ops = Inner.Split(new char[] { '|' });
                                 // int.Parse throws on anything other than a plain integer, so the
                                 // text between '[' and the first '|' must be a numeric property
                                 // id.
@@ -1511,18 +1511,18 @@ public class ModelTweakClicker : MonoBehaviour
                                     if (SavedEnabled[0] == '[')
                                     {
                                         string ActiveString = "1";
-                                        string Op3 = SavedEnabled.Substring(1, SavedEnabled.Length - 2);
+                                        string Inner = SavedEnabled.Substring(1, SavedEnabled.Length - 2);
                                         // Here the second character of the raw string is checked
                                         // for '!', unlike the '!' test in the parse above, so both
                                         // "[!..." and "[..." forms are handled.
                                         if (SavedEnabled[1] == '!')
                                         {
                                             ActiveString = "0";
-                                            Op3 = SavedEnabled.Substring(2, SavedEnabled.Length - 2);
+                                            Inner = SavedEnabled.Substring(2, SavedEnabled.Length - 2);
                                         }
                                         else
                                         {
-                                            string[] Ops = Op3.Split(new char[] { '|' });
+                                            string[] Ops = Inner.Split(new char[] { '|' });
                                             if (Ops.Length > 1)
                                             {
                                                 ActiveString = Ops[1];
@@ -3089,13 +3089,13 @@ public class ModelTweakClicker : MonoBehaviour
                                     string Value = "1";
                                     Debug.LogError("Need to load a pre-existing binding in here so we can increment it!");
 
-                                    string Op3 = SB2.Enabled.Substring(1, SB2.Enabled.Length - 2);
-                                    if (Op3[0] == '!')
+                                    string Inner = SB2.Enabled.Substring(1, SB2.Enabled.Length - 2);
+                                    if (Inner[0] == '!')
                                     {
-                                        Op3 = Op3.Substring(1);
+                                        Inner = Inner.Substring(1);
                                         Value = "0";
                                     }
-                                    string[] Ops = Op3.Split(new char[] { '|' });
+                                    string[] Ops = Inner.Split(new char[] { '|' });
                                     if (Ops.Length > 1)
                                     {
                                         Value = Ops[1];
