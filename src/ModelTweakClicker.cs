@@ -2856,8 +2856,7 @@ public class ModelTweakClicker : MonoBehaviour
                         }
                     }
 
-                    Dropdown SLI = DD;
-                    DD.onValueChanged.AddListener(delegate (int val) { ChangedDropdownValue(val, SLI, SV); });
+                    DD.onValueChanged.AddListener(delegate (int val) { ChangedDropdownValue(val, DD, SV); });
                 }
                 if (P.Style == Asset.Property.StyleOption.digital)
                 {
