@@ -39,11 +39,11 @@ public class ConditionalAnimationSplitter : MonoBehaviour, ISharedPropertyUser {
 	Pause = 2;
 	}
 	}
-	var targetLimit = float.Parse(Position.Value);
+	var positionValue = float.Parse(Position.Value);
 	// Maps the property value onto the animation's 0..1 normalized time using its declared range.
 	// Example: Minimum 0, Maximum 200, value 50 gives 0.25. If Maximum equals Minimum this divides
 	// by zero.
-	float finalTime = (targetLimit - Position.Minimum) / (Position.Maximum - Position.Minimum);
+	float finalTime = (positionValue - Position.Minimum) / (Position.Maximum - Position.Minimum);
 	if(Invert){
 	finalTime = 1f - finalTime;
 	}
