@@ -219,7 +219,7 @@ public AxisMode DownAxis = AxisMode.zminus;
     // This measures the forward point's tilt against the horizontal. AA is PP flattened onto the
     // transform's height, so acos(|AA|/|PP|) is the elevation in degrees. Example: |AA| 0.5 and
     // |PP| 1 gives 60.
-    if(PP.magnitude != 0) SignedAngle = Mathf.Acos ( AA.magnitude / PP.magnitude ) * 57.29578f;
+    if(PP.magnitude != 0) SignedAngle = Mathf.Acos ( AA.magnitude / PP.magnitude ) * Mathf.Rad2Deg;
 
 	if(This_Under) SignedAngle = -SignedAngle;
 	if(Deduct) SignedAngle = -SignedAngle;
@@ -539,7 +539,7 @@ public class KinElbowSolver : MonoBehaviour {
 		PT.x = 0;
 		
 		Looking = PT- VT;
-		float Angled = Mathf.Asin(Looking.z / Looking.magnitude) * 57.29578f;
+		float Angled = Mathf.Asin(Looking.z / Looking.magnitude) * Mathf.Rad2Deg;
 		
 		//Just so we avoid 90 if it is under
 		if(Looking.y < 0) Angled = -Angled;
@@ -705,7 +705,7 @@ public float Offset;
     Vector3 PP = O - transform.position;
     Vector3 AA = C - transform.position;
     
-    float Angled = Mathf.Acos ( AA.magnitude / PP.magnitude ) * 57.29578f;
+    float Angled = Mathf.Acos ( AA.magnitude / PP.magnitude ) * Mathf.Rad2Deg;
 	
 	
 	// The elevation is negated when the point at -right is at or below the pivot height.
