@@ -999,7 +999,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
                                             // interaction system and indexed under the asset id,
                                             // so one target may appear in Created once per
                                             // property.
-                                            DataCore.GetCore().GetComponent<InteractionSystem>().Properties.Add((SharedProperty)SV);
+                                            DataCore.GetCore().GetComponent<InteractionSystem>().Properties.Add(SV);
                                             ObjectIndex OI = new ObjectIndex(ToBind.ID, target);
 
                                             Created.Add(OI);
