@@ -466,9 +466,8 @@ public partial class TrainingEnvBuild : MonoBehaviour
                     {
                         if (ToBind != null)
                         {
-                            string PreviousName = ToBind.Name;
                             string PreRenameName = tId.Name;
-                            tId.Name = PreviousName;
+                            tId.Name = ToBind.Name;
                             tId.ARDIID = BI.BoundTo;
                             tId.Searchable = false;
                             tId.Secondary = true;
