@@ -305,8 +305,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
             MeshRenderer MR = G.GetComponent<MeshRenderer>();
             if (MR != null)
             {
-                Bounds Tester = MR.bounds;
-                OBounds = new Bounds(Tester.center, MR.bounds.size);
+                OBounds = new Bounds(MR.bounds.center, MR.bounds.size);
             }
             else
             {
@@ -347,8 +346,7 @@ public partial class TrainingEnvBuild : MonoBehaviour
                 {
                     if (OBounds.size.x == 0)
                     {
-                        var Tester = MR.bounds;
-                        OBounds = new Bounds(Tester.center, MR.bounds.size);
+                        OBounds = new Bounds(MR.bounds.center, MR.bounds.size);
                     }
                     else
                     {
