@@ -42,24 +42,24 @@ public partial class TrainingEnvBuild : MonoBehaviour
                         // Splitting on '|' tells the two location formats apart: three or more
                         // parts means a full transform, anything fewer falls back to a plain comma
                         // list.
-                        string[] Lucky = LocStr.Split('|');
-                        if (Lucky.Length > 2)
+                        string[] LocParts = LocStr.Split('|');
+                        if (LocParts.Length > 2)
                         {
                             Debug.Log("Detailed Location Found: " + LocStr);
-                            string fStr = Lucky[0];
-                            string sStr = Lucky[1];
-                            string tStr = Lucky[2];
+                            string fStr = LocParts[0];
+                            string sStr = LocParts[1];
+                            string tStr = LocParts[2];
 
-                            string[] LaLa = fStr.Split(',');
+                            string[] PartVals = fStr.Split(',');
                             // A three-part location string is "position|scale|rotation": the first
                             // part is x,y,z, the second is scale x,y,z, the third is quaternion
                             // x,y,z,w. Note the parse order here takes the third part for rotation
                             // before the second for scale.
-                            Location = new Vector3(float.Parse(LaLa[0], CultureInfo.InvariantCulture), float.Parse(LaLa[1], CultureInfo.InvariantCulture), float.Parse(LaLa[2], CultureInfo.InvariantCulture));
-                            LaLa = tStr.Split(',');
-                            Facing = new Quaternion(float.Parse(LaLa[0], CultureInfo.InvariantCulture), float.Parse(LaLa[1], CultureInfo.InvariantCulture), float.Parse(LaLa[2], CultureInfo.InvariantCulture), float.Parse(LaLa[3], CultureInfo.InvariantCulture));
-                            LaLa = sStr.Split(',');
-                            Scaling = new Vector3(float.Parse(LaLa[0], CultureInfo.InvariantCulture), float.Parse(LaLa[1], CultureInfo.InvariantCulture), float.Parse(LaLa[2], CultureInfo.InvariantCulture));
+                            Location = new Vector3(float.Parse(PartVals[0], CultureInfo.InvariantCulture), float.Parse(PartVals[1], CultureInfo.InvariantCulture), float.Parse(PartVals[2], CultureInfo.InvariantCulture));
+                            PartVals = tStr.Split(',');
+                            Facing = new Quaternion(float.Parse(PartVals[0], CultureInfo.InvariantCulture), float.Parse(PartVals[1], CultureInfo.InvariantCulture), float.Parse(PartVals[2], CultureInfo.InvariantCulture), float.Parse(PartVals[3], CultureInfo.InvariantCulture));
+                            PartVals = sStr.Split(',');
+                            Scaling = new Vector3(float.Parse(PartVals[0], CultureInfo.InvariantCulture), float.Parse(PartVals[1], CultureInfo.InvariantCulture), float.Parse(PartVals[2], CultureInfo.InvariantCulture));
                         }
                         else
                         {
