@@ -86,10 +86,10 @@ public partial class OptimisedEnvBuild : MonoBehaviour
                 GameObject Next = Members[Members.Count - 1];
                 Members.RemoveAt(Members.Count - 1);
 
-                Identity nEuh = Next.GetComponent<Identity>();
+                Identity NextId = Next.GetComponent<Identity>();
                 // A child with an Identity is its own asset and is skipped with its whole subtree,
                 // unless it has a Redirect.
-                if (nEuh != null && nEuh.Redirect == null)
+                if (NextId != null && NextId.Redirect == null)
                     continue;
                 
                 if (Next.layer == UnfadedLayer) //ID Members Structural 'Foliage' etc. in invisible layer anticipate being called
