@@ -166,8 +166,8 @@ public partial class OptimisedEnvBuild : MonoBehaviour
         
         // Besides the tag, an object counts as mobile if any of its behaviours has one of these
         // type names, matched by name only.
-        Behaviour[] IsTagged = G.GetComponents<Behaviour>();
-        foreach (Behaviour mB in IsTagged)
+        Behaviour[] Behaviours = G.GetComponents<Behaviour>();
+        foreach (Behaviour mB in Behaviours)
            switch (mB.GetType().Name)
            {
                case "AbsoluteAngle":
