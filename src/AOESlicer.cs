@@ -381,20 +381,20 @@ public class AOESlicer : MonoBehaviour
             Colors.Add(new Color(0.0f, 0.0f, 0.0f, 1.0f));
         }
 
-        Mesh LulWatWut = new Mesh();
-        LulWatWut.SetVertices(newVertex);
-        LulWatWut.SetTriangles(newTriangles, 0);
-        LulWatWut.SetColors(Colors);
-        LulWatWut.RecalculateBounds();
-        LulWatWut.RecalculateNormals();
-        LulWatWut.name = "Sliced Mesh";
+        Mesh NewMesh = new Mesh();
+        NewMesh.SetVertices(newVertex);
+        NewMesh.SetTriangles(newTriangles, 0);
+        NewMesh.SetColors(Colors);
+        NewMesh.RecalculateBounds();
+        NewMesh.RecalculateNormals();
+        NewMesh.name = "Sliced Mesh";
 
         MeshFilter mf = gameObject.GetComponent<MeshFilter>();
         // Replaces only the shared mesh reference. baseMesh itself is never modified; the mesh the
         // last slice made is destroyed.
         if (null != SlicedMesh)
             Destroy(SlicedMesh);
-        mf.sharedMesh = SlicedMesh = LulWatWut;
+        mf.sharedMesh = SlicedMesh = NewMesh;
     }
 
     private void OnEnable()
