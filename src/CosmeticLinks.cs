@@ -99,8 +99,8 @@ public class CosmeticLinks : MonoBehaviour {
 
 		ClosestDistance = float.MaxValue;
 		Batter = -1;
-		int Qat = -1;
-		int Zat = -1;
+		int RTopNextClosest = -1;
+		int RBotNextClosest = -1;
 		for(int I = 0; I < VCount; I ++) {
 			if(I == NTopClosest) {
 				continue;
@@ -114,23 +114,23 @@ public class CosmeticLinks : MonoBehaviour {
 				if(D < ClosestDistance) {
 					ClosestDistance = D;
 					Batter = J;
-					Qat = I;
-					Zat = J;
+					RTopNextClosest = I;
+					RBotNextClosest = J;
 				}
 			}
 		}
 		//Special case to prevent this problem
-		if(Qat == 0 && RTopClosest == VCount - 1) {
-			Qat = VCount;
+		if(RTopNextClosest == 0 && RTopClosest == VCount - 1) {
+			RTopNextClosest = VCount;
 		}
-		if(Zat == 0 && RBotClosest == VCount - 1) {
-			Zat = VCount;
+		if(RBotNextClosest == 0 && RBotClosest == VCount - 1) {
+			RBotNextClosest = VCount;
 		}
 
 		bool Pear;
-		if(Qat > RTopClosest && Zat > RBotClosest) {
+		if(RTopNextClosest > RTopClosest && RBotNextClosest > RBotClosest) {
 			Pear = false;
-		} else if (Qat < RTopClosest && Zat < RBotClosest) {
+		} else if (RTopNextClosest < RTopClosest && RBotNextClosest < RBotClosest) {
 			Pear = true;
 		} else {
 			Pear = true;
