@@ -77,14 +77,14 @@ public class CosmeticLinks : MonoBehaviour {
 
 		//Find the closest vertex in the original list
 		float ClosestDistance = float.MaxValue;
-		int Batter = -1;
+		int ClosestJ = -1;
 		for(int I = 0; I < VCount; I ++) {
 			for(int J = 0; J < VCount; J ++) {
 				Vector3 P = (Verts[RCountStart + I] - Verts[RCountStart + VCount + J]);
 				float D = P.sqrMagnitude;
 				if(D < ClosestDistance) {
 					ClosestDistance = D;
-					Batter = J;
+					ClosestJ = J;
 					RTopClosest = I;
 					RBotClosest = J;
 					//Cache ID
@@ -98,7 +98,7 @@ public class CosmeticLinks : MonoBehaviour {
 		NBotClosest = RBotClosest;
 
 		ClosestDistance = float.MaxValue;
-		Batter = -1;
+		ClosestJ = -1;
 		int RTopNextClosest = -1;
 		int RBotNextClosest = -1;
 		for(int I = 0; I < VCount; I ++) {
@@ -113,7 +113,7 @@ public class CosmeticLinks : MonoBehaviour {
 				float D = P.sqrMagnitude;
 				if(D < ClosestDistance) {
 					ClosestDistance = D;
-					Batter = J;
+					ClosestJ = J;
 					RTopNextClosest = I;
 					RBotNextClosest = J;
 				}
