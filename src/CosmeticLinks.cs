@@ -77,14 +77,14 @@ public class CosmeticLinks : MonoBehaviour {
 
 		//Find the closest vertex in the original list
 		float ClosestDistance = float.MaxValue;
-		int Batter = -1;
+		int ClosestJ = -1;
 		for(int I = 0; I < VCount; I ++) {
 			for(int J = 0; J < VCount; J ++) {
 				Vector3 P = (Verts[RCountStart + I] - Verts[RCountStart + VCount + J]);
 				float D = P.sqrMagnitude;
 				if(D < ClosestDistance) {
 					ClosestDistance = D;
-					Batter = J;
+					ClosestJ = J;
 					RTopClosest = I;
 					RBotClosest = J;
 					//Cache ID
@@ -98,9 +98,9 @@ public class CosmeticLinks : MonoBehaviour {
 		NBotClosest = RBotClosest;
 
 		ClosestDistance = float.MaxValue;
-		Batter = -1;
-		int Qat = -1;
-		int Zat = -1;
+		ClosestJ = -1;
+		int RTopNextClosest = -1;
+		int RBotNextClosest = -1;
 		for(int I = 0; I < VCount; I ++) {
 			if(I == NTopClosest) {
 				continue;
@@ -113,24 +113,24 @@ public class CosmeticLinks : MonoBehaviour {
 				float D = P.sqrMagnitude;
 				if(D < ClosestDistance) {
 					ClosestDistance = D;
-					Batter = J;
-					Qat = I;
-					Zat = J;
+					ClosestJ = J;
+					RTopNextClosest = I;
+					RBotNextClosest = J;
 				}
 			}
 		}
 		//Special case to prevent this problem
-		if(Qat == 0 && RTopClosest == VCount - 1) {
-			Qat = VCount;
+		if(RTopNextClosest == 0 && RTopClosest == VCount - 1) {
+			RTopNextClosest = VCount;
 		}
-		if(Zat == 0 && RBotClosest == VCount - 1) {
-			Zat = VCount;
+		if(RBotNextClosest == 0 && RBotClosest == VCount - 1) {
+			RBotNextClosest = VCount;
 		}
 
 		bool Pear;
-		if(Qat > RTopClosest && Zat > RBotClosest) {
+		if(RTopNextClosest > RTopClosest && RBotNextClosest > RBotClosest) {
 			Pear = false;
-		} else if (Qat < RTopClosest && Zat < RBotClosest) {
+		} else if (RTopNextClosest < RTopClosest && RBotNextClosest < RBotClosest) {
 			Pear = true;
 		} else {
 			Pear = true;

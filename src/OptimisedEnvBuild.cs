@@ -86,10 +86,10 @@ public partial class OptimisedEnvBuild : MonoBehaviour
                 GameObject Next = Members[Members.Count - 1];
                 Members.RemoveAt(Members.Count - 1);
 
-                Identity nEuh = Next.GetComponent<Identity>();
+                Identity NextId = Next.GetComponent<Identity>();
                 // A child with an Identity is its own asset and is skipped with its whole subtree,
                 // unless it has a Redirect.
-                if (nEuh != null && nEuh.Redirect == null)
+                if (NextId != null && NextId.Redirect == null)
                     continue;
                 
                 if (Next.layer == UnfadedLayer) //ID Members Structural 'Foliage' etc. in invisible layer anticipate being called
@@ -166,8 +166,8 @@ public partial class OptimisedEnvBuild : MonoBehaviour
         
         // Besides the tag, an object counts as mobile if any of its behaviours has one of these
         // type names, matched by name only.
-        Behaviour[] IsTagged = G.GetComponents<Behaviour>();
-        foreach (Behaviour mB in IsTagged)
+        Behaviour[] Behaviours = G.GetComponents<Behaviour>();
+        foreach (Behaviour mB in Behaviours)
            switch (mB.GetType().Name)
            {
                case "AbsoluteAngle":
